@@ -1,0 +1,127 @@
+using Enable_Tool_NG.Backup;
+using Enable_Tool_NG.Crypto;
+using Enable_Tool_NG.Database;
+using Enable_Tool_NG.Gui.CustomRenderer;
+using Enable_Tool_NG.Properties;
+using Enable_Tool_NG.Tabs_Operations;
+using Lauterbach.Prace32.Command;
+
+using MetroFramework;
+using MetroFramework.Components;
+using MetroFramework.Controls;
+using MetroFramework.Drawing;
+using MetroFramework.Fonts;
+using MetroFramework.Forms;
+using MetroFramework.Interfaces;
+
+using Microsoft.Win32.TaskScheduler;
+
+using OxyPlot;
+
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Management;
+using System.Net.NetworkInformation;
+using System.Runtime.Remoting.Channels;
+using System.Windows.Forms;
+using System.Windows.Media.TextFormatting;
+
+namespace Enable_Tool_NG
+{
+    internal partial class Form1 : MetroForm
+    {
+        #region Globals
+
+        private static volatile List<string> _listDatasetEditorVisibleVariables = new List<string>();
+        internal enum BmsUpdateStates
+        {
+            STOP,
+            START,
+            SEND_ECU_TO_BOOTLOADER,
+            DISCONNECT_BEFORE_BOOTLOADER,
+            PROGRAMMING,
+            CONNECT_AFTER_PROG,
+            MERGE_DATA,
+            DISCONNECT_AFTER_MERGE,
+            CONNECT_AFTER_MERGE,
+            WRITE_SNAPSHOT,
+            DISCONNECT_AFTER_SNAPSHOT,
+            CONNECT_AFTER_SNAPSHOT,
+            CHECK,
+            FINISH,
+            ERROR
+        }
+        internal enum PeUpdateStates
+        {
+            STOP,
+            START,
+            SEND_ECU_TO_BOOTLOADER,
+            DISCONNECT_BEFORE_BOOTLOADER,
+            PROGRAMMING,
+            CONNECT_AFTER_PROG,
+            MERGE_DATA,
+            DISCONNECT_AFTER_MERGE,
+            CONNECT_AFTER_MERGE,
+            WRITE_SNAPSHOT,
+            DISCONNECT_AFTER_SNAPSHOT,
+            CONNECT_AFTER_SNAPSHOT,
+            CHECK,
+            FINISH,
+            ERROR
+        }
+
+        private static volatile PeUpdateStates _peUpdateState = PeUpdateStates.STOP;
+        private static volatile BmsUpdateStates _bmsUpdateState = BmsUpdateStates.STOP;
+        private static volatile string _labelEcuName = "ecuNameUndefinded";
+        private static volatile string _testFailureInfo = "";
+        private static volatile string _eolTestResultString = "";
+        private enum EolTestStates
+        {
+            INIT,
+            BOOTLOADER,
+            WRITE_LICENSE,
+            WRITE_SNAPSHOT,
+            CHECK_LICENSE,
+            WAIT_ON_ECU_AFTER_SNAPSHOT,
+            DYNAMIC_TEST,
+            OTP_PROGRAMMING,
+            OTP_CHECK,
+            PRINT_LABEL,
+            EOL_TEST_DONE,
+            EOL_TEST_FAILED,
+            AUTO_MODE_WAIT,
+            EXCEPTION
+        }
+        private enum DYNAMIC_TEST_RESULTS
+        {
+            UNDECIDED,
+            PASSED,
+            FAILED
+        }
+        private static volatile EolTestStates _eolTestStatus = EolTestStates.INIT;
+        private static volatile Stopwatch _stopwatchEolTestTimer = new Stopwatch();
+        private static volatile Stopwatch _stopwatchLeerlaufTimer = new Stopwatch();
+        private static volatile HashSet<Variable> _eolConfigVariables = new HashSet<Variable>();
+
+        private static volatile bool _clickAllowedOnUserPage = true;
+        private static volatile bool _clickAllowedOnReviewEnteredValues = true;
+        
+        private static volatile List<TabContent> _tabContents = new List<TabContent>();
+        internal static volatile string CurrentlySelectedTabName = "";
+
+        private static ToolTip toolTip = new ToolTip();
+
+        #endregion Globals
+
+        #region Methods
+
+        #region delegates
+        private delegate void SetTextCallback(string _text);
+        private delegate void UpdateButtonStateCallback(MetroButton button, bool _state);
+        private delegate void UpdateLabelTextCallback(MetroLabel _label, string _text);
+        #endregion delegates
+
+        #endregion Methods
+    }
+}
