@@ -1,7 +1,5 @@
 using Enable_Tool_NG;
-using Enable_Tool_NG.Components;
 using Enable_Tool_NG.Crypto;
-using Enable_Tool_NG.Gui;
 using Enable_Tool_NG.Properties;
 using Enable_Tool_NG.Tabs_Operations;
 using Enable_Tool_NG.xDialog;
@@ -21,7 +19,6 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Linq;
 
-using XMLTest.Localization;
 
 namespace Enable_Tool_NG
 {

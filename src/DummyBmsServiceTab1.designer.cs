@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using System.Windows.Forms;
-using Master_ECU;
 using System.ServiceProcess;
 using System.Xml.XPath;
 using System.Xml.Serialization;

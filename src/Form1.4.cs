@@ -8,7 +8,6 @@ using System.Net.Security;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using Enable_Tool_NG.CAN;
 using Enable_Tool_NG.Crypto;
 using Enable_Tool_NG.MYSQL_DATA;
 using Enable_Tool_NG.xDialog;
@@ -529,7 +528,7 @@ namespace Enable_Tool_NG
 
 
 
-        private void SynchEmcoTrackBars()
+        private void SynchIxrevanTrackBars()
         {
             try {
                 if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE ||
@@ -582,7 +581,7 @@ namespace Enable_Tool_NG
                 }
             }
             catch (Exception exception) {
-                WriteDebug.DeveloperMessage("Catching in SynchEmcoTrackBars(): " + exception);
+                WriteDebug.DeveloperMessage("Catching in SynchIxrevanTrackBars(): " + exception);
                 labelSpeedEco.Text = Properties.Resources.str_Not_connected;
                 labelSpeedCustom.Text = Properties.Resources.str_Not_connected;
                 labelSpeedSport.Text = Properties.Resources.str_Not_connected;

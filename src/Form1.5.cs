@@ -9,7 +9,6 @@ using System.Media;
 using System.IO.Ports;
 using System.Diagnostics;
 using System.Xml.Linq;
-using System.Reflection.Emit;
 using System.Diagnostics.Eventing.Reader;
 using System.Xml.XPath;
 using System.Net.NetworkInformation;
@@ -18,101 +17,8 @@ namespace Enable_Tool_NG
 {
     partial class Form1 : MetroFramework.Forms.MetroForm
     {
-        // Path of the EOL test configuration XML
-        static volatile string _eolTestConfigNameWithPath;
-        private DataGridView dataGridView1;
-        private StatusStrip statusStrip1;
-        private ToolStripStatusLabel toolStripStatusLabel_State;
-        private RichTextBox richTextBox1;
-        private Label Label_EOL_Hints;
-        internal WebBrowser webBrowserLicenseTab;
-        private Label label4;
-        private Label label3;
-        private Label label2;
-        internal WebBrowser webBrowserEolTab;
-        private RichTextBox EOL_Test_Timer_Richtextbox;
         private GroupBox groupBoxIxrevanTab;
-        private Label label8;
-        private Label label7;
-        private Label label6;
-        private Label label5;
-        private Label labelSpeedEco;
-        private Label labelSpeedWheely;
-        private Label labelSpeedSport;
-        private Label labelSpeedCustom;
-        private Label label9;
-        private GroupBox groupBoxErrorcodeDecoder;
-        private Label lableErrorcodeDecoderResult;
-        private RichTextBox richTextBox_errorcode_cleartext;
-        private Label LabelErrorcodeEnterHerePlease;
-        private GroupBox groupBoxServiceTabOnlineTools;
-        private CheckBox checkBoxEolAutoMode;
-        private RichTextBox EOL_Test_TimerLeerlauf_Richtextbox;
-        private Label label17;
-        private Label label16;
-        private GroupBox groupBox5;
-        private MetroFramework.Controls.MetroCheckBox checkBox_Write_MEM_;
-        private MetroFramework.Controls.MetroCheckBox checkBox_Write_M_;
-        private MetroFramework.Controls.MetroCheckBox checkBox_Write_PROD_;
-        private MetroFramework.Controls.MetroCheckBox checkBox_Write_XC_;
-        private MetroFramework.Controls.MetroButton btnWriteSnapshot;
-        private MetroFramework.Controls.MetroButton btnCreateSnapshot;
-        private MetroFramework.Controls.MetroButton buttonLoggingStop;
-        private MetroFramework.Controls.MetroButton buttonLoggingStart;
-        private MetroFramework.Controls.MetroButton btnUpdateEcu;
-        private MetroFramework.Controls.MetroButton btnResetEcu;
-        private MetroFramework.Controls.MetroButton btnStoreParameters;
-        private MetroFramework.Controls.MetroButton button_EOL_Start;
-        private MetroFramework.Controls.MetroButton button5;
-        private MetroFramework.Controls.MetroButton button4;
-        private MetroFramework.Controls.MetroButton button3;
-        private MetroFramework.Controls.MetroButton button6;
-        private MetroFramework.Controls.MetroButton btnDownloadAllXml;
-        private MetroFramework.Controls.MetroButton button_prepareDelivery;
-        private MetroFramework.Controls.MetroButton ButtonServiceTicket;
-        private MetroFramework.Controls.MetroButton btnSpecialJobs;
-        private MetroFramework.Controls.MetroButton btnUpdateEnableTool;
-        private MetroFramework.Controls.MetroLabel metroLabel2;
-        private MetroFramework.Controls.MetroLabel labelLogFileName;
-        private MetroFramework.Controls.MetroTextBox IntervalText;
-        private MetroFramework.Controls.MetroTextBox textBoxLogfileName;
-        private GroupBox groupBox4;
-        private System.Windows.Forms.TabPage licenseTab;
-        private System.Windows.Forms.TabPage pFileEncodeDecodeTab;
-        private System.Windows.Forms.TabPage tabEolTest;
         private System.Windows.Forms.TabPage customerIxrevanTab;
-        private System.Windows.Forms.TabPage serviceTab;
-        private System.Windows.Forms.TabPage tabDatasetEditor;
-        private GroupBox groupBoxDse;
-        private MetroFramework.Controls.MetroButton btnDseReleaseRight;
-        private MetroFramework.Controls.MetroButton btnDseReloadLeft;
-        private DataGridView dataGridViewDse;
-        private MetroFramework.Controls.MetroButton metroButtonDiff;
-        private MetroFramework.Controls.MetroCheckBox checkBoxDseShowDiffOnly;
-        private MetroFramework.Controls.MetroLabel labelDseDifferentValue;
-        private MetroFramework.Controls.MetroLabel labelDseSameValue;
-        private MetroFramework.Controls.MetroLabel labelDseNewParam;
-        private MetroFramework.Controls.MetroTabControl tabControl1;
-        private GroupBox groupBox6;
-        private MetroFramework.Controls.MetroButton BrowsePFileButton;
-        private Label EncryptionStatusLabel;
-        private Label DecryptionStatusLabel;
-        private MetroFramework.Controls.MetroButton browseEncryptedFile;
-        private System.Windows.Forms.TabPage tabBmsService;
-        private System.Windows.Forms.TabPage tabPeService;
-        private GroupBox groupBox7;
-        private GroupBox groupBox8;
-        private MetroFramework.Controls.MetroButton buttonBmsUpdateSelectSnapshot;
-        private MetroFramework.Controls.MetroButton buttonBmsUpdateSelectFirmware;
-        private MetroFramework.Controls.MetroButton buttonBmsUpdateStart;
-        private MetroFramework.Controls.MetroLabel LabelBmsUpdateSnapshot;
-        private MetroFramework.Controls.MetroLabel LabelBmsUpdateFirmware;
-        private MetroFramework.Controls.MetroButton buttonSwitchVariableConfig;
-        private MetroFramework.Controls.MetroButton buttonPeUpdateSelectSnapshot;
-        private MetroFramework.Controls.MetroButton buttonPeUpdateSelectFirmware;
-        private MetroFramework.Controls.MetroButton buttonPeUpdateStart;
-        private MetroFramework.Controls.MetroLabel LabelPeUpdateSnapshot;
-        private MetroFramework.Controls.MetroLabel LabelPeUpdateFirmware;
 
         
         /// <summary>
@@ -411,11 +317,6 @@ namespace Enable_Tool_NG
         /// Extracted hardware part number of merge-dataset filename
         /// </summary>
         private volatile string mergeDatasetSerialnumber = "";
-
-        /// <summary>
-        /// Name of BMS ECU.
-        /// </summary>
-        private static volatile string _labelEcuName;
 
         /// <summary>
         /// Timer for clock-cycle-timing of system state machine.

@@ -157,7 +157,7 @@ namespace Enable_Tool_NG
                     dataGridViewTable_Reload();
 
                     //load local tab config from variables.config, find the updateRequired property of the corresponding tab, and set the updateRequired to true.
-                    Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName(CurrentlySelectedTabName, "tabControl1_Tab_Selected", 250), _updateRequired: true, "tabControl1_Tab_Selected", 250);
+                    Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName(CurrentlySelectedTabName, "tabControl1_Tab_Selected", 250), _newState: true, "tabControl1_Tab_Selected", 250);
                     break;
             }
 
@@ -198,14 +198,14 @@ namespace Enable_Tool_NG
                 }
 
                 // load local tab config from variables.config, find the updateRequired property of the corresponding tab, and set the updateRequired to true.
-                Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName(tabControl1.SelectedTab.Name, "ReloadTabContents", 388), _updateRequired: true, "ReloadTabContents", 388);
+                Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName(tabControl1.SelectedTab.Name, "ReloadTabContents", 388), _newState: true, "ReloadTabContents", 388);
 
                 // if the log is also running - update the log-tab so that the currently logged variable(s) get updated
                 if (DataLogging.GetDataLoggingState() == DataLogging.DataLoggingState.RUNNING || DataLogging.GetDataLoggingState() == DataLogging.DataLoggingState.SUSPENDED)
                 {
                     // While logging runs or is paused, the logged variables keep being updated
                     // after the reload.
-                    Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName("Log", "ReloadTabContents", 392), _updateRequired: true, "ReloadTabContents", 392);
+                    Variables.SetUpdateRequiredPropertyByTab(GetTargetedTabContentFromTabName("Log", "ReloadTabContents", 392), _newState: true, "ReloadTabContents", 392);
                 }
             }
             catch (Exception _e)

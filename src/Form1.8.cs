@@ -1,10 +1,6 @@
-using Enable_Tool_NG.Backup;
 using Enable_Tool_NG.Crypto;
-using Enable_Tool_NG.Database;
-using Enable_Tool_NG.Gui.CustomRenderer;
 using Enable_Tool_NG.Properties;
 using Enable_Tool_NG.Tabs_Operations;
-using Lauterbach.Prace32.Command;
 
 using MetroFramework;
 using MetroFramework.Components;
@@ -14,9 +10,7 @@ using MetroFramework.Fonts;
 using MetroFramework.Forms;
 using MetroFramework.Interfaces;
 
-using Microsoft.Win32.TaskScheduler;
 
-using OxyPlot;
 
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -25,7 +19,6 @@ using System.Management;
 using System.Net.NetworkInformation;
 using System.Runtime.Remoting.Channels;
 using System.Windows.Forms;
-using System.Windows.Media.TextFormatting;
 
 namespace Enable_Tool_NG
 {
@@ -121,6 +114,38 @@ namespace Enable_Tool_NG
         private delegate void UpdateButtonStateCallback(MetroButton button, bool _state);
         private delegate void UpdateLabelTextCallback(MetroLabel _label, string _text);
         #endregion delegates
+
+        /// <summary>
+        /// Enables or disables a button, also when called from another thread than the UI thread
+        /// </summary>
+        private void UpdateButtonState(MetroButton _button, bool _state)
+        {
+            if (_button.InvokeRequired)
+            {
+                UpdateButtonStateCallback d = new UpdateButtonStateCallback(UpdateButtonState);
+                this.Invoke(d, new object[] { _button, _state });
+            }
+            else
+            {
+                _button.Enabled = _state;
+            }
+        }
+
+        /// <summary>
+        /// Sets the text of a label, also when called from another thread than the UI thread
+        /// </summary>
+        private void UpdateLabelText(MetroLabel _label, string _text)
+        {
+            if (_label.InvokeRequired)
+            {
+                UpdateLabelTextCallback d = new UpdateLabelTextCallback(UpdateLabelText);
+                this.Invoke(d, new object[] { _label, _text });
+            }
+            else
+            {
+                _label.Text = _text;
+            }
+        }
 
         #endregion Methods
     }

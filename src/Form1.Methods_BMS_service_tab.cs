@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Linq;
 using System.IO;
 using System.Windows.Forms;
 using Enable_Tool_NG.Crypto;
@@ -199,6 +201,442 @@ namespace Enable_Tool_NG
             }
         }
 
+        /// <summary>
+        /// State machine for updating the battery management system
+        /// </summary>
+        private void BmsUpdate()
+        {
+            // Each call runs one step, so progress needs repeated calls; any exception ends this
+            // call and unlocks the buttons without moving the state to ERROR.
+            try
+            {
+                //Timout check:
+                if ((_stopwatchgeneralTimeout.ElapsedMilliseconds > _stateTimeout) && (_bmsUpdateState != BmsUpdateStates.STOP))
+                {
+                    //reset and stop stopwatch
+                    _stopwatchgeneralTimeout.Reset();
+                    // Reset already stops the stopwatch and zeroes it, so the timeout check stays
+                    // false until SetBmsUpdateState restarts it.
+                    _stopwatchgeneralTimeout.Stop();
+                    //show user the status
+                    UpdateLabelText(LabelBmsUpdateStatus, "BMS update failed with timeout in state " + _bmsUpdateState);
+                    WriteDebug.DeveloperMessage("BMS update failed with timeout in state " + _bmsUpdateState);
+                    //stop update process
+                    SetBmsUpdateState(BmsUpdateStates.ERROR);
+                }
 
+                switch (_bmsUpdateState)
+                {
+                    case BmsUpdateStates.STOP:
+                        // STOP is exempt from the timeout, so the tool can wait here for a
+                        // connection for any length of time.
+                        if (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Connect BMS to start update");
+                            break;
+                        }
+                        else //All is okay, continue to next state
+                        {
+                            // The hardware ID read here is compared after programming and in CHECK
+                            // to make sure the same unit came back.
+                            _bmsUpdateHwid = Variables.GetHwIdLongString();
+                            mergeDatasetSerialnumber = Variables.GetStringValueFromDb("SET_C_Prod_Info_1", 0);
+                            WriteDebug.DeveloperMessage("Starting BMS update for HWID " + _bmsUpdateHwid);
+                            // Restarted so the START state gets its full time budget from this
+                            // moment.
+                            _stopwatchgeneralTimeout.Restart();
+                            SetBmsUpdateState(BmsUpdateStates.START);
+                            break;
+                        }
+                    case BmsUpdateStates.START:
+                        WriteDebug.UserMessage("Starting BMS update");
+                        // Dataset IDs of the merge dataset, they are checked after the update
+                        mergeDatasetId1 = WriteSnapshot.getValueStringFromSnapshot(LabelBmsUpdateSnapshot.Text, "BSW_C_BSW_ET_Dataset_ID1");
+                        mergeDatasetId2 = WriteSnapshot.getValueStringFromSnapshot(LabelBmsUpdateSnapshot.Text, "BSW_C_BSW_ET_Dataset_ID2");
+                        mergeDatasetId3 = WriteSnapshot.getValueStringFromSnapshot(LabelBmsUpdateSnapshot.Text, "BSW_C_BSW_ET_Dataset_ID3");
+                        mergeDatasetId4 = WriteSnapshot.getValueStringFromSnapshot(LabelBmsUpdateSnapshot.Text, "BSW_C_BSW_ET_Dataset_ID4");
+                        //Create Backup Snapshot
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Creating_backup_snapshot);
+
+                        var myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
+                        string[] res = myAssembly.GetManifestResourceNames();
+                        var assemblyAN = myAssembly.GetName();
+                        // Per-build subfolder, for example "Enable_Tool_NG.MSIL.1.2.3.4", keeps
+                        // backups of different builds apart.
+                        var appSubPath = string.Format("{0}.{1}.{2}", assemblyAN.Name, assemblyAN.ProcessorArchitecture, assemblyAN.Version);
+
+                        //create Temp folders
+                        string newTmpPathTimestamps = Path.Combine(Path.GetTempPath(), appSubPath, "BmsBackupSnap");
+
+                        DateTime timestampActiveInProgressFlashActivateSnapshot = System.DateTime.Now;
+                        // Only the snapshot content gets this timestamp; the file name has the
+                        // four hardware ID parts instead.
+                        string nameWithTimestampActiveInProgressFlashActivateSnapshot = timestampActiveInProgressFlashActivateSnapshot.ToString("yyMMddHHmmss");
+
+                        // Built from the hardware ID alone, so the same unit always maps to the
+                        // same backup file.
+                        string nameWithHwidAndTimestamp = "BmsBackup_" + Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
+                        instantSnapshotNameWithPath = Path.Combine(newTmpPathTimestamps, nameWithHwidAndTimestamp + ".p");
+
+                        if (!Directory.Exists(newTmpPathTimestamps))
+                        {
+                            Directory.CreateDirectory(newTmpPathTimestamps);
+                        }
+                        // An existing file is kept, not overwritten, and is reused as the backup
+                        // for this run.
+                        if (File.Exists(instantSnapshotNameWithPath))
+                        {
+                            WriteDebug.DeveloperMessage(Resources.str_WARNING_There_was_an_old_backup);
+                        }
+                        else
+                        {
+                            CreateSnapshotClass.CreateInstantSnapshot(instantSnapshotNameWithPath, nameWithTimestampActiveInProgressFlashActivateSnapshot, UploadLifeCycleData.ResetTypeState.BEFORE_UPDATE);
+                        }
+
+                        // Checked again after creation because CreateInstantSnapshot reports no
+                        // result here; a missing file stops the update before flashing.
+                        if (File.Exists(instantSnapshotNameWithPath) == false)
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Checking_backup_snapshot_Failed);
+                            WriteDebug.DeveloperMessage(Resources.str_Checking_backup_snapshot_Failed);
+                            SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        }
+                        else
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.SEND_ECU_TO_BOOTLOADER);
+                        }
+                        break;
+                    case BmsUpdateStates.SEND_ECU_TO_BOOTLOADER:
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Sending_ECU_to_bootloader_mode_Be);
+                        //Check license session before update
+                        if (LicenseCheckLocal.CheckLicensedSession() == true)
+                        {
+                            bool encryptedDfuFile = false;
+                            string afterDfuFilePath;
+                            // Extension check is case-sensitive, so ".EEF" is handled as an
+                            // unencrypted file.
+                            if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef"))
+                            {
+                                afterDfuFilePath = DecryptFile.DecryptEEFFile(LabelBmsUpdateFirmware.Text);
+                                encryptedDfuFile = true;
+                            }
+                            else
+                            {
+                                afterDfuFilePath = LabelBmsUpdateFirmware.Text;
+                            }
+
+                            // If the unit is not in app mode, nothing happens and the state stays
+                            // until the timeout.
+                            if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                            {
+                                bool result = Variables.ReadHwType(afterDfuFilePath);
+
+                                if (!result)
+                                {
+                                    // OK lets the user flash firmware whose hardware type does not
+                                    // match; Cancel or any other answer leaves the state
+                                    // unchanged, so the step asks again on the next call.
+                                    var buttonResult = Messagebox.AskQuestion(Resources.str_SW_does_not_match_the_HW_Type_Current_HW + $"\n" + Resources.str_Would_you_like_to_flash_anyway, Resources.str_Confirm_Flashing, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
+
+                                    if (buttonResult.Equals(DialogResult.OK))
+                                    {
+                                        result = true;
+                                    }
+                                    else if (buttonResult.Equals(DialogResult.Cancel))
+                                    {
+                                        result = false;
+                                    }
+                                }
+
+                                if (result)
+                                {
+                                    //Set background worker arguments
+                                    CryptoDb.Set("DFUFilePath", afterDfuFilePath);
+                                    // These keys are the hand-off to the code that writes the
+                                    // firmware, and they must be set before EnterBootLoaderMode.
+                                    CryptoDb.Set("EncryptedDFUFile", encryptedDfuFile);
+
+                                    //Improved upload : Automatic reset knowledge,instead of asking user
+                                    UploadLifeCycleData.EstimatedResetType = UploadLifeCycleData.ResetTypeState.AFTER_UPDATE;
+                                    // The unit drops out of app mode after this, and the next
+                                    // state waits for that.
+                                    Variables.EnterBootLoaderMode();
+                                    SetBmsUpdateState(BmsUpdateStates.DISCONNECT_BEFORE_BOOTLOADER);
+                                }
+                            }
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Update failed because session could not be verified");
+                            WriteDebug.DeveloperMessage("Update failed because session could not be verified");
+                            SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        }
+                        break;
+                    case BmsUpdateStates.DISCONNECT_BEFORE_BOOTLOADER:
+                        if (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.PROGRAMMING);
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS disconnect");
+                        }
+                        break;
+                    case BmsUpdateStates.PROGRAMMING:
+                        // This is true when the status is any DFU state: DFU_MODE, ERASING, LEAVE
+                        // or WRITING.
+                        if (!((ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_DFU_MODE) &&
+                            (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_DFU_MODE_ERASING) &&
+                            (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_DFU_MODE_LEAVE))
+                            || ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_DFU_MODE_WRITING)
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Programming_started);
+                            SetBmsUpdateState(BmsUpdateStates.CONNECT_AFTER_PROG);
+                        }
+                        //Special case: Failed to enter bootloader mode
+                        if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            // A unit back in app mode without a DFU state seen in between means it
+                            // never entered the bootloader.
+                            UpdateLabelText(LabelBmsUpdateStatus, "ERROR: ECU did not enter update mode");
+                            WriteDebug.DeveloperMessage("ERROR: ECU did not enter update mode");
+                            SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        }
+                        //If timeout: report an error
+                        break;
+                    case BmsUpdateStates.CONNECT_AFTER_PROG:
+                        if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            // A different unit in app mode is ignored; the tool waits for the
+                            // original one until the timeout.
+                            if (_bmsUpdateHwid.Equals(Variables.GetHwIdLongString()))
+                            {
+                                SetBmsUpdateState(BmsUpdateStates.MERGE_DATA);
+                            }
+                            else
+                            {
+                                UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS " + _bmsUpdateHwid);
+                            }
+                        }
+                        break;
+                    case BmsUpdateStates.MERGE_DATA:
+                        bool mergeIsSuccessful = true;
+                        foreach (string parameter in bmsCalibrationparameterList)
+                        {
+                            // The calibration parameters are normally write-protected; they are
+                            // unlocked only between MERGE_DATA and WRITE_SNAPSHOT.
+                            Variables.WriteAccessDeniedList.Remove(parameter);
+                        }
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Merging_calibration_data_from_backup);
+                        _snapshot = DecryptFile.DecryptPFile(instantSnapshotNameWithPath);
+
+                        bool validSnapshotResult = CheckIfValidSnapshot(_snapshot);
+
+                        if (validSnapshotResult == true)
+                        {
+                            if (_snapshot != null)
+                            {
+                                foreach (string valueline in _snapshot)
+                                {
+                                    if (valueline.Contains(';') &&
+                                        valueline.Split(';')[0] is string info)
+                                    {
+                                        // A line looks like "NAME=VALUE;...". The last '=' splits
+                                        // it, so "A=B=1.5;x" gives name "A=B" and value "1.5". A
+                                        // line with no '=' throws and ends this call.
+                                        int lastEqualsSign = info.LastIndexOf("=", StringComparison.Ordinal);
+                                        string parameteridnumber = info.Substring(0, lastEqualsSign);
+                                        string valueidnumber = info.Substring(lastEqualsSign + 1,
+                                            info.Length - 1 - lastEqualsSign);
+                                        double doubleResult;
+                                        // Accepts both a comma and a dot as the decimal separator;
+                                        // the raw string, not the parsed number, is what gets
+                                        // written.
+                                        if (double.TryParse(valueidnumber.Replace(',', '.'), NumberStyles.Float,
+                                            CultureInfo.InvariantCulture, out doubleResult))
+                                        {
+                                            foreach (string parameterInList in bmsCalibrationparameterList)
+                                            {
+                                                if (parameteridnumber.Equals(parameterInList))
+                                                {
+                                                    Variable varBmsServiceParameter = Variables.GetVariableInstanceByName(parameteridnumber, "BmsUpdate");
+                                                    // After the first failed write, no further writes
+                                                    // are tried in this pass.
+                                                    if ((varBmsServiceParameter != null) && mergeIsSuccessful)
+                                                    {
+                                                        // A true result from SafeWriteToEcu is treated as
+                                                        // failure here.
+                                                        mergeIsSuccessful = !EcuReadWrite.SafeWriteToEcu(Variables.GetVariableInstanceByName(parameteridnumber, "BmsUpdate"), valueidnumber, "BmsUpdate", 507);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        else
+                                        {
+                                            WriteDebug.DeveloperMessage(Resources.str_Something_is_wrong_with_the_backup);
+                                        }
+                                    }
+                                }
+                                if (mergeIsSuccessful)
+                                {
+                                    UpdateLabelText(LabelBmsUpdateStatus, "Merging done");
+                                    Variables.StoreParameters();
+                                    SetBmsUpdateState(BmsUpdateStates.DISCONNECT_AFTER_MERGE);
+                                }
+                                else
+                                {
+                                    //Retry until timeout
+                                    SetBmsUpdateState(BmsUpdateStates.CONNECT_AFTER_PROG);
+                                }
+                            }
+                            else
+                            {
+                                UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Something_is_wrong_with_the_backup);
+                                WriteDebug.DeveloperMessage(Resources.str_Something_is_wrong_with_the_backup);
+                                SetBmsUpdateState(BmsUpdateStates.ERROR);
+                            }
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Something_is_wrong_with_the_backup);
+                            WriteDebug.DeveloperMessage(Resources.str_Something_is_wrong_with_the_backup);
+                            SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        }
+                        break;
+                    case BmsUpdateStates.DISCONNECT_AFTER_MERGE:
+                        if (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.CONNECT_AFTER_MERGE);
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS disconnect");
+                        }
+                        break;
+                    case BmsUpdateStates.CONNECT_AFTER_MERGE:
+                        if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.WRITE_SNAPSHOT);
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS connection");
+                        }
+                        break;
+                    case BmsUpdateStates.WRITE_SNAPSHOT:
+
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Writing_snapshot_for_new_firmware);
+                        //Lock up the excluded variable again
+                        foreach (string parameter in bmsCalibrationparameterList)
+                        {
+                            // Locked again before the snapshot write, so the snapshot cannot
+                            // overwrite the restored calibration values.
+                            Variables.WriteAccessDeniedList.Add(parameter);
+                        }
+                        WriteSnapshot.RewriteAllVariablesFromSnapShot(LabelBmsUpdateSnapshot.Text, false);
+                        SetBmsUpdateState(BmsUpdateStates.DISCONNECT_AFTER_SNAPSHOT);
+                        break;
+                    case BmsUpdateStates.DISCONNECT_AFTER_SNAPSHOT:
+                        if (ConnectionManager.GetConnectionStatus() != ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.CONNECT_AFTER_SNAPSHOT);
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS disconnect");
+                        }
+                        break;
+                    case BmsUpdateStates.CONNECT_AFTER_SNAPSHOT:
+                        if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        {
+                            SetBmsUpdateState(BmsUpdateStates.CHECK);
+                        }
+                        else
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "Waiting on BMS connection");
+                        }
+                        break;
+                    case BmsUpdateStates.CHECK:
+                        UpdateLabelText(LabelBmsUpdateStatus, "Checking BMS configuration");
+                        bool isHwIdCorrect = _bmsUpdateHwid.Equals(Variables.GetHwIdLongString());
+
+                        // The serial number is compared against the backup taken before the
+                        // update, not against the new snapshot.
+                        bool isSerialNumberCorrect = WriteSnapshot.getValueStringFromSnapshot(instantSnapshotNameWithPath, "SET_C_Prod_Info_1") == Variables.GetStringValueFromDb("SET_C_Prod_Info_1", 0);
+                        bool isDataSetID1Correct = mergeDatasetId1.Equals(Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID1", 0));
+                        bool isDataSetID2Correct = mergeDatasetId2.Equals(Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID2", 0));
+                        bool isDataSetID3Correct = mergeDatasetId3.Equals(Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID3", 0));
+                        bool isDataSetID4Correct = mergeDatasetId4.Equals(Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID4", 0));
+
+                        // Passes if the release version string appears anywhere in the firmware
+                        // file path.
+                        bool isFlashModuleIDCorrect = LabelBmsUpdateFirmware.Text.Contains(Variables.GetStringValueFromDb("PROD_M_BSW_Ver_Release", 0));
+                        if (isHwIdCorrect && isSerialNumberCorrect && isDataSetID1Correct && isDataSetID2Correct && isDataSetID3Correct && isDataSetID4Correct && isFlashModuleIDCorrect)
+                        {
+                            UpdateLabelText(LabelBmsUpdateStatus, "BMS update checked/okay");
+                            // The backup is deleted only after a passed check; after an error it
+                            // stays and is reused by the next run.
+                            File.Delete(instantSnapshotNameWithPath);
+                            SetBmsUpdateState(BmsUpdateStates.FINISH);
+                        }
+                        else
+                        {
+                            if (isHwIdCorrect == false)
+                                WriteDebug.UserMessage("Hardware ID " + _bmsUpdateHwid + ": " + isHwIdCorrect.ToString());
+                            if (isFlashModuleIDCorrect == false)
+                                WriteDebug.UserMessage("SW Version " + Variables.GetStringValueFromDb("PROD_M_BSW_Ver_Release", 1000) + ": " + isFlashModuleIDCorrect.ToString());
+                            if (isSerialNumberCorrect == false)
+                                WriteDebug.UserMessage("SW based serial number " + mergeDatasetSerialnumber + ": " + isSerialNumberCorrect.ToString());
+                            if (isDataSetID1Correct == false)
+                                WriteDebug.UserMessage("Dataset ID1 " + Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID1", 1000) + ": " + isDataSetID1Correct.ToString());
+                            if (isDataSetID2Correct == false)
+                                WriteDebug.UserMessage("Dataset ID2 " + Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID2", 1000) + ": " + isDataSetID2Correct.ToString());
+                            if (isDataSetID3Correct == false)
+                                WriteDebug.UserMessage("Dataset ID3 " + Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID3", 1000) + ": " + isDataSetID3Correct.ToString());
+                            if (isDataSetID4Correct == false)
+                                WriteDebug.UserMessage("Dataset ID4 " + Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID4", 1000) + ": " + isDataSetID4Correct.ToString());
+                            UpdateLabelText(LabelBmsUpdateStatus, "BMS update failed in final check");
+                            WriteDebug.DeveloperMessage("BMS update failed in final check");
+                            SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        }
+                        break;
+                    case BmsUpdateStates.FINISH:
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_Update_successful);
+                        WriteDebug.UserMessage(Resources.str_Update_successful);
+                        //Unlock update button
+                        UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
+                        UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
+                        UpdateButtonState(buttonBmsUpdateStart, true);
+                        // Clearing this flag stops further step calls, so FINISH and ERROR each
+                        // run only once.
+                        bmsUpdateTaskAlreadyRunning = false;
+                        Messagebox.AskQuestion(Resources.str_Snapshot_was_verified_okay, Resources.str_Cool, MessageBoxButtons.OK, MessageBoxIcon.Information);
+                        break;
+                    case BmsUpdateStates.ERROR:
+                        UpdateLabelText(LabelBmsUpdateStatus, Resources.str_An_error_occured);
+                        WriteDebug.UserMessage(Resources.str_An_error_occured);
+                        //Unlock update button
+                        UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
+                        UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
+                        UpdateButtonState(buttonBmsUpdateStart, true);
+                        bmsUpdateTaskAlreadyRunning = false;
+                        Messagebox.AskQuestion(Resources.str_Snapshot_failed, Resources.str_Write_Snapshot, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        break;
+                    default:
+                        UpdateLabelText(LabelBmsUpdateStatus, "BmsUpdate: Invalid State");
+                        WriteDebug.DeveloperMessage("BmsUpdate: Invalid State");
+                        SetBmsUpdateState(BmsUpdateStates.ERROR);
+                        break;
+                }
+            }
+            catch (Exception ex)
+            {
+                WriteDebug.DeveloperMessage("Catching in bmsupdate(): " + ex.ToString());
+                bmsUpdateTaskAlreadyRunning = false;
+                UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
+                UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
+                UpdateButtonState(buttonBmsUpdateStart, true);
+            }
+        }
     }
 }

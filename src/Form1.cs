@@ -7,17 +7,12 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using System.Windows.Forms;
-using AutoUpdaterDotNET;
 using Enable_Tool_NG.Properties;
 using Enable_Tool_NG.xDialog;
-using IniParser;
-using IniParser.Exceptions;
-using IniParser.Model;
 using MetroFramework;
 using MetroFramework.Components;
 using MetroFramework.Controls;
 using MetroFramework.Forms;
-using Renci.SshNet;
 
 namespace Enable_Tool_NG
 {
@@ -59,7 +54,6 @@ namespace Enable_Tool_NG
         internal WebBrowser webBrowserEolTab;
         private RichTextBox EOL_Test_Timer_Richtextbox;
         private System.Windows.Forms.Timer timer1;
-        private GroupBox groupBoxEmcoTab;
         private MetroTrackBar trackBarSpeedEco;
         private Label label8;
         private Label label7;
@@ -123,7 +117,6 @@ namespace Enable_Tool_NG
         private TabPage licenseTab;
         private TabPage pFileEncodeDecodeTab;
         private TabPage tabEolTest;
-        private TabPage customerEmcoTab;
         private TabPage serviceTab;
         private TabPage tabDatasetEditor;
         private GroupBox groupBoxDse;

@@ -6,23 +6,15 @@ using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.IO.Ports;
 using System.Windows.Forms;
-using Enable_Tool_NG.Flashing;
-using Inicio.Debug;
-using Inicio.PE;
-using Inicio.PE.Communication;
-using Inicio.PE.Database;
-using OfflineRecordingParser;
 using System.Drawing;
 using System.Drawing.Printing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Globalization;
-using Inicio.Update;
 using Enable_Tool_NG.Crypto;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
 using System.Threading;
-using AppDBReset;
 
 namespace Enable_Tool_NG
 {
@@ -1017,6 +1009,19 @@ namespace Enable_Tool_NG
         }
         #endregion
         #region Helperfunctions
+
+        /// <summary>
+        /// Shows the hint of the current EOL state. Called on every cycle, so only a new text is
+        /// set and logged.
+        /// </summary>
+        private void EoLInfoCyclic(string _text)
+        {
+            if (!Label_EOL_Hints.Text.Equals(_text))
+            {
+                Label_EOL_Hints.Text = _text;
+                WriteDebug.DeveloperMessage("EOL: " + _text);
+            }
+        }
 
         /// <summary>
         /// Looks up a config entry whose name contains the given text and returns its raw value,

@@ -3,7 +3,6 @@ using Enable_Tool_NG.xDialog;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using Win32;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Management;

@@ -1,12 +1,9 @@
 using Enable_Tool_NG;
-using Enable_Tool_NG.Components;
 using Enable_Tool_NG.Crypto;
-using Enable_Tool_NG.Gui;
 using Enable_Tool_NG.Properties;
 using Enable_Tool_NG.Tabs_Operations;
 using Enable_Tool_NG.xDialog;
 
-using Microsoft.Win32.TaskScheduler;
 
 using System;
 using System.Collections.Generic;

@@ -1,9 +1,5 @@
 using Enable_Tool_NG;
-using Enable_Tool_NG.Activate_Express;
-using Enable_Tool_NG.Components;
 using Enable_Tool_NG.Crypto;
-using Enable_Tool_NG.Gui;
-using Enable_Tool_NG.Gui.Custom;
 using Enable_Tool_NG.Properties;
 using Enable_Tool_NG.Tabs_Operations;
 using Enable_Tool_NG.xDialog;

@@ -41,7 +41,7 @@ namespace Enable_Tool_NG
         /// </summary>
         internal static readonly string ResourceFileLanguage = Resources.resource_language_short_identifier.ToLower();
 
-        internal enum ApplicationStates {INIT, PREPARE_APPLICATION, APPLICATION_LIVE, APPLICATION_CLOSE, SESSION_SETUP_NEEDS_REFRESH, MISSING_SESSION_SETUP, APPLICATION_MISSING_VARIABLE_CONFIG, APPLICATION_SESSION_SETUP_AVAILABLE_BUT_NOT_VALID};
+        internal enum ApplicationStates {INIT, APPLICATION_START, PREPARE_APPLICATION, APPLICATION_LIVE, APPLICATION_CLOSE, SESSION_SETUP_NEEDS_REFRESH, MISSING_SESSION_SETUP, APPLICATION_MISSING_VARIABLE_CONFIG, APPLICATION_SESSION_SETUP_AVAILABLE_BUT_NOT_VALID};
 
         internal static volatile string DebugString = "";
         internal static volatile float DebugInfoCpuSpeed = default(float);

@@ -42,6 +42,15 @@ namespace Enable_Tool_NG
             }
         }
 
+        /// <summary>
+        /// Values of the attribute "ConnectToHardwareType" in the xml header
+        /// </summary>
+        internal enum HwTypeXmlAttribut
+        {
+            HW_TYPE_PE = 1,
+            HW_TYPE_BMS = 2
+        }
+
         private static volatile string _User_Role = "0";
         internal static string Description { get; set; }
         internal static string XMLFilePath { get; set; }

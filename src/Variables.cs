@@ -9,7 +9,6 @@ using Enable_Tool_NG.Crypto;
 using Enable_Tool_NG.DFU;
 using Enable_Tool_NG.FTP;
 using Enable_Tool_NG.Tabs_Operations;
-using Enable_Tool_NG.USB;
 
 namespace Enable_Tool_NG
 {
@@ -37,6 +36,15 @@ namespace Enable_Tool_NG
       private static volatile bool _validXmlFileLoaded = false;
 
       internal static UpdateMode VariableUpdateMode = UpdateMode.SINGLE;
+
+      /// <summary>
+      /// Update timeouts in milliseconds for values by the memory they are stored in
+      /// </summary>
+      internal static class MemAddress
+      {
+         // Values stored in the EEPROM change rarely, e.g. the production date
+         internal const int Eeprom = 5000;
+      }
 
       /// <summary>
       /// Returns the cached physical value, reading from the unit first only when the cache is

@@ -130,6 +130,11 @@ namespace Enable_Tool_NG.Crypto
 
 
         const int keysize = 256;
+
+        /// <summary>
+        /// Credential of the database user, encrypted with Encrypt()
+        /// </summary>
+        internal const string SQL_CredentialForOpen = "owDzDa6iGSsi8AeErUYDLIpu4NQxiazF3MzsC3oEQ/E=";
         private static readonly byte[] initVectorBytes = Encoding.ASCII.GetBytes("pknhtfvgyhkokl34");
 
         /// <summary>

@@ -6,7 +6,6 @@ using System.Timers;
 using System.Windows;
 using Enable_Tool_NG.xDialog;
 using Enable_Tool_NG.Properties;
-using Enable_Tool_NG.Functions;
 using System.Windows.Forms;
 
 namespace Enable_Tool_NG.DFU
