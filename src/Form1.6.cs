@@ -305,6 +305,8 @@ namespace Enable_Tool_NG
                         Text = tabContent.TabName,
                         UseVisualStyleBackColor = true
                     };
+                    // A tab named like a page of the designer is that page, with its controls
+                    tabPage = new[] { licenseTab, tabEolTest, serviceTab, customerIxrevanTab, pFileEncodeDecodeTab, tabDatasetEditor }.FirstOrDefault(_page => _page.Name.Equals(tabContent.TabName)) ?? tabPage;
                     // Add tab to tab control
                     this.tabControl1.Controls.Add(tabPage);
                 }
@@ -457,7 +459,15 @@ namespace Enable_Tool_NG
             {
                 case ConnectionManager.ConnectionManagerStates.FIRST_RUN:
                     Variables.LoadDefaultSoftwareDescription();
-                    EcuReadWrite ecu = new EcuReadWrite();
+                    try
+                    {
+                        EcuReadWrite ecu = new EcuReadWrite();
+                    }
+                    catch (Exception _e1)
+                    {
+                        // Without a usable serial port the tool stays not connected, the GUI still loads
+                        WriteDebug.DeveloperMessage("Catching in TimerSystemStateMachine_Tick(): " + _e1);
+                    }
                     ConnectionManager connMgr = new ConnectionManager();
                     CommunicationHandler comHdl = new CommunicationHandler();
                     DataLogging datalog = new DataLogging();

@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Xunit;
+
+namespace Enable_Tool_NG.Tests
+{
+    public class Form1Tests
+    {
+        [Fact]
+        public void OpensAndBuildsTheTabsOfTheSelectedConfig()
+        {
+            using (WorkingDirectory directory = new WorkingDirectory())
+            {
+                Ui.Run(() =>
+                {
+                    using (Dialogs dialogs = new Dialogs())
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed,SM_State", "serviceTab", "Log:SM_State"))
+                    {
+                        TabControl tabs = TestData.Get<TabControl>(form, "tabControl1");
+                        Assert.Equal(new[] { "Parameters", "serviceTab", "Log", "tabPeService" }, tabs.TabPages.Cast<TabPage>().Select(_page => _page.Name));
+                        // the designer's service page keeps its controls
+                        Assert.Contains(TestData.Get<GroupBox>(form, "groupBoxErrorcodeDecoder"), tabs.TabPages[1].Controls.Cast<Control>());
+                        Assert.Equal(TestData.MotorControllerVariables.Length, Variables.AvailableVariables.Count);
+                        Assert.Empty(dialogs.Messages);
+                    }
+                });
+            }
+        }
+    }
+}
