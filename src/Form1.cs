@@ -347,7 +347,7 @@ namespace Enable_Tool_NG
             if (Variables.GetDoubleFromDb("GRID_Info_Detected_Devices_Dev_000", 500) > 3)
             {
                 groupBoxBmsOverview4.Visible = true;
-                groupBoxBmsOverview4.Text = Resources.str_Battery + "  #4";
+                groupBoxBmsOverview4.Text = Resources.str_Battery + " #4";
                 labelBmsServiceSerialNumber4.Text = "#SN: " + Variables.GetStringValueFromDb("SET_C_Prod_Info_1",100) +" #HWID: " + Variables.GetStringValueFromDb("GRID_Info_HWID_Dev_003",100);
                 if (labelBmsServiceSerialNumber4.Text.Contains(Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))
                 {

@@ -60,13 +60,11 @@ namespace Enable_Tool_NG
                     _DebugLength = 50000;
                 }
 
-                // An empty log would make Substring(0, -1) throw, so trimming only runs when there
-                // is text.
                 if (_DebugLength != 0)
                 {
-                    // Keeps at most 49,999 characters of the old log before prepending, so a
-                    // 60,000-character log shrinks to 49,999 and memory stays bounded.
-                    Program.DebugString = Program.DebugString.Substring(0, _DebugLength - 1);
+                    // Keeps at most 50,000 characters of the old log before prepending, so memory
+                    // stays bounded.
+                    Program.DebugString = Program.DebugString.Substring(0, _DebugLength);
                 }
 
                 Program.DebugString = (DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " in " + ConnectionManager.GetStateName().ToLower() + ": " + _text + "\n" + Program.DebugString);
