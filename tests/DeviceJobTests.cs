@@ -46,20 +46,6 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
-        /// Idle workers for the link and the logger, as at program start: each first run of a main
-        /// window adds its handlers to them, and a worker whose end was posted to an ended test
-        /// thread stays busy. The transfer slot is idle again too.
-        /// </summary>
-        private static void FreshWorkers()
-        {
-            Set(typeof(CommunicationHandler), "_bgWorkerCommHandler", new BackgroundWorker());
-            Set(typeof(CommunicationHandler), "_timerCommHandlerCyclicTask", new System.Windows.Forms.Timer());
-            Set(typeof(DataLogging), "_bgWorkerLogFile", new BackgroundWorker());
-            FieldInfo slot = Field(typeof(EcuReadWrite).GetNestedType("TransmissionSlot", All), "_manualTransmissionSlotState");
-            slot.SetValue(null, Enum.ToObject(slot.FieldType, 0));
-        }
-
-        /// <summary>
         /// Variable descriptions from "NAME[|LONGIDENTIFIER[|SCALING|MIN|MAX]]": ULONG, scaling 1 and
         /// the ULONG range unless given
         /// </summary>
@@ -93,7 +79,7 @@ namespace Enable_Tool_NG.Tests
             {
                 Ui.Run(() =>
                 {
-                    FreshWorkers();
+                    TestData.FreshWorkers();
                     try
                     {
                         using (Dialogs dialogs = new Dialogs(_answer))
@@ -116,7 +102,7 @@ namespace Enable_Tool_NG.Tests
                             DataLogging.NotifyStateStop();
                         }
                         TestData.SetConnectionState(States.FIRST_RUN);
-                        FreshWorkers();
+                        TestData.FreshWorkers();
                         Variables.WriteAccessDeniedList.Clear();
                         Variables.WriteAccessDeniedList.AddRange(denied);
                         Program.DebugString = log;

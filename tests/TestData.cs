@@ -1,10 +1,12 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml.Linq;
 using Enable_Tool_NG.Crypto;
+using Enable_Tool_NG.Tabs_Operations;
 
 namespace Enable_Tool_NG.Tests
 {
@@ -104,6 +106,21 @@ namespace Enable_Tool_NG.Tests
         };
 
         /// <summary>
+        /// Idle workers for the link and the logger, as at program start: each first run of a main
+        /// window adds its handlers to them, and a worker whose end was posted to an ended test
+        /// thread stays busy. The transfer slot is idle again too.
+        /// </summary>
+        internal static void FreshWorkers()
+        {
+            const BindingFlags all = BindingFlags.NonPublic | BindingFlags.Static;
+            typeof(CommunicationHandler).GetField("_bgWorkerCommHandler", all).SetValue(null, new BackgroundWorker());
+            typeof(CommunicationHandler).GetField("_timerCommHandlerCyclicTask", all).SetValue(null, new System.Windows.Forms.Timer());
+            typeof(DataLogging).GetField("_bgWorkerLogFile", all).SetValue(null, new BackgroundWorker());
+            FieldInfo slot = typeof(EcuReadWrite).GetNestedType("TransmissionSlot", BindingFlags.NonPublic).GetField("_manualTransmissionSlotState", all);
+            slot.SetValue(null, Enum.ToObject(slot.FieldType, 0));
+        }
+
+        /// <summary>
         /// Opens the main window behind the start gate, as VariablesConfigSelection does after a
         /// selection, and lets its first timer ticks build the tabs. Call it on the UI thread.
         /// </summary>
@@ -114,6 +131,7 @@ namespace Enable_Tool_NG.Tests
             SelectVariablesConfig(config);
             Program.OfflineMode = true;
             SetConnectionState(ConnectionManager.ConnectionManagerStates.FIRST_RUN);
+            FreshWorkers();
 
             Form1 form = new Form1();
             form.Show();
