@@ -496,8 +496,8 @@ namespace Enable_Tool_NG
                         (connectionStatus == ConnectionManager.ConnectionManagerStates.STATE_PREPARE_GUI_WILL_APPEAR ||
                          connectionStatus == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE))
                     {
-                        // Success returns release the slot inside. The outer catch releases it on
-                        // exceptions.
+                        // The finally below releases the slot on every way out of the transfer, so
+                        // a bad or missing reply cannot block later transfers.
                         if (TransmissionSlot.GetManualTransmissionSlot())
                         {
                             try
@@ -543,7 +543,6 @@ namespace Enable_Tool_NG
                                         {
                                             simpleVariableForReading.RawValue = Value;
                                             simpleVariableForReading.LastUpdateTime = DateTime.Now;
-                                            TransmissionSlot.ReleaseManualTransmissionSlot();
                                             return simpleVariableForReading.PhysicalValue;
                                         }
                                     }
@@ -558,6 +557,10 @@ namespace Enable_Tool_NG
                             {
                                 WriteDebug.DeveloperMessage("Catching: readFromECU() #2" + ex + " " + _variableName + " " + _callerId + _callerLine);
                                 return Double.NaN;
+                            }
+                            finally
+                            {
+                                TransmissionSlot.ReleaseManualTransmissionSlot();
                             }
                         }
                         else

@@ -122,7 +122,7 @@ namespace Enable_Tool_NG
                         (_variableName.ToUpper().Contains("ERRORCODE") ||
                          _variableName.ToUpper().Contains("WARNINGCODE") ||
                          _currentVariable.LongIdentifier.ToUpper().Contains("ERRORCODE") ||
-                         _currentVariable.LongIdentifier.ToUpper().Contains("ERRORCODE") ||
+                         _currentVariable.LongIdentifier.ToUpper().Contains("WARNINGCODE") ||
                          _currentVariable.LongIdentifier.ToUpper().Contains("BITCODED")) ||
                         (_variableName.ToUpper().Contains("MEM_TRACE") &&
                          !_variableName.ToUpper().Contains("TIMESTAMP") &&
@@ -137,7 +137,6 @@ namespace Enable_Tool_NG
                 // Without a state list, error and trace variables fall back to the fixed
                 // per-hardware bit tables in GetErrorcodeClearText.
                 if (_variableName.ToUpper().Contains("ERRORCODE") ||
-                    _variableName.ToUpper().Contains("WARNINGCODE") ||
                     (_variableName.ToUpper().Contains("MEM_TRACE") &&
                      !_variableName.ToUpper().Contains("TIMESTAMP") && !_variableName.ToUpper().Contains("ODO")))
                 {
@@ -253,8 +252,8 @@ namespace Enable_Tool_NG
                 foreach (string _state in _states)
                 {
                     // For a negative value, only a signed number in an entry can match. A positive
-                    // value is compared with the first run of digits in the entry. That run
-                    // ignores any sign, so "-3 = X" also matches "3".
+                    // value is compared with the first number in the entry, sign included, so
+                    // "-3 = X" does not match "3".
                     if (_variableValue.Contains("-"))
                     {
                         if (Regex.Match(_state, @"-\d{1,}").Value.Equals(_variableValue))
@@ -265,7 +264,7 @@ namespace Enable_Tool_NG
                             return _parValue.Any() ? _parValue[1].Trim() : _state;
                         }
                     }
-                    else if (Regex.Match(_state, @"\d{1,}").Value.Equals(_variableValue))
+                    else if (Regex.Match(_state, @"-?\d{1,}").Value.Equals(_variableValue))
                     {
                         var _parValue = _state.Split('=');
                         return _parValue.Any() ? _parValue[1].Trim() : _state;

@@ -220,8 +220,6 @@ namespace Enable_Tool_NG
                      string filename = Path.GetFileName(file);
                      string documentsFile = Path.Combine(Program.GetTempFolder(), filename);
 
-                     // Each valid match overwrites the document, so with several matches the last
-                     // one stays loaded even though false is returned.
                      TargetedA2LXmlDocument = DecryptFile.DecryptXmlFile(file);
                      if (TargetedA2LXmlDocument != null)
                      {
@@ -254,6 +252,8 @@ namespace Enable_Tool_NG
                return true;
 
             default:
+               // No description is loaded from an ambiguous match
+               TargetedA2LXmlDocument = null;
                WriteDebug.UserMessage(Properties.Resources.str_Enable_Tool_does_not_Work + " #E0 (Multiple matching XML)");
                ConnectionManager.NotifyDeviceAppModeDenied("LoadTargetedA2LXmlFromLocalFolder", 390);
                return false;
@@ -311,6 +311,7 @@ namespace Enable_Tool_NG
                return true;
 
             default:
+               TargetedA2LXmlDocument = null;
                WriteDebug.UserMessage(Properties.Resources.str_Enable_Tool_does_not_Work + " #E0 (Multiple matching XML)");
                ConnectionManager.NotifyDeviceAppModeDenied("LoadTargetedA2LXmlFromTempFolder", 449);
                return false;

@@ -114,13 +114,13 @@ namespace Enable_Tool_NG
                             continue;
                         }
                         // Plain "_C_" variables are always written. The XC, MEM, M and PROD groups
-                        // are written only when their Allow flag is set. Any "PROD_" name blocks
-                        // the default branch, but the PROD flag branch needs "_PROD_".
+                        // are written only when their Allow flag is set; the PROD flag opens the
+                        // "PROD_" names that the default branch blocks.
                         if ((variableName.Contains("_C_") && !variableName.Contains("_XC_") && !variableName.Contains("_M_") && !variableName.Contains("_MEM_") && !variableName.Contains("PROD_")) ||
                             (AllowWriteXc && variableName.Contains("_XC_")) ||
                             (AllowWriteMem && variableName.Contains("_MEM_")) ||
                             (AllowWriteM && variableName.Contains("_M_")) ||
-                            (AllowWriteProd && variableName.Contains("_PROD_")))
+                            (AllowWriteProd && variableName.Contains("PROD_")))
                         {
                             // Takes everything after the '=' to the end of the segment. For length
                             // 10 and '=' at index 5, that is 4 characters starting at index 6.
