@@ -93,7 +93,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("Parameters:APP_C_Speed,SM_State,ERR_Errorcode,PROD_M_HW_ID1", "Log:SM_State"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed,SM_State,ERR_Errorcode,PROD_M_HW_ID1", "Log:SM_State"))
                     {
                         SelectTab(form, "Parameters");
                         TestData.SetRead("APP_C_Speed", 255);
@@ -284,7 +284,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
                     {
                         SelectTab(form, "Parameters");
                         DataGridView grid = TestData.Get<DataGridView>(form, "dataGridView1");
@@ -377,7 +377,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow())
+                    using (Form1 form = TestData.OpenForm1("100"))
                     {
                         // each command variable accepts only its command value, the others only 0
                         Func<int, int, int, string[]> commands = (_store, _reset, _boot) => new[]
@@ -623,22 +623,6 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
-        /// Opens the main window with a fresh link worker. Under Mono every window's worker reports
-        /// its end to the first UI thread of the process; once that thread is gone the shared worker
-        /// stays busy, and the next window could not start its link.
-        /// </summary>
-        private static Form1 OpenWindow(params string[] _tabs)
-        {
-            FreshLinkWorker();
-            return TestData.OpenForm1("100", _tabs);
-        }
-
-        private static void FreshLinkWorker()
-        {
-            typeof(CommunicationHandler).GetField("_bgWorkerCommHandler", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new BackgroundWorker());
-        }
-
-        /// <summary>
         /// Selects a tab as the user does, coming from the Log tab
         /// </summary>
         private static void SelectTab(Form1 _form, string _name)
@@ -769,7 +753,7 @@ namespace Enable_Tool_NG.Tests
 
             public void Dispose()
             {
-                FreshLinkWorker();
+                TestData.FreshWorkers();
                 TestData.SetConnectionState(_state);
                 Variables.AvailableVariables.Clear();
                 _variables.ForEach(_variable => Variables.AvailableVariables.Add(_variable));
