@@ -742,7 +742,7 @@ namespace Enable_Tool_NG
 
             if (_errors.Contains(","))
             {
-                _errors = _errors.Remove(_errors.Length - 1);
+                _errors = _errors.Remove(_errors.Length - 2);
             }
 
             return _errors;

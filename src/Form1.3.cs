@@ -193,7 +193,7 @@ namespace Enable_Tool_NG
 
             for (int i = 0; i < (dataGridViewDse.Rows.Count); i++)
             {
-                foreach (DataGridViewRow t in dataGridViewDse.Rows)
+                foreach (DataGridViewRow t in dataGridViewDse.Rows.Cast<DataGridViewRow>().ToList())
                 {
                     if (t.Cells[1].Value.Equals(t.Cells[2].Value))
                     {

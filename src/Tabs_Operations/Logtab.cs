@@ -10,7 +10,7 @@ namespace Enable_Tool_NG.Tabs_Operations
     {
         /// <summary>
         /// Adds a variable name under the Log node of the encrypted configuration and to the given
-        /// tab; returns true if it is already present, false on any failure.
+        /// tab; returns false if it is already present or on any failure.
         /// </summary>
         internal static bool AddVariableToLog(string _addVariableXml, TabContent _log)
         {
@@ -47,7 +47,7 @@ namespace Enable_Tool_NG.Tabs_Operations
                     // nor added to the tab.
                     if (_foundNode.InnerText.Equals(_addVariableXml))
                     {
-                        return true;
+                        return false;
                     }
                 }
 
