@@ -97,7 +97,18 @@ namespace Enable_Tool_NG.MYSQL_DATA
                 {
                     case ConnectionState.Closed:
                         _mySqlConnection.ConnectionString = "server= database.vendor-server.example;" + Crypto.EncryptFile.Decrypt(Crypto.EncryptFile.SQL_CredentialForOpen) + ";database=" + _databaseName;
-                        _mySqlConnection.Open();
+                        try
+                        {
+                            _mySqlConnection.Open();
+                        }
+                        catch (InvalidCastException e)
+                        {
+                            // MySql.Data 6.9 fails on the first connection to MariaDB 10.10 or newer
+                            // (collations without id); the pooled connection then opens
+                            WriteDebug.DeveloperMessage("Opening the database connection again after: " + e.Message);
+                            _mySqlConnection.Close();
+                            _mySqlConnection.Open();
+                        }
                         if (_mySqlConnection.State == ConnectionState.Open) { returnCode = true; }
 
                         break;
