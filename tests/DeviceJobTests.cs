@@ -164,25 +164,6 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
-        /// Answers the next file dialog of this thread with _path, as a user typing it would
-        /// </summary>
-        private static void AnswerFileDialog(string _path)
-        {
-            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 50 };
-            timer.Tick += (_sender, _e) =>
-            {
-                Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(_f => _f.Visible && _f.GetType().Name == "DialogForm");
-                if (dialog != null)
-                {
-                    timer.Dispose();
-                    dialog.Controls.OfType<ComboBox>().Single(_c => _c.GetType() == typeof(ComboBox) && _c.DropDownStyle == ComboBoxStyle.DropDown).Text = _path;
-                    dialog.Controls.OfType<Button>().Single(_b => _b.Text == "Open").PerformClick();
-                }
-            };
-            timer.Start();
-        }
-
-        /// <summary>
         /// A firmware image encrypted to .eef with the program's own file cipher; returns the plain bytes
         /// </summary>
         private static byte[] WriteFirmware(string _eefName)
@@ -257,8 +238,10 @@ namespace Enable_Tool_NG.Tests
             {
                 byte[] image = WriteFirmware("fw_5301.eef");
                 TestData.SetRead("PROD_M_HW_Type", 1);
-                AnswerFileDialog(Path.GetFullPath("fw_5301.eef"));
-                TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                using (new FileDialogs(Path.GetFullPath("fw_5301.eef")))
+                {
+                    TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                }
 
                 // the hardware type is not checked: loadDFUFile cannot load the ST DFU library
                 Assert.Contains("Catching in readHWType(): System.DllNotFoundException", Program.DebugString);
@@ -283,8 +266,10 @@ namespace Enable_Tool_NG.Tests
                 CryptoDb.Set("DFUFilePath", "");
 
                 // a cancelled question leaves nothing to flash
-                AnswerFileDialog(Path.GetFullPath("fw_5301.eef"));
-                TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                using (new FileDialogs(Path.GetFullPath("fw_5301.eef")))
+                {
+                    TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                }
                 Assert.Equal(new[] { Resources.str_Confirm_Flashing }, _dialogs.Titles);
                 Assert.Equal("", CryptoDb.GetString("DFUFilePath"));
                 Assert.Equal(States.STATE_APP_MODE, ConnectionManager.GetConnectionStatus());
@@ -292,8 +277,10 @@ namespace Enable_Tool_NG.Tests
 
                 // in bootloader mode the file is taken without a question
                 TestData.SetConnectionState(States.STATE_DFU_MODE);
-                AnswerFileDialog(Path.GetFullPath("fw_5301.eef"));
-                TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                using (new FileDialogs(Path.GetFullPath("fw_5301.eef")))
+                {
+                    TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                }
                 Assert.Empty(_dialogs.Titles);
                 Assert.EndsWith(".dfu", CryptoDb.GetString("DFUFilePath"));
                 Assert.Equal(States.STATE_DFU_MODE, ConnectionManager.GetConnectionStatus());

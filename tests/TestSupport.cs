@@ -90,6 +90,14 @@ namespace Enable_Tool_NG.Tests
                         Messages.Add(message);
                         Click(form, "button" + this._answer(form.Text, message));
                     }
+                    else if (form.GetType().Name == "MessageBoxForm")
+                    {
+                        // Mono's own message box (e.g. of a file dialog): noted and closed
+                        _answered.Add(form);
+                        Titles.Add(form.Text);
+                        Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(_c => _c.Text)));
+                        form.Close();
+                    }
                     else if (form.Name == "LegalDisclaimer")
                     {
                         _answered.Add(form);
@@ -109,6 +117,65 @@ namespace Enable_Tool_NG.Tests
                 return;
             }
             ((Button)buttons[0]).PerformClick();
+        }
+
+        public void Dispose()
+        {
+            _timer.Dispose();
+        }
+    }
+
+    /// <summary>
+    /// Answers the file dialogs (Mono's FileDialog is a form with a file name box and an accept
+    /// button) with the queued paths, a null path cancels; accepts the snapshot signature dialog.
+    /// Create it on the UI thread.
+    /// </summary>
+    internal sealed class FileDialogs : IDisposable
+    {
+        internal readonly Queue<string> Paths = new Queue<string>();
+        internal readonly List<string> Titles = new List<string>();
+        private readonly System.Windows.Forms.Timer _timer = new System.Windows.Forms.Timer { Interval = 50 };
+        private readonly HashSet<Form> _answered = new HashSet<Form>();
+
+        internal FileDialogs(params string[] _paths)
+        {
+            foreach (string path in _paths)
+            {
+                Paths.Enqueue(path);
+            }
+            _timer.Tick += (_sender, _e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                {
+                    if (!form.Visible || _answered.Contains(form))
+                    {
+                        continue;
+                    }
+                    if (form.Name == "CreateSignature")
+                    {
+                        _answered.Add(form);
+                        ((Button)form.AcceptButton).PerformClick();
+                    }
+                    else if (form.GetType().Name == "DialogForm" && form.AcceptButton != null)
+                    {
+                        _answered.Add(form);
+                        Titles.Add(form.Text);
+                        string path = Paths.Count > 0 ? Paths.Dequeue() : null;
+                        if (path == null)
+                        {
+                            ((Button)form.CancelButton).PerformClick();
+                            continue;
+                        }
+                        // into the file's folder first (the dialog may start in a folder that is gone), then the file
+                        ComboBox fileName = form.Controls.OfType<ComboBox>().Single(_box => _box.DropDownStyle == ComboBoxStyle.DropDown);
+                        fileName.Text = Path.GetDirectoryName(path);
+                        ((Button)form.AcceptButton).PerformClick();
+                        fileName.Text = Path.GetFileName(path);
+                        ((Button)form.AcceptButton).PerformClick();
+                    }
+                }
+            };
+            _timer.Start();
         }
 
         public void Dispose()
