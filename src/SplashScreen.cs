@@ -45,7 +45,7 @@ namespace Enable_Tool_NG
             this.labelSplash.Location = new Point(20, 30);
             this.labelSplash.Name = "labelSplash";
             this.labelSplash.Size = new Size(360, 40);
-            this.labelSplash.Text = "Enable Tool Express V" + Program.EtVersionString;
+            this.labelSplash.Text = "Starting V" + Program.EtVersionString;
             this.labelSplash.TextAlign = ContentAlignment.MiddleCenter;
             // 
             // progressBarSplash
