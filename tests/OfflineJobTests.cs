@@ -39,27 +39,6 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
-        /// Opens the main window behind the start gate like TestData.OpenForm1, but as every window
-        /// after the first one of the process: in NEW_FIRST_RUN, which the program's communication
-        /// handler sets when no window is open (FIRST_RUN starts that handler once per process)
-        /// </summary>
-        private static Form1 OpenWindow(string _userRole, params string[] _tabs)
-        {
-            TestData.WriteVariableDescription("100021024", TestData.MotorControllerVariables);
-            TestData.SelectVariablesConfig(TestData.WriteVariablesConfig("PE_VARIABLES_CONFIG.xml", 1, _userRole, "Motor controller", _tabs));
-            Program.OfflineMode = true;
-            ConnectionManager.NotifyNewFirstRun();
-            Form1 form = new Form1();
-            form.Show();
-            DateTime end = DateTime.Now.AddSeconds(20);
-            while (!TestData.Get<TabControl>(form, "tabControl1").Visible && DateTime.Now < end)
-            {
-                Ui.Pump(50);
-            }
-            return form;
-        }
-
-        /// <summary>
         /// The selection's watch timer, which ends the application when no main window is open
         /// </summary>
         private static void SelectionTimerTick()
@@ -88,7 +67,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "pFileEncodeDecodeTab", "Log"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "pFileEncodeDecodeTab", "Log"))
                     {
                         string plain = Path.Combine(directory.Path, "snap.m");
                         File.WriteAllLines(plain, new[]
@@ -153,7 +132,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
                     {
                         TestData.Get<TabControl>(form, "tabControl1").SelectTab("serviceTab");
                         TextBox code = TestData.Get<TextBox>(form, "textBox_errorcode");
@@ -196,7 +175,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed,APP_C_Gain,APP_C_Limit,SM_State", "tabDatasetEditor", "Log"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed,APP_C_Gain,APP_C_Limit,SM_State", "tabDatasetEditor", "Log"))
                     {
                         DataGridView grid = TestData.Get<DataGridView>(form, "dataGridViewDse");
                         Func<string[]> rows = () => grid.Rows.Cast<DataGridViewRow>().Select(_row => _row.Cells[0].Value + "=" + _row.Cells[1].Value + "/" + _row.Cells[2].Value).OrderBy(_text => _text).ToArray();
@@ -234,7 +213,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
                     {
                         TabControl tabs = TestData.Get<TabControl>(form, "tabControl1");
                         DataGridView grid = TestData.Get<DataGridView>(form, "dataGridView1");
@@ -279,7 +258,7 @@ namespace Enable_Tool_NG.Tests
                 {
                     Ui.Run(() =>
                     {
-                        using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "Log"))
+                        using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "Log"))
                         {
                             CryptoDb.Set("uniqueUserId", "U-4711");
                             CryptoDb.Set("licenseValidUntil", "2031-12-31");
@@ -322,7 +301,7 @@ namespace Enable_Tool_NG.Tests
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs((_title, _message) => DialogResult.No))
-                    using (Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
+                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
                     {
                         Click(form, "btnUpdateEnableTool");
                         Assert.Equal(new[] { Resources.str_Update_available }, dialogs.Titles);
@@ -360,7 +339,7 @@ namespace Enable_Tool_NG.Tests
                         using (Form selection = new Form())
                         {
                             selection.Show();
-                            Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "Log");
+                            Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "Log");
                             Program.StateOfApplication = Program.ApplicationStates.APPLICATION_LIVE;
                             form.Close();
                             Ui.Pump(300);
@@ -393,7 +372,7 @@ namespace Enable_Tool_NG.Tests
                         using (Form selection = new Form())
                         {
                             selection.Show();
-                            Form1 form = OpenWindow("100", "Parameters:APP_C_Speed", "Log");
+                            Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "Log");
                             Program.StateOfApplication = Program.ApplicationStates.APPLICATION_LIVE;
                             TestData.Get<Button>(form, "buttonSwitchVariableConfig").PerformClick();
                             Ui.Pump(300);
