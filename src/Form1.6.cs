@@ -213,12 +213,13 @@ namespace Enable_Tool_NG
                 WriteDebug.DeveloperMessage("Catching in ReloadTabContents(): " + _e.ToString());
             }
 
-            // The flag is cleared and the handler resubscribed before the SelectTab calls below.
-            // Those calls must reach tabControl1_Tab_Selected, or the reselected tab keeps empty
-            // content.
+            // The flag is cleared, the handler resubscribed and the tabs shown before the SelectTab
+            // calls below. Those calls must reach tabControl1_Tab_Selected, or the reselected tab
+            // keeps empty content; a hidden tab control raises no Selected event.
             _abortTabControlEventDuringLoading = false;
             // resubscribe to the event, otherwise the event wont be fired when manually setting the selected tab
             this.tabControl1.Selected += new System.Windows.Forms.TabControlEventHandler(this.tabControl1_Tab_Selected);
+            tabControl1.Visible = true;
 
             // find the tab to select at the end of this method to ensure that the tab loads
             TabPage targetedTabPage = null;

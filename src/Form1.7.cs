@@ -636,6 +636,12 @@ namespace Enable_Tool_NG
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                _timerSystemStateMachine.Dispose();
+                _timerCheckLicense.Dispose();
+                _timerNextUploadCheck.Dispose();
+            }
             base.Dispose(disposing);
         }
     }

@@ -291,6 +291,7 @@ namespace Enable_Tool_NG
                                 if (VariableConfigXmlProvider.loadAllVariableConfigFiles().Count > 0)
                                 {
                                     WriteDebug.DeveloperMessage("Local session setup okay without refresh and there is at lease one VARIABLES_CONFIG file");
+                                    StateOfApplication = ApplicationStates.APPLICATION_START;
                                     Application.Run(new VariablesConfigSelection());
                                 }
                                 else

@@ -334,9 +334,11 @@ namespace Enable_Tool_NG {
                     }
 
                     // Set before SelectedIndex so this programmatic preselect is swallowed instead
-                    // of reopening Form1 straight away.
+                    // of reopening Form1 straight away; the preselection is then copied as in the
+                    // constructor.
                     _ignoreFirstCall = true;
                     comboBox1.SelectedIndex = 0;
+                    comboBox1_SelectedIndexChanged(comboBox1, new EventArgs());
                 }
             }
             catch (Exception ex) {

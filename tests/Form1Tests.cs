@@ -23,6 +23,10 @@ namespace Enable_Tool_NG.Tests
                         // the designer's service page keeps its controls
                         Assert.Contains(TestData.Get<GroupBox>(form, "groupBoxErrorcodeDecoder"), tabs.TabPages[1].Controls.Cast<Control>());
                         Assert.Equal(TestData.MotorControllerVariables.Length, Variables.AvailableVariables.Count);
+                        // the selected page shows its variables at once
+                        DataGridView grid = TestData.Get<DataGridView>(form, "dataGridView1");
+                        Assert.Same(tabs.SelectedTab, grid.Parent);
+                        Assert.Equal(new[] { "APP_C_Speed", "SM_State" }, grid.Rows.Cast<DataGridViewRow>().Select(_row => _row.Cells[0].Value));
                         Assert.Empty(dialogs.Messages);
                     }
                 });

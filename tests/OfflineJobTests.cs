@@ -342,7 +342,8 @@ namespace Enable_Tool_NG.Tests
                             Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "Log");
                             Program.StateOfApplication = Program.ApplicationStates.APPLICATION_LIVE;
                             form.Close();
-                            Ui.Pump(300);
+                            // longer than the state timer's interval: the closed window's timer would tick
+                            Ui.Pump(400);
                             Assert.Equal(Program.ApplicationStates.APPLICATION_CLOSE, Program.StateOfApplication);
                             SelectionTimerTick();
                             Assert.True(selection.IsDisposed);
@@ -375,7 +376,7 @@ namespace Enable_Tool_NG.Tests
                             Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "Log");
                             Program.StateOfApplication = Program.ApplicationStates.APPLICATION_LIVE;
                             TestData.Get<Button>(form, "buttonSwitchVariableConfig").PerformClick();
-                            Ui.Pump(300);
+                            Ui.Pump(400);
                             Assert.True(form.IsDisposed);
                             Assert.Equal(Program.ApplicationStates.PREPARE_APPLICATION, Program.StateOfApplication);
                             // the selection stays open for the next choice
