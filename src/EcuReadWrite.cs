@@ -574,10 +574,7 @@ namespace Enable_Tool_NG
                 }
                 catch (Exception ex)
                 {
-                    WriteDebug.DeveloperMessage("Catching: readFromECU() #3 --> Releasing TransmissionSlot()!!!" + ex + " " + _variableName + " " + _callerId + _callerLine);
-                    // An exception here may occur while the slot is held, so it is released before
-                    // returning NaN.
-                    TransmissionSlot.ReleaseManualTransmissionSlot();
+                    WriteDebug.DeveloperMessage("Catching: readFromECU() #3 " + ex + " " + _variableName + " " + _callerId + _callerLine);
                     return Double.NaN;
                 }
             }

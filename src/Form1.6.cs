@@ -297,17 +297,28 @@ namespace Enable_Tool_NG
 
                 foreach (TabContent tabContent in _tabContents)
                 {
-                    TabPage tabPage = new TabPage
-                    {
-                        AutoScroll = true,
-                        Name = tabContent.TabName,
-                        Padding = new System.Windows.Forms.Padding(1),
-                        TabIndex = 0,
-                        Text = tabContent.TabName,
-                        UseVisualStyleBackColor = true
-                    };
                     // A tab named like a page of the designer is that page, with its controls
-                    tabPage = new[] { licenseTab, tabEolTest, serviceTab, customerIxrevanTab, pFileEncodeDecodeTab, tabDatasetEditor }.FirstOrDefault(_page => _page.Name.Equals(tabContent.TabName)) ?? tabPage;
+                    TabPage tabPage = null;
+                    foreach (TabPage designerPage in new[] { licenseTab, tabEolTest, serviceTab, customerIxrevanTab, pFileEncodeDecodeTab, tabDatasetEditor })
+                    {
+                        if (designerPage.Name.Equals(tabContent.TabName))
+                        {
+                            tabPage = designerPage;
+                        }
+                    }
+
+                    if (tabPage == null)
+                    {
+                        tabPage = new TabPage
+                        {
+                            AutoScroll = true,
+                            Name = tabContent.TabName,
+                            Padding = new System.Windows.Forms.Padding(1),
+                            TabIndex = 0,
+                            Text = tabContent.TabName,
+                            UseVisualStyleBackColor = true
+                        };
+                    }
                     // Add tab to tab control
                     this.tabControl1.Controls.Add(tabPage);
                 }

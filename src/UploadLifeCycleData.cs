@@ -146,56 +146,56 @@ namespace Enable_Tool_NG
 
         private static bool UploadToDatabase(Dictionary<string, string> _values)
         {
-            Func<string, string> v = _name => _values.ContainsKey(_name) ? _values[_name] : "";
+            Func<string, string> valueOf = _name => _values.ContainsKey(_name) ? _values[_name] : "";
 
-            string hwId = v("PROD_M_HW_ID4") + "-" + v("PROD_M_HW_ID3") + "-" + v("PROD_M_HW_ID2") + "-" + v("PROD_M_HW_ID1");
+            string hwId = valueOf("PROD_M_HW_ID4") + "-" + valueOf("PROD_M_HW_ID3") + "-" + valueOf("PROD_M_HW_ID2") + "-" + valueOf("PROD_M_HW_ID1");
             string uploadUser = CryptoDb.GetString("uniqueUserId");
             string uploadDate = DateTime.Now.ToString("yyyy-MM-dd");
             string uploadTime = DateTime.Now.ToString("HH:mm:ss");
-            string oemClientProjectId = v("PROD_C_Client_OEM_ID") + "-" + v("PROD_C_Client_Sub_ID") + "-" + v("PROD_C_Client_Project_ID");
+            string oemClientProjectId = valueOf("PROD_C_Client_OEM_ID") + "-" + valueOf("PROD_C_Client_Sub_ID") + "-" + valueOf("PROD_C_Client_Project_ID");
 
-            switch (v("InstantSnapshot_HW_Type"))
+            switch (valueOf("InstantSnapshot_HW_Type"))
             {
                 case "1":
                     return SqlGeneralServices.UploadPEinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
-                        v("InstantSnapshot_HW_Type"), v("InstantSnapshotDateTime"), v("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
-                        v("PROD_M_BSW_Ver_Release"), v("BSW_C_BSW_ET_Dataset_ID1"), v("BSW_C_BSW_ET_Dataset_ID2"), v("BSW_C_BSW_ET_Dataset_ID3"), v("BSW_C_BSW_ET_Dataset_ID4"),
-                        v("BSW_C_BSW_ET_Dataset_User"), v("BSW_C_BSW_ET_Dataset_Date"), v("APP_Disp_Total_Distance"),
-                        v("ERR_MEM_Trace1_a"), v("ERR_MEM_Trace1_b"), v("ERR_MEM_Trace1_c"),
-                        v("SYS_INFO_Ah_Pos"), v("SYS_INFO_Ah_Neg"), v("SYS_INFO_Consumption_Ave_Total"),
-                        v("SYS_INFO_M_Meas_Consumption_Mode_Eco"), v("SYS_INFO_M_Meas_Consumption_Mode_Custom"), v("SYS_INFO_M_Meas_Consumption_Mode_Sport"),
-                        v("SYS_INFO_M_Meas_Consumption_Mode_Wheely"), v("SYS_INFO_MEM_Time_PowerOn_Total"), v("SYS_INFO_MEM_Time_Driving_Total"),
-                        v("SYS_INFO_MEM_Time_Driving_Mode_Eco"), v("SYS_INFO_MEM_Time_Driving_Mode_Custom"), v("SYS_INFO_MEM_Time_Driving_Mode_Sport"),
-                        v("SYS_INFO_MEM_Time_Driving_Mode_Wheely"), v("SYS_INFO_MEM_Num_Rotor_Incr_Total"), v("SDC_MEM_Num_EEEPROM_Write_Cylces"),
-                        v("SDC_MEM_EEEPROM_Active_Page"), v("SDC_MEM_DC_Voltage_Max"), v("SDC_MEM_DC_Current_Max"), v("SDC_MEM_AC_Current_Max"),
-                        v("SDC_MEM_Time_Derating_Temp_FET"), v("SDC_MEM_Num_FET_Temp_Cycles_60_100"));
+                        valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
+                        valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
+                        valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"), valueOf("APP_Disp_Total_Distance"),
+                        valueOf("ERR_MEM_Trace1_a"), valueOf("ERR_MEM_Trace1_b"), valueOf("ERR_MEM_Trace1_c"),
+                        valueOf("SYS_INFO_Ah_Pos"), valueOf("SYS_INFO_Ah_Neg"), valueOf("SYS_INFO_Consumption_Ave_Total"),
+                        valueOf("SYS_INFO_M_Meas_Consumption_Mode_Eco"), valueOf("SYS_INFO_M_Meas_Consumption_Mode_Custom"), valueOf("SYS_INFO_M_Meas_Consumption_Mode_Sport"),
+                        valueOf("SYS_INFO_M_Meas_Consumption_Mode_Wheely"), valueOf("SYS_INFO_MEM_Time_PowerOn_Total"), valueOf("SYS_INFO_MEM_Time_Driving_Total"),
+                        valueOf("SYS_INFO_MEM_Time_Driving_Mode_Eco"), valueOf("SYS_INFO_MEM_Time_Driving_Mode_Custom"), valueOf("SYS_INFO_MEM_Time_Driving_Mode_Sport"),
+                        valueOf("SYS_INFO_MEM_Time_Driving_Mode_Wheely"), valueOf("SYS_INFO_MEM_Num_Rotor_Incr_Total"), valueOf("SDC_MEM_Num_EEEPROM_Write_Cylces"),
+                        valueOf("SDC_MEM_EEEPROM_Active_Page"), valueOf("SDC_MEM_DC_Voltage_Max"), valueOf("SDC_MEM_DC_Current_Max"), valueOf("SDC_MEM_AC_Current_Max"),
+                        valueOf("SDC_MEM_Time_Derating_Temp_FET"), valueOf("SDC_MEM_Num_FET_Temp_Cycles_60_100"));
                 case "2":
                     return SqlGeneralServices.UploadBmSinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
-                        v("InstantSnapshot_HW_Type"), v("InstantSnapshotDateTime"), v("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
-                        v("PROD_M_BSW_Ver_Release"), v("BSW_C_BSW_ET_Dataset_ID1"), v("BSW_C_BSW_ET_Dataset_ID2"), v("BSW_C_BSW_ET_Dataset_ID3"), v("BSW_C_BSW_ET_Dataset_ID4"),
-                        v("BSW_C_BSW_ET_Dataset_User"), v("BSW_C_BSW_ET_Dataset_Date"),
-                        v("SOC_Num_Charge_Cycles"), v("SOC_SOC_Raw"), v("SOC_State_Of_Health"), v("SOC_FCC_mAh"),
-                        v("BCF_C_Current_Calibration_Teached_Factor"), v("BCF_C_Voltage_Calibration_Teached_Factor"),
-                        v("ERR_MEM_Trace1_a"), v("ERR_MEM_Trace1_b"), v("ERR_MEM_Trace1_c"),
-                        v("CM_M_Lowest_Cell_Voltage"), v("CM_M_Highest_Cell_Voltage"), v("CM_PackVoltage"), v("CM_M_Level_Of_Inbalance_V"),
-                        v("SDC_MEM_Number_Of_EEPROM_Writes"), v("SDC_MEM_Temp_FET_Max_Ever"), v("SDC_MEM_Temp_FET_Min_Ever"), v("SDC_MEM_Time_PowerOn_Total"), v("SDC_MEM_Time_State_Active"),
-                        v("SDC_MEM_Time_State_Charging"), v("SDC_MEM_Curr_Level_Cntr_1"),
-                        v("SDC_MEM_Curr_Level_Cntr_2"), v("SDC_MEM_Curr_Level_Cntr_3"), v("SDC_MEM_Curr_Level_Cntr_4"), v("SDC_MEM_Curr_Level_Cntr_5"),
-                        v("SDC_MEM_Curr_Level_Cntr_6"), v("SDC_MEM_Curr_Level_Cntr_7"), v("SDC_MEM_Curr_Level_Cntr_8"), v("SDC_MEM_Curr_Level_Cntr_9"), v("SDC_MEM_Curr_Level_Cntr_10"),
-                        v("SDC_MEM_Curr_Level_Cntr_11"));
+                        valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
+                        valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
+                        valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"),
+                        valueOf("SOC_Num_Charge_Cycles"), valueOf("SOC_SOC_Raw"), valueOf("SOC_State_Of_Health"), valueOf("SOC_FCC_mAh"),
+                        valueOf("BCF_C_Current_Calibration_Teached_Factor"), valueOf("BCF_C_Voltage_Calibration_Teached_Factor"),
+                        valueOf("ERR_MEM_Trace1_a"), valueOf("ERR_MEM_Trace1_b"), valueOf("ERR_MEM_Trace1_c"),
+                        valueOf("CM_M_Lowest_Cell_Voltage"), valueOf("CM_M_Highest_Cell_Voltage"), valueOf("CM_PackVoltage"), valueOf("CM_M_Level_Of_Inbalance_V"),
+                        valueOf("SDC_MEM_Number_Of_EEPROM_Writes"), valueOf("SDC_MEM_Temp_FET_Max_Ever"), valueOf("SDC_MEM_Temp_FET_Min_Ever"), valueOf("SDC_MEM_Time_PowerOn_Total"), valueOf("SDC_MEM_Time_State_Active"),
+                        valueOf("SDC_MEM_Time_State_Charging"), valueOf("SDC_MEM_Curr_Level_Cntr_1"),
+                        valueOf("SDC_MEM_Curr_Level_Cntr_2"), valueOf("SDC_MEM_Curr_Level_Cntr_3"), valueOf("SDC_MEM_Curr_Level_Cntr_4"), valueOf("SDC_MEM_Curr_Level_Cntr_5"),
+                        valueOf("SDC_MEM_Curr_Level_Cntr_6"), valueOf("SDC_MEM_Curr_Level_Cntr_7"), valueOf("SDC_MEM_Curr_Level_Cntr_8"), valueOf("SDC_MEM_Curr_Level_Cntr_9"), valueOf("SDC_MEM_Curr_Level_Cntr_10"),
+                        valueOf("SDC_MEM_Curr_Level_Cntr_11"));
                 case "3":
                     return SqlGeneralServices.UploadBcMinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
-                        v("InstantSnapshot_HW_Type"), v("InstantSnapshotDateTime"), v("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
-                        v("PROD_M_BSW_Ver_Release"), v("BSW_C_BSW_ET_Dataset_ID1"), v("BSW_C_BSW_ET_Dataset_ID2"), v("BSW_C_BSW_ET_Dataset_ID3"), v("BSW_C_BSW_ET_Dataset_ID4"),
-                        v("BSW_C_BSW_ET_Dataset_User"), v("BSW_C_BSW_ET_Dataset_Date"), v("APP_Disp_Total_Distance"),
-                        v("ERR_MEM_Trace1_a"), v("ERR_MEM_Trace1_b"), v("ERR_MEM_Trace1_c"),
-                        v("SYS_INFO_Consumption_Ave_Total"), v("SYS_INFO_M_Meas_Consumption_Mode_Eco"), v("SYS_INFO_M_Meas_Consumption_Mode_Custom"),
-                        v("SYS_INFO_M_Meas_Consumption_Mode_Sport"), v("SYS_INFO_M_Meas_Consumption_Mode_Wheely"), v("SYS_INFO_MEM_Time_PowerOn_Total"), v("SYS_INFO_MEM_Time_Driving_Total"),
-                        v("SYS_INFO_MEM_Time_Driving_Mode_Eco"), v("SYS_INFO_MEM_Time_Driving_Mode_Custom"), v("SYS_INFO_MEM_Time_Driving_Mode_Sport"),
-                        v("SYS_INFO_MEM_Time_Driving_Mode_Wheely"), v("SDC_MEM_Num_EEEPROM_Write_Cylces"),
-                        v("SDC_MEM_EEEPROM_Active_Page"), v("SDC_MEM_DC_Current_Max"), v("SDC_MEM_DC_Voltage_Max"));
+                        valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
+                        valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
+                        valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"), valueOf("APP_Disp_Total_Distance"),
+                        valueOf("ERR_MEM_Trace1_a"), valueOf("ERR_MEM_Trace1_b"), valueOf("ERR_MEM_Trace1_c"),
+                        valueOf("SYS_INFO_Consumption_Ave_Total"), valueOf("SYS_INFO_M_Meas_Consumption_Mode_Eco"), valueOf("SYS_INFO_M_Meas_Consumption_Mode_Custom"),
+                        valueOf("SYS_INFO_M_Meas_Consumption_Mode_Sport"), valueOf("SYS_INFO_M_Meas_Consumption_Mode_Wheely"), valueOf("SYS_INFO_MEM_Time_PowerOn_Total"), valueOf("SYS_INFO_MEM_Time_Driving_Total"),
+                        valueOf("SYS_INFO_MEM_Time_Driving_Mode_Eco"), valueOf("SYS_INFO_MEM_Time_Driving_Mode_Custom"), valueOf("SYS_INFO_MEM_Time_Driving_Mode_Sport"),
+                        valueOf("SYS_INFO_MEM_Time_Driving_Mode_Wheely"), valueOf("SDC_MEM_Num_EEEPROM_Write_Cylces"),
+                        valueOf("SDC_MEM_EEEPROM_Active_Page"), valueOf("SDC_MEM_DC_Current_Max"), valueOf("SDC_MEM_DC_Voltage_Max"));
                 default:
-                    WriteDebug.DeveloperMessage("Instant snapshot with unknown HW type " + v("InstantSnapshot_HW_Type"));
+                    WriteDebug.DeveloperMessage("Instant snapshot with unknown HW type " + valueOf("InstantSnapshot_HW_Type"));
                     return false;
             }
         }

@@ -363,13 +363,6 @@ namespace MetroFramework.Components
     public class MetroStyleManager : Component, ISupportInitialize
     {
         /// <summary>
-        /// Creates a style manager that is not in a container.
-        /// </summary>
-        public MetroStyleManager()
-        {
-        }
-
-        /// <summary>
         /// Creates a style manager and adds it to <paramref name="_container"/>, which disposes it.
         /// </summary>
         public MetroStyleManager(IContainer _container)

@@ -75,21 +75,22 @@ namespace System.Windows.Input
         private static readonly object _lock = new object();
         private static readonly HashSet<Key> _keysDown = new HashSet<Key>();
         private static bool _leftButtonDown;
+        private static bool _registered;
 
         /// <summary>
-        /// Registers the filter on the first caller's thread.
-        /// </summary>
-        static InputStateFilter()
-        {
-            Application.AddMessageFilter(new InputStateFilter());
-        }
-
-        /// <summary>
-        /// Registers the filter on the calling thread now (through the static constructor), so
-        /// that keys pressed before the first query are seen too. Call it on the UI thread.
+        /// Registers the filter on the calling thread unless it is registered already, so that
+        /// keys pressed before the first query are seen too. Call it on the UI thread.
         /// </summary>
         internal static void EnsureRegistered()
         {
+            lock (_lock)
+            {
+                if (!_registered)
+                {
+                    Application.AddMessageFilter(new InputStateFilter());
+                    _registered = true;
+                }
+            }
         }
 
         /// <summary>
@@ -97,6 +98,7 @@ namespace System.Windows.Input
         /// </summary>
         internal static bool IsKeyDown(Key _key)
         {
+            EnsureRegistered();
             lock (_lock)
             {
                 return _keysDown.Contains(_key);
@@ -110,6 +112,7 @@ namespace System.Windows.Input
         {
             get
             {
+                EnsureRegistered();
                 lock (_lock)
                 {
                     return _leftButtonDown;

@@ -22,11 +22,13 @@ namespace Enable_Tool_NG.Tests
         private const string UserId = "990001";
 
         /// <summary>
-        /// Runs one statement with the tool's login; the values are @p0, @p1, ...
+        /// Runs one statement on the program's own connection, opened as the program logs in and
+        /// closed again as after each of its statements; the values are @p0, @p1, ...
         /// </summary>
         private static object Sql(string _statement, params object[] _values)
         {
-            using (MySqlConnection connection = new MySqlConnection("server=127.0.0.1;uid=et_client;pwd=et_client"))
+            Assert.True((bool)CallStatic(typeof(SqlGeneralServices), "OpenSqlConnection", "ET_Licenses"));
+            MySqlConnection connection = (MySqlConnection)typeof(SqlGeneralServices).GetField("_mySqlConnection", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             using (MySqlCommand command = new MySqlCommand(_statement, connection))
             {
                 for (int i = 0; i < _values.Length; i++)
@@ -35,15 +37,12 @@ namespace Enable_Tool_NG.Tests
                 }
                 try
                 {
-                    connection.Open();
+                    return command.ExecuteScalar();
                 }
-                catch (InvalidCastException)
+                finally
                 {
-                    // MySql.Data 6.9 and MariaDB 10.10+, as in SqlGeneralServices.OpenSqlConnection
                     connection.Close();
-                    connection.Open();
                 }
-                return command.ExecuteScalar();
             }
         }
 
@@ -67,7 +66,7 @@ namespace Enable_Tool_NG.Tests
         /// </summary>
         private static void AddUser()
         {
-            Sql("INSERT INTO ET_Licenses.Session_Setup (Dongle_ID, uniqueUserId, userName, userSurname, userEmail) VALUES ('TEST-DONGLE-1', @p0, 'Ada', 'Lovelace', 'ada@example.com')", UserId);
+            Sql("INSERT INTO ET_Licenses.Session_Setup (Dongle_ID, uniqueUserId, userName, userSurname, userEmail) VALUES (@p1, @p0, @p2, @p3, @p4)", UserId, "TEST-DONGLE-1", "Ada", "Lovelace", "ada@example.com");
             CryptoDb.Set("uniqueUserId", UserId);
         }
 
@@ -83,21 +82,6 @@ namespace Enable_Tool_NG.Tests
             foreach (string nameAndValue in _nameAndValue)
             {
                 TestData.SetRead(nameAndValue.Split('=')[0], double.Parse(nameAndValue.Split('=')[1]));
-            }
-        }
-
-        /// <summary>
-        /// Each window starts the communication handler's worker. Under Mono its completion goes
-        /// to the first UI thread of the process, so after a test's window it stays busy and the
-        /// next window could not start it: it gets a new worker, as at program start.
-        /// </summary>
-        private static void ResetCommunicationHandler()
-        {
-            FieldInfo worker = typeof(CommunicationHandler).GetField("_bgWorkerCommHandler", BindingFlags.NonPublic | BindingFlags.Static);
-            if (((System.ComponentModel.BackgroundWorker)worker.GetValue(null)).IsBusy)
-            {
-                worker.SetValue(null, new System.ComponentModel.BackgroundWorker());
-                typeof(CommunicationHandler).GetField("_timerCommHandlerCyclicTask", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new Timer());
             }
         }
 
@@ -187,10 +171,10 @@ namespace Enable_Tool_NG.Tests
                 {
                     AddUser();
                     // two snapshots of the allowed unit: the statistics come from the one with the longer power-on time
-                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, APP_Disp_Total_Distance, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, '12-7-3', '20', '1000'), (@p0, '12-7-3', '10', '900')", allowed);
-                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID) VALUES (@p0, '5-1-3')", foreign);
-                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, 'earlier entry')", allowed);
-                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, 'foreign entry')", foreign);
+                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, APP_Disp_Total_Distance, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)", allowed, "12-7-3", "20", "1000", "10", "900");
+                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID) VALUES (@p0, @p1)", foreign, "5-1-3");
+                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", allowed, "earlier entry");
+                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", foreign, "foreign entry");
                     TestData.SelectVariablesConfig(TestData.WriteVariablesConfig("PE_VARIABLES_CONFIG.xml", 1, "100", "Motor controller", "Log:"));
                     Program.DebugString = "";
 
@@ -245,7 +229,7 @@ namespace Enable_Tool_NG.Tests
                 try
                 {
                     AddUser();
-                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log, Control_Command, Command_Description) VALUES (@p0, 'earlier entry', '1', 'Write VIN')", hwId);
+                    Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log, Control_Command, Command_Description) VALUES (@p0, @p1, @p2, @p3)", hwId, "earlier entry", "1", "Write VIN");
                     ConnectUnit("PROD_M_HW_ID1=1", "PROD_M_HW_ID2=2", "PROD_M_HW_ID3=3", "PROD_M_HW_ID4=9201");
 
                     Ui.Run(() =>
@@ -283,7 +267,6 @@ namespace Enable_Tool_NG.Tests
                 {
                     AddUser();
                     Exception reset = null;
-                    ResetCommunicationHandler();
                     Ui.Run(() =>
                     {
                         using (Dialogs dialogs = new Dialogs())
@@ -309,7 +292,7 @@ namespace Enable_Tool_NG.Tests
                 }
                 finally
                 {
-                    ResetCommunicationHandler();
+                    TestData.FreshWorkers();
                     DeleteRows(hwId);
                 }
             }
@@ -347,19 +330,18 @@ namespace Enable_Tool_NG.Tests
         }
 
         [Fact]
-        public void UpdateDialogShowsTheStoredReleaseNotesOrTheFallback()
+        public void UpdateButtonShowsTheStoredReleaseNotesOrTheFallbackAndNoLeavesTheWindowOpen()
         {
-            Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = '98.7'");
-            Sql("DELETE FROM ET_Licenses.ReleaseNotesSoftware WHERE softwareReleasePackage = 'SRP-TEST-1'");
+            Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
+            Sql("DELETE FROM ET_Licenses.ReleaseNotesSoftware WHERE softwareReleasePackage = @p0", "SRP-TEST-1");
             using (WorkingDirectory directory = new WorkingDirectory())
             using (SavedState saved = new SavedState())
             {
                 try
                 {
-                    Sql("INSERT INTO ET_Licenses.ReleaseNotesEnableTool (ET_Version, releaseDate, en) VALUES ('98.7', '2024-05-01', 'Faster start')");
+                    Sql("INSERT INTO ET_Licenses.ReleaseNotesEnableTool (ET_Version, releaseDate, en) VALUES (@p0, @p1, @p2)", "98.7", "2024-05-01", "Faster start");
                     CryptoDb.Set("enableToolTargetVersion", "98.7");
                     CryptoDb.Set("softwareReleasePackageVersion", "SRP-TEST-1");
-                    VariableConfigXmlProvider.User_Role = "100";
                     // as the version check sets them when the database names newer versions
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", true);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", true);
@@ -367,10 +349,21 @@ namespace Enable_Tool_NG.Tests
                     Ui.Run(() =>
                     {
                         using (Dialogs dialogs = new Dialogs((_title, _message) => DialogResult.No))
+                        using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
                         {
-                            UpdateService.ManualUpdate(false);
+                            Button update = TestData.Get<Button>(form, "btnUpdateEnableTool");
+                            TestData.Get<TabControl>(form, "tabControl1").SelectTab("serviceTab");
+                            update.PerformClick();
                             Assert.Equal(new[] { Resources.str_Update_available }, dialogs.Titles);
                             Assert.Equal("V98.7 (2024-05-01):\nFaster start\nNo release notes were found for software release package SRP-TEST-1\n\n" + Resources.str_Do_you_want_to_continue, dialogs.Messages[0]);
+                            Ui.Pump(300);
+                            Assert.True(form.Visible);
+
+                            // the developer role is not asked
+                            VariableConfigXmlProvider.User_Role = "911";
+                            update.PerformClick();
+                            Assert.Single(dialogs.Titles);
+                            Assert.True(form.Visible);
                         }
                     });
                 }
@@ -378,7 +371,7 @@ namespace Enable_Tool_NG.Tests
                 {
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", false);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", false);
-                    Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = '98.7'");
+                    Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
                 }
             }
         }

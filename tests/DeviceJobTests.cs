@@ -55,7 +55,7 @@ namespace Enable_Tool_NG.Tests
             {
                 string[] f = (_variable + "|||||").Split('|');
                 return string.Join("|", f[0], f[1] == "" ? f[0] : f[1], "ULONG", f[2] == "" ? "1" : f[2], f[3] == "" ? "0" : f[3],
-                    f[4] == "" ? "4294967295" : f[4], "0x" + (0x2000 + 4 * _index).ToString("X4"), "-");
+                    f[4] == "" ? "4294967295" : f[4], "0x" + (0x20000000 + 4 * _index).ToString("X8"), "-");
             }).ToArray();
         }
 
@@ -621,7 +621,7 @@ namespace Enable_Tool_NG.Tests
         private static readonly string[] SpeedVariables = Enumerable.Range(0, 4).Select(_mode => "APP_C_Ride_Mode_" + _mode + "_Speed_Limit|Speed limit|0.001|1|6.2").ToArray();
 
         [Fact]
-        public void SpeedLimitTabShowsTheLimitsAsShareOfTheProjectMaximumAndWritesAMovedOne()
+        public void SpeedLimitTabShowsTheLimitsAsShareOfTheProjectMaximumAndWritesThemWithinTheirBounds()
         {
             RunConnected(Describe(SpeedVariables), (_form, _dialogs) =>
             {
@@ -636,25 +636,13 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal(new[] { 80, 100, 50, 20 }, bars.Select(_bar => TestData.Get<TrackBar>(_form, "trackBarSpeed" + _bar).Value));
                 Assert.Equal(new[] { "80 %", "100 %", "50 %", "20 %" }, bars.Select(_bar => Control(_form, "labelSpeed" + _bar).Text));
 
-                // 60 % of 10.39 is 6.234, above the 6.2 the description allows: refused, and so named
-                TestData.Get<TrackBar>(_form, "trackBarSpeedEco").Value = 60;
-                TestData.Call(_form, "trackBarSpeedEco_Scroll", null, EventArgs.Empty);
-                Assert.Equal("60 %", Control(_form, "labelSpeedEco").Text);
-                Assert.Equal(new[] { "APP_C_Ride_Mode_0_Speed_Limit" }, Refused(Resources.str_Did_not_write_parameter_Variable));
-            }, _tabs: new[] { "Parameters:SM_State", "customerIxrevanTab" });
-        }
-
-        [Fact]
-        public void SpeedLimitsAreWrittenPerModeWithinTheirBoundsAndCappedAt105Percent()
-        {
-            RunConnected(Describe(SpeedVariables), (_form, _dialogs) =>
-            {
-                string[] bars = { "Eco", "Custom", "Sport", "Wheely" };
+                // 60 % of 10.39 is 6.234, above the 6.2 the description allows: refused in each mode, and so named
                 foreach (string bar in bars)
                 {
                     TestData.Get<TrackBar>(_form, "trackBarSpeed" + bar).Value = 60;
                     TestData.Call(_form, "trackBarSpeed" + bar + "_Scroll", null, EventArgs.Empty);
                 }
+                Assert.Equal("60 %", Control(_form, "labelSpeedEco").Text);
                 Assert.Equal(Enumerable.Range(0, 4).Select(_mode => "APP_C_Ride_Mode_" + _mode + "_Speed_Limit"), Refused(Resources.str_Did_not_write_parameter_Variable));
 
                 // 59 % (6.13) passes the limits on to the port; 4 % (0.42) is not written at all
@@ -664,7 +652,7 @@ namespace Enable_Tool_NG.Tests
                     TestData.Get<TrackBar>(_form, "trackBarSpeedEco").Value = percent;
                     TestData.Call(_form, "trackBarSpeedEco_Scroll", null, EventArgs.Empty);
                     Assert.Empty(Refused(Resources.str_Did_not_write_parameter_Variable));
-                    Assert.Equal(percent == 59, Program.DebugString.Contains("Catching: SafeWriteToECU()"));
+                    Assert.Equal(percent == 59, Program.DebugString.Contains(TestData.ReachedPort));
                 }
 
                 // the project's maximum speed (11 for project 1-2-1) and the cap of the slider
@@ -686,7 +674,7 @@ namespace Enable_Tool_NG.Tests
                 TestData.SetConnectionState(States.STATE_NOT_CONNECTED);
                 TestData.Call(_form, "SynchIxrevanTrackBars");
                 Assert.All(bars, _bar => Assert.Equal(Resources.str_Not_connected, Control(_form, "labelSpeed" + _bar).Text));
-            });
+            }, _tabs: new[] { "Parameters:SM_State", "customerIxrevanTab" });
         }
 
         private static readonly string[] DeliveryResets1 = { "SYS_INFO_MEM_ODO_Total_Meters", "APP_C_Reset_Trip", "APP_C_Reset_Consumption", "SYS_INFO_MEM_ODO_Trip_Meters" };
@@ -717,26 +705,13 @@ namespace Enable_Tool_NG.Tests
         }
 
         [Fact]
-        public void PrepareDeliveryResetsTheMotorControllersMetersAndFaultMemoryAndStores()
-        {
-            RunDelivery((_form, _dialogs) =>
-            {
-                TestData.SetRead("PROD_M_HW_Type", 1);
-                TestData.Call(_form, "BtnPrepareDeliverytoCustomer_Click", null, EventArgs.Empty);
-                Assert.Equal(new[] { Resources.str_Prepare_for_delivery_to_customer }, _dialogs.Titles);
-                Assert.StartsWith(Resources.str_The_total_kilometers_ODO_and_trip, _dialogs.Messages[0]);
-                Assert.Equal(DeliveryResets1.Concat(new[] { "ERR_MEM_Trace_0_Errorcode", "EEPROM_Do_Store" }), Refused(Resources.str_Did_not_write_parameter_Access_denied));
-                Assert.Contains(Resources.str_Your_motor_controller_is_now_prepared, Program.DebugString);
-            });
-        }
-
-        [Fact]
         public void PrepareDeliveryResetsWhatTheUnitsHardwareTypeHas()
         {
             RunDelivery((_form, _dialogs) =>
             {
                 foreach (Tuple<int, double, string[]> type in new[]
                 {
+                    Tuple.Create(1, 1.0, DeliveryResets1.Concat(new[] { "ERR_MEM_Trace_0_Errorcode", "EEPROM_Do_Store" }).ToArray()),
                     Tuple.Create(2, 2.0, new[] { "ERR_MEM_Num_E_Cell_Overvoltage", "EEPROM_Do_Store" }),
                     Tuple.Create(3, 3.0, DeliveryResets3.Concat(new[] { "ERR_MEM_Num_E_BMS_Error", "EEPROM_Do_Store" }).ToArray()),
                     // the configured type picks the question, the unit's type what is reset
@@ -748,10 +723,12 @@ namespace Enable_Tool_NG.Tests
                     TestData.SetRead("PROD_M_HW_Type", type.Item2);
                     TestData.Call(_form, "BtnPrepareDeliverytoCustomer_Click", null, EventArgs.Empty);
                     Assert.Equal(type.Item3, Refused(Resources.str_Did_not_write_parameter_Access_denied));
+                    Assert.Equal(type.Item2 == 1, Program.DebugString.Contains(Resources.str_Your_motor_controller_is_now_prepared));
                 }
-                Assert.Equal(new[] { Resources.str_Prepare_for_delivery_to_customer, Resources.str_Prepare_for_delivery_to_customer,
+                Assert.Equal(new[] { Resources.str_Prepare_for_delivery_to_customer, Resources.str_Prepare_for_delivery_to_customer, Resources.str_Prepare_for_delivery_to_customer,
                     Resources.str_Prepare_for_delivery_to_customer, Resources.str_Sorry_that_did_not_work }, _dialogs.Titles);
-                Assert.StartsWith(Resources.str_The_errorcode_memory_and_errorcode, _dialogs.Messages[0]);
+                Assert.StartsWith(Resources.str_The_total_kilometers_ODO_and_trip, _dialogs.Messages[0]);
+                Assert.StartsWith(Resources.str_The_errorcode_memory_and_errorcode, _dialogs.Messages[1]);
 
                 // not connected, or a type without delivery preparation: nothing is written
                 _dialogs.Titles.Clear();

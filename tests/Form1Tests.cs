@@ -13,6 +13,8 @@ namespace Enable_Tool_NG.Tests
         {
             using (WorkingDirectory directory = new WorkingDirectory())
             {
+                // the first window of the program: no tab was selected before
+                Form1.CurrentlySelectedTabName = "";
                 Ui.Run(() =>
                 {
                     using (Dialogs dialogs = new Dialogs())

@@ -82,8 +82,6 @@ namespace Enable_Tool_NG.Tests
             "BSW_C_BSW_ET_Auth_Client_OEM_ID", "BSW_C_BSW_ET_Auth_Client_Project_ID", "BSW_C_BSW_ET_Auth_Client_Sub_ID"
         };
 
-        private static readonly string _reachedPort = "Catching: SafeWriteToECU() System.NullReferenceException";
-
         [Fact]
         public void LiveDisplayShowsTheDecodedValuesOfTheConnectedUnit()
         {
@@ -303,7 +301,7 @@ namespace Enable_Tool_NG.Tests
 
                         // what it hands on: the value passes the gates and goes to the port as this frame
                         Assert.False(Variables.SafeWriteToEcu("APP_C_Speed", 25.5));
-                        Assert.Equal(1, Count(_reachedPort));
+                        Assert.Equal(1, Count(TestData.ReachedPort));
                         Assert.Equal("0C00100020FF000000D654C513", HexCommand.GetTxCommand(Var("APP_C_Speed").Address, Var("APP_C_Speed").Datatype, 25.5 / Var("APP_C_Speed").Scaling), ignoreCase: true);
                         TestData.SetConnectionState(States.STATE_NOT_CONNECTED);
                     }
@@ -388,7 +386,7 @@ namespace Enable_Tool_NG.Tests
                         };
                         Action reachedPortOnce = () =>
                         {
-                            Assert.Equal(1, Count(_reachedPort));
+                            Assert.Equal(1, Count(TestData.ReachedPort));
                             Assert.Equal(0, Count(Resources.str_Did_not_write_parameter_Variable));
                             Assert.Equal(0, Count("with NULL variable"));
                         };
@@ -691,12 +689,9 @@ namespace Enable_Tool_NG.Tests
             return _path;
         }
 
-        /// <summary>
-        /// The log is newest first and loses a character at its end with each entry: the padding takes that
-        /// </summary>
         private static void ClearLog()
         {
-            Program.DebugString = new string('.', 4000);
+            Program.DebugString = "";
         }
 
         private static int Count(string _text)

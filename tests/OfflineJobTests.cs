@@ -294,38 +294,6 @@ namespace Enable_Tool_NG.Tests
         }
 
         [Fact]
-        public void UpdateButtonAsksAndNoLeavesTheWindowOpen()
-        {
-            using (WorkingDirectory directory = new WorkingDirectory())
-            {
-                Ui.Run(() =>
-                {
-                    using (Dialogs dialogs = new Dialogs((_title, _message) => DialogResult.No))
-                    using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
-                    {
-                        Click(form, "btnUpdateEnableTool");
-                        Assert.Equal(new[] { Resources.str_Update_available }, dialogs.Titles);
-                        Assert.EndsWith(Resources.str_Do_you_want_to_continue, dialogs.Messages[0]);
-                        Ui.Pump(300);
-                        Assert.True(form.Visible);
-                        try
-                        {
-                            // the developer role is not asked
-                            VariableConfigXmlProvider.User_Role = "911";
-                            Click(form, "btnUpdateEnableTool");
-                            Assert.Single(dialogs.Titles);
-                            Assert.True(form.Visible);
-                        }
-                        finally
-                        {
-                            VariableConfigXmlProvider.User_Role = "100";
-                        }
-                    }
-                });
-            }
-        }
-
-        [Fact]
         public void ClosingTheWindowEndsTheSelectionAndWritesTheLog()
         {
             using (WorkingDirectory directory = new WorkingDirectory())

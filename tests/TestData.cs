@@ -143,6 +143,11 @@ namespace Enable_Tool_NG.Tests
             return form;
         }
 
+        /// <summary>
+        /// What the debug log names when a write passed every gate and reached the serial port, which is missing here
+        /// </summary>
+        internal const string ReachedPort = "Catching: SafeWriteToECU() System.NullReferenceException";
+
         internal static T Get<T>(object _instance, string _field)
         {
             return (T)_instance.GetType().GetField(_field, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static).GetValue(_instance);

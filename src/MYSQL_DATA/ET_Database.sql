@@ -10,8 +10,8 @@ SET GLOBAL init_connect = 'SET NAMES utf8mb4';
 CREATE DATABASE IF NOT EXISTS ET_Licenses;
 CREATE DATABASE IF NOT EXISTS ET_Snapshots;
 
--- The tool's login (EncryptFile.SQL_CredentialForOpen); DELETE is for the tests' own rows
-CREATE USER IF NOT EXISTS 'et_client'@'%' IDENTIFIED BY 'et_client';
+-- The tool's login, by its password's hash; DELETE is for the tests' own rows
+CREATE USER IF NOT EXISTS 'et_client'@'%' IDENTIFIED BY PASSWORD '*265253C170EE23883C0811CCEC7B89FDEF0F5EFE';
 GRANT SELECT, INSERT, UPDATE, DELETE, EXECUTE ON ET_Licenses.* TO 'et_client'@'%';
 GRANT SELECT, INSERT, UPDATE, DELETE, EXECUTE ON ET_Snapshots.* TO 'et_client'@'%';
 
