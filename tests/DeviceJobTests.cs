@@ -228,6 +228,14 @@ namespace Enable_Tool_NG.Tests
                     Assert.Equal(DataLogging.DataLoggingState.STOP, DataLogging.GetDataLoggingState());
                     Assert.False(Directory.Exists("Log files"));
                 }
+
+                // a file that cannot be created ends the first session at once
+                Set(typeof(DataLogging), "_logFile", null);
+                Control(_form, "IntervalText").Text = "100";
+                Control(_form, "textBoxLogfileName").Text = "no/such";
+                TestData.Call(_form, "BtnLoggingStart_Click", null, EventArgs.Empty);
+                Assert.Equal(DataLogging.DataLoggingState.STOP, DataLogging.GetDataLoggingState());
+                Assert.Contains("Catching in notifyStatePrepare(): System.IO.DirectoryNotFoundException", Program.DebugString);
             });
         }
 

@@ -97,8 +97,7 @@ namespace Enable_Tool_NG.Tabs_Operations
             catch (Exception exception)
             {
                 WriteDebug.DeveloperMessage("Catching in notifyStatePrepare(): " + exception);
-                // Any failure during preparation ends the session; if the file could not be
-                // created, closing it here throws again.
+                // Any failure during preparation ends the session.
                 NotifyStateStop();
             }
         }
@@ -206,8 +205,8 @@ namespace Enable_Tool_NG.Tabs_Operations
             _stopwatchLogtimer.Reset();
             _stopwatchLogtimer.Stop();
             // The file is closed while the worker may still be in a run; a write after this throws
-            // and is caught there.
-            _logFile.Close();
+            // and is caught there. It is null if the first session could not create it.
+            _logFile?.Close();
         }
 
         private static void NotifyStateRunning()
