@@ -32,6 +32,18 @@ namespace Enable_Tool_NG.Tests
                         Assert.Empty(dialogs.Messages);
                     }
                 });
+
+                // a developer gets the groups of the variable description and the Log tab
+                Ui.Run(() =>
+                {
+                    using (Dialogs dialogs = new Dialogs())
+                    using (Form1 form = TestData.OpenForm1("911", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
+                    {
+                        TabControl tabs = TestData.Get<TabControl>(form, "tabControl1");
+                        Assert.Equal(new[] { "GROUP", "Log", "tabPeService" }, tabs.TabPages.Cast<TabPage>().Select(_page => _page.Name));
+                        Assert.Equal(TestData.MotorControllerVariables.Select(_v => _v.Split('|')[0]), TestData.Get<DataGridView>(form, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(_row => _row.Cells[0].Value));
+                    }
+                });
             }
         }
     }

@@ -72,9 +72,9 @@ namespace Enable_Tool_NG.Tabs_Operations
 
         internal static List<TabContent> GetTabContentDeveloperMode()
         {
-            // With an A2L document loaded the configuration tabs are used; the else branch runs
-            // only when it is null.
-            if (Variables.TargetedA2LXmlDocument != null)
+            // Without an A2L document the configuration tabs are used; with one, its groups become
+            // the tabs, followed by the configured Log tab.
+            if (Variables.TargetedA2LXmlDocument == null)
             {
                 return GetTabContentFromVariablesConfig();
             }
@@ -82,8 +82,6 @@ namespace Enable_Tool_NG.Tabs_Operations
             {
                 List<TabContent> _tabContents = new List<TabContent>();
 
-                // Always true here, so the method returns null and the A2L tab building below is
-                // never reached.
                 if (Variables.TargetedA2LXmlDocument == null)
                 {
                     WriteDebug.DeveloperMessage("Error in GetTabContentDeveloperMode _masterXmlFile == null)");
