@@ -51,7 +51,7 @@ namespace Enable_Tool_NG
           }
           if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
           {
-            str = str + "-";
+            str = str + "-" + ", ";
           }
 
           if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
@@ -102,6 +102,11 @@ namespace Enable_Tool_NG
           if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
           {
             str += Resources.str_Throttle_Check_pending;
+          }
+
+          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
+          {
+            str = str + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
           if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)

@@ -256,6 +256,7 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal(new[] { "134217728" }, Entries(Display("ERR_Errorcode", 1 << 27)));
                 Assert.Equal("-", Display("ERR_Errorcode", 0));
                 Assert.Equal(Entry(Resources.str_Current_sensor_offset), Display("ERR_Warningcode", 2));
+                Assert.Equal(new[] { Entry(Resources.str_Throttle_Check_pending), "2048" }, Entries(Display("ERR_Warningcode", 1 << 10 | 1 << 11)));
                 VariableConfigXmlProvider.HWType = 2;
                 Assert.Equal(new[] { Entry(Resources.str_Overtemperature_powerstage_sensor), Entry(Resources.str_Charge_current) }, Entries(Display("ERR_Errorcode", 6)));
                 VariableConfigXmlProvider.HWType = 3;
