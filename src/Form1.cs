@@ -247,11 +247,10 @@ namespace Enable_Tool_NG
                 groupBoxBmsOverview1.Visible = true;
                 groupBoxBmsOverview1.Text = Resources.str_Battery + " #1 - Grid Master";
                 labelBmsServiceSerialNumber1.Text = "#SN: " + Variables.GetStringValueFromDb("SET_C_Prod_Info_1", 100) +" #HWID: " + Variables.GetStringValueFromDb("GRID_Info_HWID_Dev_000", 100);
-                // A battery is tagged "@USB" when its row text contains the PROD_M_HW_ID1 value.
+                // A battery is tagged "@USB" when the HWID of its row is the PROD_M_HW_ID1 value.
                 // That makes it the only one whose cycle count is read from the local
-                // SOC_MEM_Num_Charge_Loops variable; the others show a blank cycle count. If
-                // PROD_M_HW_ID1 reads as an empty string, Contains is true for every row.
-                if (labelBmsServiceSerialNumber1.Text.Contains(Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))// if master item
+                // SOC_MEM_Num_Charge_Loops variable; the others show a blank cycle count.
+                if (labelBmsServiceSerialNumber1.Text.EndsWith(" #HWID: " + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))// if master item
                 {
                     groupBoxBmsOverview1.Text += " @USB";
                     labelBmsServiceCycles1.Text = Resources.str_Charge_Cycles + ": " + Variables.GetStringValueFromDb("SOC_MEM_Num_Charge_Loops", 100);
@@ -292,7 +291,7 @@ namespace Enable_Tool_NG
                 // Every row's serial number comes from the same SET_C_Prod_Info_1 value; only the
                 // HWID part differs by device index.
                 labelBmsServiceSerialNumber2.Text = "#SN: " + Variables.GetStringValueFromDb("SET_C_Prod_Info_1", 100) +" #HWID: " + Variables.GetStringValueFromDb("GRID_Info_HWID_Dev_001", 100);
-                if (labelBmsServiceSerialNumber2.Text.Contains(Variables.GetStringValueFromDb("PROD_M_HW_ID1",100)))
+                if (labelBmsServiceSerialNumber2.Text.EndsWith(" #HWID: " + Variables.GetStringValueFromDb("PROD_M_HW_ID1",100)))
                 {
                     groupBoxBmsOverview2.Text += " @USB";
                     labelBmsServiceCycles2.Text = Resources.str_Charge_Cycles + ": " + Variables.GetStringValueFromDb("SOC_MEM_Num_Charge_Loops", 100);
@@ -321,7 +320,7 @@ namespace Enable_Tool_NG
                 groupBoxBmsOverview3.Visible = true;
                 groupBoxBmsOverview3.Text = Resources.str_Battery + " #3";
                 labelBmsServiceSerialNumber3.Text = "#SN: " + Variables.GetStringValueFromDb("SET_C_Prod_Info_1",100) +" #HWID: " + Variables.GetStringValueFromDb("GRID_Info_HWID_Dev_002",100);
-                if (labelBmsServiceSerialNumber3.Text.Contains(Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))
+                if (labelBmsServiceSerialNumber3.Text.EndsWith(" #HWID: " + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))
                 {
                     groupBoxBmsOverview3.Text += " @USB";
                     labelBmsServiceCycles3.Text = Resources.str_Charge_Cycles + ": " + Variables.GetStringValueFromDb("SOC_MEM_Num_Charge_Loops", 100);
@@ -349,7 +348,7 @@ namespace Enable_Tool_NG
                 groupBoxBmsOverview4.Visible = true;
                 groupBoxBmsOverview4.Text = Resources.str_Battery + " #4";
                 labelBmsServiceSerialNumber4.Text = "#SN: " + Variables.GetStringValueFromDb("SET_C_Prod_Info_1",100) +" #HWID: " + Variables.GetStringValueFromDb("GRID_Info_HWID_Dev_003",100);
-                if (labelBmsServiceSerialNumber4.Text.Contains(Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))
+                if (labelBmsServiceSerialNumber4.Text.EndsWith(" #HWID: " + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 100)))
                 {
                     groupBoxBmsOverview4.Text += " @USB";
                     labelBmsServiceCycles4.Text = Resources.str_Charge_Cycles + ": " + Variables.GetStringValueFromDb("SOC_MEM_Num_Charge_Loops", 100);
