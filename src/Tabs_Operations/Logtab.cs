@@ -125,12 +125,8 @@ namespace Enable_Tool_NG.Tabs_Operations
                 }
                 _variablesConfigXmlDoc.Save(VariableConfigXmlProvider.XMLFilePath);
 
-                // Single throws if the name is absent from the tab or appears twice; in this
-                // branch that drops into the encrypted path, which repeats the removal.
-                int _tabContentCache = (from _y in _log.ChildrenNames
-                                        where _y.Equals(_deleteVariableXml)
-                                        select _log.ChildrenNames.IndexOf(_y)).Single();
-                _log.ChildrenNames.RemoveAt(_tabContentCache);
+                // Like the file, the tab loses every entry of the name.
+                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_deleteVariableXml));
 
             }
             catch (SystemException)
@@ -155,10 +151,7 @@ namespace Enable_Tool_NG.Tabs_Operations
                 }
                 EncryptFile.EncryptPFileFromString(_variablesConfigXmlDoc.OuterXml, VariableConfigXmlProvider.XMLFilePath);
 
-                int _tabContentCache = (from _y in _log.ChildrenNames
-                                        where _y.Equals(_deleteVariableXml)
-                                        select _log.ChildrenNames.IndexOf(_y)).Single();
-                _log.ChildrenNames.RemoveAt(_tabContentCache);
+                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_deleteVariableXml));
             }
 
         }
