@@ -14,8 +14,7 @@ namespace Enable_Tool_NG
         // Function to get all Project-XML-Files as strings
         static private List<string> getAllVariableConfigXmlFilesFromDirectory(string directory)
         {
-            // Returns null when the directory cannot be listed. loadAllVariableConfigFiles
-            // iterates the result without a null check.
+            // Returns an empty list when the directory cannot be listed.
             try
             {
                 List<string> filesFoundInDirectory = new List<string>();
@@ -38,7 +37,7 @@ namespace Enable_Tool_NG
             catch (Exception ex)
             {
                 WriteDebug.DeveloperMessage("Catching in getAllA2lXmlFilesFromDirectory(): " + ex);
-                return null;
+                return new List<string>();
             }
         }
 
