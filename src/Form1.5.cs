@@ -194,12 +194,24 @@ namespace Enable_Tool_NG
                         gr.DrawString("T: " + DateTime.Now.Year.ToString() + "/" + DateTime.Now.Month.ToString() + "/" + DateTime.Now.Day.ToString(), fontProductionData, brushBarcode, 247, 48);
                         gr.DrawString("SN: #" + splitResult[2] + "-" + splitResult[3], fontProductionData, brushBarcode, 201, 56);
                         gr.DrawString("Made in Germany", fontProductionData, brushBarcode, 201, 64);
+                        fontBarcode.Dispose();
+                        brushBarcode.Dispose();
+                        fontProductionData.Dispose();
+                        fontDatamatrix.Dispose();
+                        brushDatamatrix.Dispose();
                     });
                     // Print() fires the PrintPage handler above. A single page is produced because
                     // HasMorePages is never set.
                     p.Print();
+                    p.Dispose();
                 }
             }
+
+            barcodeImg.Dispose();
+            barcodeLabel.Dispose();
+            datamatrix.Dispose();
+            targetedDatamatrix.Dispose();
+            label_2X39X19.Dispose();
         }
         
         /// <summary>
