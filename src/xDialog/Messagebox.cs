@@ -43,6 +43,7 @@ namespace Enable_Tool_NG.xDialog
             messagebox.Focus();
 
             DialogResult returnValue = MetroMessageBox.Show(messagebox, _message, _title, _buttons, _icon, 400);
+            messagebox.Dispose();
             return returnValue;
         }
     }
