@@ -86,6 +86,8 @@ namespace Enable_Tool_NG {
                             Form1 form1 = new Form1();
                             Hide();
                             form1.ShowDialog();
+                            form1.Dispose();
+                            onMainApplicationClosed();
                             break;
                         default:
                             comboBox1.SelectedIndex = 0;
