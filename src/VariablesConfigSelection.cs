@@ -342,9 +342,13 @@ namespace Enable_Tool_NG {
                     comboBox1.SelectedIndex = 0;
                     comboBox1_SelectedIndexChanged(comboBox1, new EventArgs());
                 }
+                else {
+                    NoVariablesConfigFound();
+                }
             }
             catch (Exception ex) {
                 WriteDebug.DeveloperMessage("Catching in reloadComboBox()" + ex);
+                Application.Exit();
             }
         }
 
