@@ -92,7 +92,12 @@ namespace Enable_Tool_NG.Tabs_Operations
 
                 NotifyStateSnapshot();
 
-                _bgWorkerLogFile.RunWorkerAsync();
+                // A worker still ending the last session's pass takes this session up when it
+                // completes.
+                if (!_bgWorkerLogFile.IsBusy)
+                {
+                    _bgWorkerLogFile.RunWorkerAsync();
+                }
             }
             catch (Exception exception)
             {
@@ -191,9 +196,9 @@ namespace Enable_Tool_NG.Tabs_Operations
 
         private static void BgWorkerLogFileCompletedEvent(object _sender, RunWorkerCompletedEventArgs _e)
         {
-            // Only RUNNING and SUSPENDED restart the worker; STOP ends the loop, and PREPARE or
-            // SNAPSHOT never reach here after the first run.
-            if(_dataLoggingState == DataLoggingState.RUNNING || _dataLoggingState == DataLoggingState.SUSPENDED)
+            // RUNNING and SUSPENDED restart the worker, and so does SNAPSHOT, when a new session
+            // was prepared while the last pass still ran; STOP ends the loop.
+            if(_dataLoggingState == DataLoggingState.RUNNING || _dataLoggingState == DataLoggingState.SUSPENDED || _dataLoggingState == DataLoggingState.SNAPSHOT)
             {
                 _bgWorkerLogFile.RunWorkerAsync();
             }
