@@ -220,9 +220,10 @@ namespace Enable_Tool_NG
                      string filename = Path.GetFileName(file);
                      string documentsFile = Path.Combine(Program.GetTempFolder(), filename);
 
-                     TargetedA2LXmlDocument = DecryptFile.DecryptXmlFile(file);
-                     if (TargetedA2LXmlDocument != null)
+                     XmlDocument document = DecryptFile.DecryptXmlFile(file);
+                     if (document != null)
                      {
+                        TargetedA2LXmlDocument = document;
                         File.Copy(file, documentsFile, true);
                         counter++;
                      }
@@ -280,9 +281,10 @@ namespace Enable_Tool_NG
                      continue;
                   }
 
-                  TargetedA2LXmlDocument = DecryptFile.DecryptXmlFile(file);
-                  if (TargetedA2LXmlDocument != null)
+                  XmlDocument document = DecryptFile.DecryptXmlFile(file);
+                  if (document != null)
                   {
+                     TargetedA2LXmlDocument = document;
                      counter++;
                   }
                   else
