@@ -442,9 +442,11 @@ namespace Enable_Tool_NG
             foreach (string parameterName in _tab.ChildrenNames)
             {
                Variable variable = GetVariableInstanceByName(parameterName, "SetIsBeingLoggedPropertyByTab");
-               // A name not in the description gives null here; the exception stops the loop for
-               // the remaining names.
-               variable.IsBeingLogged = _newState;
+               // A name not in the description gives null here and is skipped.
+               if (variable != null)
+               {
+                  variable.IsBeingLogged = _newState;
+               }
             }
          }
          catch (Exception ex)
@@ -454,8 +456,8 @@ namespace Enable_Tool_NG
       }
 
       /// <summary>
-      /// Makes only this tab's variables update cyclically. Errors are swallowed, so a name that is
-      /// not found stops the loop without any message.
+      /// Makes only this tab's variables update cyclically. A name that is not found is skipped;
+      /// other errors are swallowed.
       /// </summary>
       internal static void SetUpdateRequiredPropertyByTab(TabContent _tab, bool _newState, [CallerMemberName] string _callerId = "", [CallerLineNumber] int _callerLine = 0)
       {
@@ -479,7 +481,10 @@ namespace Enable_Tool_NG
             foreach (string parameterName in _tab.ChildrenNames)
             {
                Variable variable = GetVariableInstanceByName(parameterName, "SetUpdateRequiredPropertyByTab");
-               variable.UpdateRequired = _newState;
+               if (variable != null)
+               {
+                  variable.UpdateRequired = _newState;
+               }
             }
          }
          catch (Exception)
