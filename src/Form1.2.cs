@@ -248,7 +248,7 @@ namespace Enable_Tool_NG
             try
             {
                 // The entries are searched in the order they appear in LongIdentifier. Only the
-                // first match is used.
+                // first match with an '=' is used.
                 foreach (string _state in _states)
                 {
                     // For a negative value, only a signed number in an entry can match. A positive
@@ -256,7 +256,7 @@ namespace Enable_Tool_NG
                     // "-3 = X" does not match "3".
                     if (_variableValue.Contains("-"))
                     {
-                        if (Regex.Match(_state, @"-\d{1,}").Value.Equals(_variableValue))
+                        if (Regex.Match(_state, @"-\d{1,}").Value.Equals(_variableValue) && _state.Contains("="))
                         {
                             var _parValue = _state.Split('=');
                             // The text after '=' is returned trimmed. For example, "3 = Running"
@@ -264,7 +264,7 @@ namespace Enable_Tool_NG
                             return _parValue.Any() ? _parValue[1].Trim() : _state;
                         }
                     }
-                    else if (Regex.Match(_state, @"-?\d{1,}").Value.Equals(_variableValue))
+                    else if (Regex.Match(_state, @"-?\d{1,}").Value.Equals(_variableValue) && _state.Contains("="))
                     {
                         var _parValue = _state.Split('=');
                         return _parValue.Any() ? _parValue[1].Trim() : _state;
@@ -274,8 +274,8 @@ namespace Enable_Tool_NG
             }
             catch
             {
-                // A malformed entry ends the search. The method then falls through and returns the
-                // raw value.
+                // A failure ends the search. The method then falls through and returns the raw
+                // value.
                 WriteDebug.DeveloperMessage(
                     "Catching Faulty binaryCode Description in exctractStateListString()");
             }
