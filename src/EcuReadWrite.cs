@@ -51,34 +51,40 @@ namespace Enable_Tool_NG
 
             private static volatile Stopwatch _stopwatchGetManualTransmissionSlot = new Stopwatch();
             private static volatile DataTransmissionSlotStates _manualTransmissionSlotState = DataTransmissionSlotStates.STATE_IDLE;
+            private static readonly object _slotLock = new object();
 
             // Called before data is sent to and read from the ECU.
             // If the slot is busy then try to wait until the slot is not busy. Maximum wait in ms. If exceeding give an error debug.
             internal static bool GetManualTransmissionSlot([CallerMemberName] string _callerId = "",[CallerLineNumber] int _callerLine = 0)
             {
-                if (_manualTransmissionSlotState == DataTransmissionSlotStates.STATE_IDLE)
+                // The lock makes the check and the taking of the slot one step, so two threads cannot
+                // both get it; a second waiter waits for the lock.
+                lock (_slotLock)
                 {
-                    _manualTransmissionSlotState = DataTransmissionSlotStates.STATE_BUSY;
-                    return true;
-                }
-                else
-                {
-                    // A data transfer is already ongoing so wait to get a usable slot.
-                    _stopwatchGetManualTransmissionSlot.Restart();
-                    // Spins without sleeping for up to 5000 ms. Callers must treat a false return
-                    // as "do not transfer".
-                    while (_stopwatchGetManualTransmissionSlot.ElapsedMilliseconds < 5000 && (_manualTransmissionSlotState != DataTransmissionSlotStates.STATE_IDLE)) // Set timeout to 5000 ms
-                    {
-                    }
-                    // Checked again because the loop may have ended by timeout rather than by a
-                    // release.
                     if (_manualTransmissionSlotState == DataTransmissionSlotStates.STATE_IDLE)
                     {
                         _manualTransmissionSlotState = DataTransmissionSlotStates.STATE_BUSY;
                         return true;
                     }
-                    WriteDebug.DeveloperMessage("Could not get TransmissionSlot for caller " + _callerId + " Line " + _callerLine);
-                    return false;
+                    else
+                    {
+                        // A data transfer is already ongoing so wait to get a usable slot.
+                        _stopwatchGetManualTransmissionSlot.Restart();
+                        // Spins without sleeping for up to 5000 ms. Callers must treat a false return
+                        // as "do not transfer".
+                        while (_stopwatchGetManualTransmissionSlot.ElapsedMilliseconds < 5000 && (_manualTransmissionSlotState != DataTransmissionSlotStates.STATE_IDLE)) // Set timeout to 5000 ms
+                        {
+                        }
+                        // Checked again because the loop may have ended by timeout rather than by a
+                        // release.
+                        if (_manualTransmissionSlotState == DataTransmissionSlotStates.STATE_IDLE)
+                        {
+                            _manualTransmissionSlotState = DataTransmissionSlotStates.STATE_BUSY;
+                            return true;
+                        }
+                        WriteDebug.DeveloperMessage("Could not get TransmissionSlot for caller " + _callerId + " Line " + _callerLine);
+                        return false;
+                    }
                 }
             }
 
@@ -212,14 +218,11 @@ namespace Enable_Tool_NG
         {
             try
             {
-                // Close is attempted only while the port name is still present in the system's
-                // port list.
-                if (SerialPort.GetPortNames().Contains(_mySerialPort.PortName))
+                // Closed also when its device is gone from the system's port list, as an open
+                // port's name cannot be changed for the next port.
+                if (_mySerialPort.IsOpen)
                 {
-                    if (_mySerialPort.IsOpen)
-                    {
-                        _mySerialPort.Close();
-                    }
+                    _mySerialPort.Close();
                 }
                 _foundEcuOnMySerialPort = false;
                 _readCompleted = false;
@@ -386,12 +389,12 @@ namespace Enable_Tool_NG
             // The timout is 250 ms. If the hardware does not respond in 250 ms it is considered to be lost        
             while (!_readCompleted)
             {
-                // On timeout the buffer is returned as it stands. Callers rely on the CRC check
-                // and the all-zero comparison.
+                // On timeout the buffer still holds the previous reply, so all zeros are returned
+                // instead; callers reject them with the all-zero comparison.
                 if (_stopwatchGetResponse.ElapsedMilliseconds > 250)
                 {
                     ConnectionManager.NotifyConnectionLost();
-                    break;
+                    return new byte[10];
                 }
             }
 
@@ -503,7 +506,7 @@ namespace Enable_Tool_NG
                             try
                             {
                                 // All-zero reference frame, matching what GetResponse yields when
-                                // nothing ever arrived.
+                                // no reply arrived.
                                 var dummy = new byte[10];
                                 // A bad address format is only logged; the read is still sent.
                                 if (!Regex.IsMatch(simpleVariableForReading.Address, @"^0x([0-9a-fA-F]{4}|[0-9a-fA-F]{8})"))

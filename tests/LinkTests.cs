@@ -156,7 +156,6 @@ namespace Enable_Tool_NG.Tests
                 Load("7351003", _unit);
                 Func<string, double> read = _reply =>
                 {
-                    TestData.SetConnectionState(States.STATE_APP_MODE);
                     Reply(_reply);
                     return EcuReadWrite.SafeReadFromEcu("APP_C_Speed");
                 };
@@ -168,6 +167,36 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal(255, Var("APP_C_Speed").RawValue);
                 // and gives the transfer slot back: the next read goes through at once
                 Assert.Equal(30, read("02002C01000042232CED"), 6);
+                // no reply: the previous one is not taken as the value of the next variable
+                double boost = Var("APP_XC_Boost").RawValue;
+                TestData.SetConnectionState(States.STATE_APP_MODE);
+                Assert.True(double.IsNaN(EcuReadWrite.SafeReadFromEcu("APP_XC_Boost")));
+                Assert.Equal(boost, Var("APP_XC_Boost").RawValue);
+
+                // two threads asking for the transfer slot at once never both get it
+                Type slot = typeof(EcuReadWrite).GetNestedType("TransmissionSlot", BindingFlags.NonPublic);
+                Func<string, int, bool> get = (Func<string, int, bool>)Delegate.CreateDelegate(typeof(Func<string, int, bool>), slot.GetMethod("GetManualTransmissionSlot", BindingFlags.NonPublic | BindingFlags.Static));
+                Action<string, int> release = (Action<string, int>)Delegate.CreateDelegate(typeof(Action<string, int>), slot.GetMethod("ReleaseManualTransmissionSlot", BindingFlags.NonPublic | BindingFlags.Static));
+                int inside = 0, both = 0;
+                System.Threading.Barrier start = new System.Threading.Barrier(2);
+                System.Threading.ThreadStart transfers = () =>
+                {
+                    start.SignalAndWait();
+                    for (int i = 0; i < 500000; i++)
+                    {
+                        if (get("", 0))
+                        {
+                            both += System.Threading.Interlocked.Increment(ref inside) > 1 ? 1 : 0;
+                            System.Threading.Interlocked.Decrement(ref inside);
+                            release("", 0);
+                        }
+                    }
+                };
+                System.Threading.Thread other = new System.Threading.Thread(transfers);
+                other.Start();
+                transfers();
+                other.Join();
+                Assert.Equal(0, both);
 
                 // the software version: the first byte must be 0, the CRC right and the number longer than one digit
                 Func<string, string> version = _reply =>
@@ -644,11 +673,19 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
-        /// Puts a reply frame into the receive buffer, as the serial port's handler does
+        /// Answers the next request in app mode as the serial port's handler does: once the request
+        /// has gone out (here it fails at the missing port, which marks the link lost), the frame
+        /// goes into the receive buffer and the read counts as complete
         /// </summary>
         private static void Reply(string _frame)
         {
-            _receiveBufferField.SetValue(null, HexCommand.HexStringToByteArray(_frame));
+            TestData.SetConnectionState(States.STATE_APP_MODE);
+            new System.Threading.Thread(() =>
+            {
+                System.Threading.SpinWait.SpinUntil(() => ConnectionManager.GetConnectionStatus() != States.STATE_APP_MODE, 5000);
+                _receiveBufferField.SetValue(null, HexCommand.HexStringToByteArray(_frame));
+                typeof(EcuReadWrite).GetField("_readCompleted", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, true);
+            }) { IsBackground = true }.Start();
         }
 
         private static readonly FieldInfo _receiveBufferField = typeof(EcuReadWrite).GetField("_ecuResponceArray", BindingFlags.NonPublic | BindingFlags.Static);
