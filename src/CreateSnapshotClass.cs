@@ -22,8 +22,8 @@ namespace Enable_Tool_NG
         /// <returns>True if file was created, false otherwise.</returns>
         internal static bool CreateSnapshot(string _filePath)
         {
-            // Set to true only after encryption succeeds. Every exception is caught below, so a
-            // failure reaches the caller only as false.
+            // Set to true only after encryption succeeds. Every exception is caught and logged
+            // below, so a failure reaches the caller only as false.
             bool _result = false;
             try
             {
@@ -82,10 +82,8 @@ namespace Enable_Tool_NG
                     // is not excluded is written exactly once.
                     foreach (Variable variable in tmpSet)
                     {
-                        if ((variable.Name.Contains("_C_") && !variable.Name.Contains("_M_")
-                             && !variable.Name.Contains("_MEM_"))
-                            || ConnectionManager.GetConnectionStatus()
-                            != ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
+                        if (variable.Name.Contains("_C_") && !variable.Name.Contains("_M_")
+                            && !variable.Name.Contains("_MEM_"))
                         {
                             continue;
                         }
@@ -152,11 +150,13 @@ namespace Enable_Tool_NG
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
                 // Any exception during building or writing removes the target file so that no
                 // partial snapshot remains. If the delete itself fails, that failure is only
                 // logged.
+                WriteDebug.UserMessage(Properties.Resources.str_Snapshot_NOT_created);
+                WriteDebug.DeveloperMessage("Catching in CreatSnapshot(): " + ex);
                 try
                 {
                     if (File.Exists(_filePath))

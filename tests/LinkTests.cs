@@ -498,6 +498,22 @@ namespace Enable_Tool_NG.Tests
                     body.Skip(footer + 1).Select(_line => _line.Split('=')[0]).OrderBy(_n => _n));
                 Assert.Contains("APP_C_Speed=25.5;% [km/h];Speed limit;0;100", body);
                 Assert.Contains("APP_M_Current=-12.3;% [A];Motor current;-300;300", body);
+
+                // the unit lost during the second pass (an outdated value finds no reply): no snapshot
+                Var("APP_XC_Boost").LastUpdateTime = DateTime.MinValue;
+                TestData.SetConnectionState(States.STATE_APP_MODE);
+                string lost = Path.Combine(directory.Path, "lost.p");
+                Ui.Run(() =>
+                {
+                    using (dialogs = new Dialogs())
+                    using (new SignatureDialog(true, "12", "7", "3", "201", "202", "203", "204"))
+                    {
+                        created = CreateSnapshotClass.CreateSnapshot(lost);
+                    }
+                });
+                Assert.False(created);
+                Assert.False(File.Exists(lost));
+                Assert.Equal(new[] { Resources.str_The_ECU_was_disconnected_during }, dialogs.Messages);
             }
         }
 
