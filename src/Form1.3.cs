@@ -40,7 +40,7 @@ namespace Enable_Tool_NG
 
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                Program.UserWorkingDirectory = openFileDialog1.FileName;
+                Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog1.FileName);
               
                 EncryptedFileLocationText.Text = openFileDialog1.FileName;
                 string[] loadedFile = DecryptFile.DecryptPFile(openFileDialog1.FileName);
@@ -125,6 +125,8 @@ namespace Enable_Tool_NG
                     continue;
 
                 int loc = splitLine1.LastIndexOf("=", StringComparison.Ordinal);
+                if (loc < 0)
+                    continue;
                 string loadedVariableName = splitLine1.Substring(0, loc);
                 string loadedVariableValue = splitLine1.Substring(loc + 1, splitLine1.Length - 1 - loc);
 

@@ -200,6 +200,15 @@ namespace Enable_Tool_NG.Tests
                         Assert.Equal(new[] { Resources.str_This_snapshot_does_not_match_your }, dialogs.Messages);
                         Assert.Equal(new[] { Resources.str_Nope }, dialogs.Titles);
                         Assert.Equal(new[] { "APP_C_Gain=/", "APP_C_Limit=/", "APP_C_Speed=/" }, rows());
+
+                        // a line without a name: the snapshot counts as unsigned and its project is still checked
+                        string noName = Path.Combine(directory.Path, "noname.p");
+                        EncryptFile.EncryptPFileFromString(string.Join("\n", DecryptFile.DecryptPFile(snapshot("plain.p", "10", "25", 1))) + "\nA note;", noName);
+                        using (new FileDialogs(noName))
+                        {
+                            Click(form, "btnDseReleaseRight");
+                        }
+                        Assert.Equal(new[] { Resources.str_This_snapshot_does_not_match_your, Resources.str_This_snapshot_was_not_signed_properly }, dialogs.Messages);
                     }
                 });
             }
