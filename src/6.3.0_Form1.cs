@@ -650,7 +650,7 @@ namespace Enable_Tool_NG
           // When several files are selected, only FileName, the first selection, is read.
           if (dlg.ShowDialog() == DialogResult.OK)
           {
-            Program.UserWorkingDirectory = dlg.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(dlg.FileName);
             EncryptedFileLocationText.Text = dlg.FileName;
             // The decrypted file comes back as an array of lines, which both checks below read.
             string[] data = DecryptFile.DecryptPFile(dlg.FileName);

@@ -143,12 +143,11 @@ namespace Enable_Tool_NG
                 openFileDialog.InitialDirectory = Program.UserWorkingDirectory;
                 openFileDialog.Filter = Resources.str_Snaphot_files;
                 openFileDialog.FilterIndex = 1;
-                // Several files can be picked, but FileName returns only the first selected one,
-                // and only that one is written.
-                openFileDialog.Multiselect = true;
+                // One snapshot is written at a time.
+                openFileDialog.Multiselect = false;
                 if (openFileDialog.ShowDialog() == DialogResult.OK)
                 {
-                    Program.UserWorkingDirectory = openFileDialog.FileName;
+                    Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog.FileName);
                     WriteSnapshot.RewriteAllVariablesFromSnapShot(openFileDialog.FileName, true);
                 }
             }

@@ -57,8 +57,7 @@ namespace Enable_Tool_NG
 
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                // The file path, not its folder, is stored as the working directory.
-                Program.UserWorkingDirectory = dialog.FileName;
+                Program.UserWorkingDirectory = Path.GetDirectoryName(dialog.FileName);
                 LabelBmsUpdateFirmware.Text = dialog.FileName;
             }
         }
@@ -78,7 +77,7 @@ namespace Enable_Tool_NG
 
             if (dialog.ShowDialog() == DialogResult.OK)
             {
-                Program.UserWorkingDirectory = dialog.FileName;
+                Program.UserWorkingDirectory = Path.GetDirectoryName(dialog.FileName);
                 LabelBmsUpdateSnapshot.Text = dialog.FileName;
             }
         }
