@@ -131,11 +131,11 @@ namespace Enable_Tool_NG
                             if (Variables.WriteAccessDeniedList.Contains(variableName)) { continue; }
                             double floatValue = Double.NaN;
                             // A comma is accepted as the decimal sign, so "1,5" parses as 1.5. A
-                            // parse failure only records an error; floatValue becomes 0 and the
-                            // write still goes ahead with that value.
+                            // value that does not parse is recorded as an error and not written.
                             if (!Double.TryParse(variableValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
                             {
                                 stringBuilder01.AppendLine(Properties.Resources.str_invalid_value_entered + variableName);
+                                continue;
                             }
 
                             // Safe BSW dataset IDs for later process monitoring

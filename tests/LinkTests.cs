@@ -575,7 +575,8 @@ namespace Enable_Tool_NG.Tests
             {
                 Load("7351011", _unit);
                 ReadUnit();
-                string path = WriteSnapshotFile(Path.Combine(directory.Path, "unit.p"), _signatureLines.Concat(_snapshotLines));
+                // a value that is no number is not written
+                string path = WriteSnapshotFile(Path.Combine(directory.Path, "unit.p"), _signatureLines.Concat(_snapshotLines).Concat(new[] { "APP_C_Gain=half;% [-];Gain;0;1" }));
                 List<string> plain = null;
                 List<string> all = null;
                 Dialogs dialogs = null;
@@ -604,6 +605,7 @@ namespace Enable_Tool_NG.Tests
                 // every write ends at the missing port here: the unit is reset and the user told
                 Assert.Equal(new[] { Resources.str_Your_snapshot_could_not_be_store_You, Resources.str_Your_snapshot_could_not_be_store_You }, dialogs.Messages);
                 Assert.Contains(Resources.str_Resetting_the_ECU, Program.DebugString);
+                Assert.Contains(Resources.str_invalid_value_entered + "APP_C_Gain", Program.DebugString);
             }
         }
 
