@@ -66,7 +66,7 @@ namespace Enable_Tool_NG
                     variableToAdd.LongIdentifier = Convert.ToString(node.InnerText);
                     try {
                         variableToAdd.Scaling = 1;
-                        variableToAdd.RawValue = Convert.ToDouble(node.InnerText);
+                        variableToAdd.RawValue = Convert.ToDouble(node.InnerText, CultureInfo.InvariantCulture);
                     }
                     catch {
                         // Any inner text that is not a number keeps its text in LongIdentifier,

@@ -126,14 +126,19 @@ namespace Enable_Tool_NG
                                 EoLInfoCyclic("ECU wird gerade programmiert");
                                 break;
 
-                            // These states mean the ECU has left update mode and is restarting.
-                            // Licensing waits in WRITE_LICENSE until app mode returns.
+                            // After the flash, which started the test timer above, these states
+                            // mean the ECU has left update mode and is restarting. Licensing waits
+                            // in WRITE_LICENSE until app mode returns. Before it the ECU is still
+                            // booting, and app mode is awaited to send it into update mode.
                             case ConnectionManager.ConnectionManagerStates.STATE_CONNECTED:
                             case ConnectionManager.ConnectionManagerStates.STATE_BEFORE_APP_MODE:
                             case ConnectionManager.ConnectionManagerStates.STATE_PREPARE_GUI_WILL_APPEAR:
                             case ConnectionManager.ConnectionManagerStates.STATE_DFU_MODE_LEAVE:
-                                EoLInfoCyclic("ECU startet nach dem Update neu");
-                                _eolTestStatus = EolTestStates.WRITE_LICENSE;
+                                if (_stopwatchEolTestTimer.IsRunning)
+                                {
+                                    EoLInfoCyclic("ECU startet nach dem Update neu");
+                                    _eolTestStatus = EolTestStates.WRITE_LICENSE;
+                                }
                                 break;
 
                             case ConnectionManager.ConnectionManagerStates.ERROR_STATE:
@@ -462,8 +467,8 @@ namespace Enable_Tool_NG
                     var parameterName = eolConfigVariable.Name.Replace("EOL_STATIC_CheckRangeKeepNegativeResult_", "");
                     var currentTestResult = GetCurrentResult(parameterName, "CheckRangeKeepNegativeResult"); //Get Current result
 
-                    var minValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[0]);
-                    var maxValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[1]);
+                    var minValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[0], CultureInfo.InvariantCulture);
+                    var maxValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[1], CultureInfo.InvariantCulture);
 
 
                     var compareResult = EOL_Compare_Range(parameterName, minValue, maxValue, currentTestResult, "KeepNegativeResult");
@@ -481,8 +486,8 @@ namespace Enable_Tool_NG
                     var parameterName = eolConfigVariable.Name.Replace("EOL_STATIC_CheckRangeKeepPositiveResult_", "");
                     var currentTestResult = GetCurrentResult(parameterName, "CheckRangeKeepPositiveResult"); //Get Current result
 
-                    var minValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[0]);
-                    var maxValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[1]);
+                    var minValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[0], CultureInfo.InvariantCulture);
+                    var maxValue = Convert.ToDouble(eolConfigVariable.LongIdentifier.Split(';')[1], CultureInfo.InvariantCulture);
 
 
                     var compareResult = EOL_Compare_Range(parameterName, minValue, maxValue, currentTestResult, "KeepPositiveResult");
@@ -700,10 +705,8 @@ namespace Enable_Tool_NG
                 if (eolConfigVariable.Name.Contains("EOL_OTP_WRITE_"))
                 {
                     var parameterName = eolConfigVariable.Name.Replace("EOL_OTP_WRITE_", "");
-                    // Reads its value by the stripped parameter name. The first config entry whose
-                    // name contains that name supplies the value, and that may be the
-                    // EOL_OTP_WRITE_ entry itself.
-                    var parameterValue = EolGetTestConfigValue(parameterName, _eolConfigVariables);
+                    // The entry's own value is written to the parameter with the prefix stripped.
+                    var parameterValue = eolConfigVariable.RawValue;
                     if (Variables.SafeWriteToEcu(parameterName, parameterValue) && allWritesSuccessfull)
                     {
                         allWritesSuccessfull = true;

@@ -778,7 +778,8 @@ namespace Enable_Tool_NG.Tests
                 + "<EOL_STATIC_CompareKeepPositiveResult_APP_C_Speed>12</EOL_STATIC_CompareKeepPositiveResult_APP_C_Speed>"
                 + "<EOL_STATIC_CheckAboveKeepPositiveResult_CM_Voltage>40</EOL_STATIC_CheckAboveKeepPositiveResult_CM_Voltage>"
                 + "<EOL_STATIC_CheckBelowKeepNegativeResult_TEMP_Motor>80</EOL_STATIC_CheckBelowKeepNegativeResult_TEMP_Motor>"
-                + "<EOL_STATIC_CheckRangeKeepPositiveResult_BCF_Current>11.5;14.5</EOL_STATIC_CheckRangeKeepPositiveResult_BCF_Current></EOL_TESTCONFIG>",
+                + "<EOL_STATIC_CheckRangeKeepPositiveResult_BCF_Current>11.5;14.5</EOL_STATIC_CheckRangeKeepPositiveResult_BCF_Current>"
+                + "<EOL_OTP_WRITE_BCF_Current>13</EOL_OTP_WRITE_BCF_Current><EOL_OTP_READ_SM_State>2.5</EOL_OTP_READ_SM_State></EOL_TESTCONFIG>",
                 "EOL_Testconfig_MC.xml");
         }
 
@@ -838,6 +839,8 @@ namespace Enable_Tool_NG.Tests
                 File.Delete(CryptoDb.GetString("DFUFilePath"));
                 foreach (Tuple<States, string, string> step in new[]
                 {
+                    // a unit still booting is not taken for one restarting after the flash
+                    Tuple.Create(States.STATE_BEFORE_APP_MODE, "ECU software muss aktualisiert werden", "BOOTLOADER"),
                     Tuple.Create(States.STATE_APP_MODE, "Sende ECU in den Update-Modus", "BOOTLOADER"),
                     Tuple.Create(States.STATE_DFU_MODE_WRITING, "ECU wird gerade programmiert", "BOOTLOADER"),
                     Tuple.Create(States.STATE_DFU_MODE_LEAVE, "ECU startet nach dem Update neu", "WRITE_LICENSE")
@@ -856,6 +859,8 @@ namespace Enable_Tool_NG.Tests
         {
             RunConnected(EolVariables, (_form, _dialogs) =>
             {
+                // a station whose culture writes decimal commas reads the configuration's decimal points
+                Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
                 WriteEolFiles();
                 Set(_form, "_eolTestConfigNameWithPath", Path.GetFullPath("EOL_Testconfig_MC.xml"));
                 Assert.True((bool)TestData.Call(_form, "EolLoadTestconfigXml"));
@@ -878,6 +883,15 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal("FAILED", test());
                 Assert.Equal("2:Pass 11:Pass 41:Pass 20:Fail 14.5:Pass", results());
                 Assert.StartsWith("TEMP_Motor ", (string)Value(_form, "_testFailureInfo"));
+
+                // the OTP register gets its own entry's value, not that of the range check before it
+                TestData.Call(_form, "EOL_Write_OTP");
+                Assert.Contains(TestData.ReachedPort, Program.DebugString);
+                Assert.DoesNotContain("_valueToWrite is NaN", Program.DebugString);
+                // and is read back below its entry's value
+                Assert.True((bool)TestData.Call(_form, "EOL_Check_OTP"));
+                TestData.SetRead("SM_State", 3);
+                Assert.False((bool)TestData.Call(_form, "EOL_Check_OTP"));
             });
         }
 
