@@ -233,10 +233,11 @@ namespace Enable_Tool_NG
 
             string strMatch = SessionSetup.getCurrentUserOemId() + "-" + SessionSetup.getCurrentUserClientId();
 
-            // The match text is "<OEM id>-<client id>". For example, OEM 12 and client 7 give
-            // "12-7", which is accepted wherever the stored project ID contains that text. It
-            // always holds a "-", so an empty project ID never matches.
-            if (str.Contains(strMatch))
+            // The match text is "<OEM id>-<client id>-". For example, OEM 12 and client 7 give
+            // "12-7-", which is accepted only where the stored project ID starts with that text,
+            // so "12-7-3" matches and "112-7-3" or "5-12-7-3" do not. An empty project ID never
+            // matches.
+            if (str.StartsWith(strMatch + "-"))
             {
                 return true;
             }
@@ -259,7 +260,7 @@ namespace Enable_Tool_NG
                 // after a serial has been accepted here.
                 richTextBoxServiceRequest.ReadOnly = false;
                 richTextBoxServiceRequest.BackColor = Color.White;
-                _serviceRequestHwId = textBoxSerialNumber.Text;
+                _serviceRequestHwId = textBoxSerialNumber.Text.Trim();
 
 
                 LoadServiceHistroy();
@@ -269,6 +270,8 @@ namespace Enable_Tool_NG
             }
             else
             {
+                richTextBoxServiceRequest.ReadOnly = true;
+                button_ServiceRequestSubmit.Enabled = false;
                 richTextBoxServiceRequest.Text = Properties.Resources.str_Access_denied;
             }
         }
@@ -395,6 +398,7 @@ namespace Enable_Tool_NG
             // 
             // button_ServiceRequestSubmit
             // 
+            this.button_ServiceRequestSubmit.Enabled = false;
             this.button_ServiceRequestSubmit.Location = new System.Drawing.Point(24, 602);
             this.button_ServiceRequestSubmit.Margin = new System.Windows.Forms.Padding(4);
             this.button_ServiceRequestSubmit.Name = "button_ServiceRequestSubmit";

@@ -172,7 +172,8 @@ namespace Enable_Tool_NG.Tests
                     AddUser();
                     // two snapshots of the allowed unit: the statistics come from the one with the longer power-on time
                     Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, APP_Disp_Total_Distance, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)", allowed, "12-7-3", "20", "1000", "10", "900");
-                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID) VALUES (@p0, @p1)", foreign, "5-1-3");
+                    // another customer's project id that holds the user's "12-7"
+                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, @p1, @p2)", foreign, "112-7-3", "5");
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", allowed, "earlier entry");
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", foreign, "foreign entry");
                     TestData.SelectVariablesConfig(TestData.WriteVariablesConfig("PE_VARIABLES_CONFIG.xml", 1, "100", "Motor controller", "Log:"));
@@ -186,6 +187,7 @@ namespace Enable_Tool_NG.Tests
                             MetroFramework.Controls.MetroTextBox serial = TestData.Get<MetroFramework.Controls.MetroTextBox>(ticket, "textBoxSerialNumber");
                             RichTextBox history = TestData.Get<RichTextBox>(ticket, "richTextBoxServiceHistory");
                             RichTextBox request = TestData.Get<RichTextBox>(ticket, "richTextBoxServiceRequest");
+                            Assert.False(TestData.Get<Button>(ticket, "button_ServiceRequestSubmit").Enabled);
 
                             serial.Text = foreign;
                             TestData.Call(ticket, "buttonChangeSerialNumber_Click", null, EventArgs.Empty);
@@ -193,7 +195,8 @@ namespace Enable_Tool_NG.Tests
                             Assert.Equal("", history.Text);
                             Assert.True(request.ReadOnly);
 
-                            serial.Text = allowed;
+                            // the serial as typed, with spaces around it
+                            serial.Text = " " + allowed + " ";
                             TestData.Call(ticket, "buttonChangeSerialNumber_Click", null, EventArgs.Empty);
                             Assert.Equal("earlier entry\n", history.Text);
                             Assert.StartsWith(Resources.str_ODO + " 20\n" + Resources.str_Time_power_on1 + " 1000\n", TestData.Get<RichTextBox>(ticket, "richTextBoxStatisticalData").Text);
