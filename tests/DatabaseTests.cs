@@ -148,6 +148,10 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal("1", Sql("SELECT CAST(COUNT(*) AS CHAR) FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
                 Assert.Equal("Grace", Sql("SELECT userName FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
                 Assert.Equal("O'Brien `&` Sons; DROP", Sql("SELECT userCompany FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
+                // threads that read at the same time take turns on the one connection
+                string[] reads = new string[40];
+                System.Threading.Tasks.Parallel.For(0, reads.Length, _i => reads[_i] = SqlGeneralServices.GetColumnValue("ET_Licenses", "License_Request", "userName", "hostHddId", hddId));
+                Assert.All(reads, _read => Assert.Equal("Grace", _read));
                 // a column the table does not have is an error, not a new column
                 Assert.False(SqlGeneralServices.UpdateColumnValue("ET_Licenses", "License_Request", "userName`; DROP TABLE License_Request; --", "x", "hostHddId", hddId));
                 Assert.Equal("1", Sql("SELECT CAST(COUNT(*) AS CHAR) FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));

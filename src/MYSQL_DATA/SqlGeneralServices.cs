@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
+using System.Threading;
 using MySql.Data.MySqlClient;
 
 namespace Enable_Tool_NG.MYSQL_DATA
@@ -17,9 +18,15 @@ namespace Enable_Tool_NG.MYSQL_DATA
         private static volatile MySqlConnection _mySqlConnection = new MySqlConnection();
         private static volatile DataTransmissionSlotStates _manualTransmissionSlotState = DataTransmissionSlotStates.STATE_IDLE;
         private static volatile Queue<string> _transmissionQueue = new Queue<string>();
+        private static readonly object _databaseAccessLock = new object();
 
+        /// <summary>
+        /// Waits until no other thread uses the shared connection; each call is followed by a
+        /// ReleaseDatabaseAccessSema on the same thread
+        /// </summary>
         private static bool GetDatabaseAccessSema(String _caller)
         {
+            Monitor.Enter(_databaseAccessLock);
             Debug.WriteLine("\nGetAccess command from " + _caller);
             Debug.WriteLine("Current State: " + _transmissionQueue.Count + " in Line");
 
@@ -82,6 +89,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
                     Debug.WriteLine("not in line..." + _transmissionQueue.Peek() + " is the first...failed\n");
                 }
             }
+            Monitor.Exit(_databaseAccessLock);
         }
 
         private static bool OpenSqlConnection(String _databaseName)
