@@ -122,7 +122,7 @@ namespace Enable_Tool_NG
                                             Variables.SafeWriteToEcu(var.Name, var.RawValue);
                                         }
                                         // Command 1 makes the written values persistent on the
-                                        // unit; command 2 below does not call this.
+                                        // unit; command 2 below does the same.
                                         Variables.StoreParameters();
                                         Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + " " + sommandDescription + " " +
                                             Enable_Tool_NG.Properties.Resources.str_Special_service_job_finished, Enable_Tool_NG.Properties.Resources.str_Done, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
@@ -170,6 +170,7 @@ namespace Enable_Tool_NG
                                         // copied into PROD_M_Prod_Immo; 5000 is the same second
                                         // argument every database read here passes.
                                         Variables.SafeWriteToEcu("PROD_M_Prod_Immo", Variables.GetDoubleFromDb("PROD_C_LIC_ID", 5000));
+                                        Variables.StoreParameters();
                                         Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + sommandDescription + " " + Enable_Tool_NG.Properties.Resources.str_Special_service_job_finished, Enable_Tool_NG.Properties.Resources.str_Done, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 
                                         WriteDebug.UserMessage(Enable_Tool_NG.Properties.Resources.str_Special_service_job + sommandDescription + Enable_Tool_NG.Properties.Resources.str_okay_Storing_parameters);

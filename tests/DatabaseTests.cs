@@ -237,7 +237,7 @@ namespace Enable_Tool_NG.Tests
                 {
                     AddUser();
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log, Control_Command, Command_Description) VALUES (@p0, @p1, @p2, @p3)", hwId, "earlier entry", "1", "Write VIN");
-                    ConnectUnit("PROD_M_HW_ID1=1", "PROD_M_HW_ID2=2", "PROD_M_HW_ID3=3", "PROD_M_HW_ID4=9201");
+                    ConnectUnit("PROD_M_HW_ID1=1", "PROD_M_HW_ID2=2", "PROD_M_HW_ID3=3", "PROD_M_HW_ID4=9201", "EEPROM_Do_Store=0");
 
                     Ui.Run(() =>
                     {
@@ -249,11 +249,18 @@ namespace Enable_Tool_NG.Tests
                             Assert.True(Services.RunServiceJob("PE"));
                             Assert.Equal(Resources.str_Nothing_to_do_here, dialogs.Titles.Last());
                             Assert.Equal(3, dialogs.Titles.Count);
+
+                            // command 2 stores what it wrote as well
+                            Sql("UPDATE ET_Snapshots.PE_Service SET Control_Command = @p1 WHERE HW_ID = @p0", hwId, "2");
+                            Program.DebugString = "";
+                            Assert.True(Services.RunServiceJob("PE"));
+                            Assert.Equal(Resources.str_Done, dialogs.Titles.Last());
+                            Assert.Contains(TestData.ReachedPort, Program.DebugString);
                         }
                     });
 
                     Assert.Equal("0", Sql("SELECT Control_Command FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
-                    Assert.Matches(@"^\*+\n\d\d-\d\d-\d\d \d\d:\d\d:\d\d by Lovelace Ada:\nRunning special job: Write VIN\nearlier entry$", (string)Sql("SELECT Service_History_Log FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
+                    Assert.Matches(@"^(\*+\n\d\d-\d\d-\d\d \d\d:\d\d:\d\d by Lovelace Ada:\nRunning special job: Write VIN\n){2}earlier entry$", (string)Sql("SELECT Service_History_Log FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
                 }
                 finally
                 {
