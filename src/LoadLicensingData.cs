@@ -226,7 +226,7 @@ namespace Enable_Tool_NG
         }
         /// <summary>
         /// Writes the reviewed production values back to the unit, again only in application mode.
-        /// Null fields are skipped, so only values taken from the page are sent.
+        /// Null fields, and empty dates, are skipped, so only values taken from the page are sent.
         /// </summary>
         internal static void WriteProductionDataToController(ProductionData _productionData)
         {
@@ -235,7 +235,7 @@ namespace Enable_Tool_NG
             {
                 return;
             }
-            if (_productionData.ProdYear != null)
+            if (!String.IsNullOrEmpty(_productionData.ProdYear))
             {
                  // Double.Parse uses the current culture and throws on non-numeric text. Writes
                  // run in order, so an exception here stops every later field from being written,
@@ -244,12 +244,12 @@ namespace Enable_Tool_NG
              
             }
 
-            if (_productionData.ProdMonth != null)
+            if (!String.IsNullOrEmpty(_productionData.ProdMonth))
             {
                  Variables.SafeWriteToEcu("PROD_M_Prod_Month", Double.Parse(_productionData.ProdMonth));
             }
 
-            if (_productionData.ProdDay != null)
+            if (!String.IsNullOrEmpty(_productionData.ProdDay))
             {
                  Variables.SafeWriteToEcu("PROD_M_Prod_Day", Double.Parse(_productionData.ProdDay));
             }
@@ -303,10 +303,10 @@ namespace Enable_Tool_NG
             string _productId = _webBrowser1.Document.GetElementById("newProjectID").InnerText;
             {
                 Int32 _project;
-                // Any non-empty text is kept whether it parses or not, because the left side of ||
-                // already passes. Empty text fails both tests and leaves the property null. For
-                // example, "12" and "AB" are both kept, and "" becomes null.
-                if ((_productId.Length > 0) || Int32.TryParse(_productId, out _project))
+                // Only text that parses as a whole number is kept; anything else leaves the
+                // property null, so it is not written. For example, "12" is kept, while "AB" and
+                // "" become null.
+                if ((_productId.Length > 0) && Int32.TryParse(_productId, out _project))
                 {
                     productionData.ProjectId = _productId;
                 }
@@ -315,7 +315,7 @@ namespace Enable_Tool_NG
             string variantId = _webBrowser1.Document.GetElementById("newVariantID").InnerText;
             {
                 Int32 _variant;
-                if ((variantId.Length > 0) || Int32.TryParse(variantId, out _variant))
+                if ((variantId.Length > 0) && Int32.TryParse(variantId, out _variant))
                 {
                     productionData.VariantId = variantId;
                 }
@@ -324,7 +324,7 @@ namespace Enable_Tool_NG
             string prodInfo2 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").InnerText;
             {
                 Int32 _prodId;
-                if ((prodInfo2.Length > 0) || Int32.TryParse(prodInfo2, out _prodId))
+                if ((prodInfo2.Length > 0) && Int32.TryParse(prodInfo2, out _prodId))
                 {
                     productionData.ProdInfo4 = prodInfo2;
                 }
@@ -334,7 +334,7 @@ namespace Enable_Tool_NG
             
             {
                 int _prodId;
-                if ((prodInfo3.Length > 0) || int.TryParse(prodInfo3, out _prodId))
+                if ((prodInfo3.Length > 0) && int.TryParse(prodInfo3, out _prodId))
                 {
                     productionData.ProdInfo5 = prodInfo3;
                 }
@@ -343,7 +343,7 @@ namespace Enable_Tool_NG
             string hwMagicCode = _webBrowser1.Document.GetElementById("newHW_Magic_Code").InnerText;
             {
                 Int32 _prodId;
-                if ((hwMagicCode.Length > 0) || Int32.TryParse(hwMagicCode, out _prodId))
+                if ((hwMagicCode.Length > 0) && Int32.TryParse(hwMagicCode, out _prodId))
                 {
                     productionData.HwMagicCode = hwMagicCode;
                 }
@@ -365,9 +365,9 @@ namespace Enable_Tool_NG
             string _productId = _webBrowser1.Document.GetElementById("newProjectID").GetAttribute("value");
             {
                 Int32 _project;
-                // Here too, only an empty value leaves the property null, and non-numeric text
-                // passes through to the unit write.
-                if ((_productId.Length > 0) || Int32.TryParse(_productId, out _project))
+                // Here too, empty or non-numeric text leaves the property null and is not
+                // written to the unit.
+                if ((_productId.Length > 0) && Int32.TryParse(_productId, out _project))
                 {
                     productionData.ProjectId = _productId;
                 }
@@ -376,7 +376,7 @@ namespace Enable_Tool_NG
             string variantId = _webBrowser1.Document.GetElementById("newVariantID").GetAttribute("value");
             {
                 Int32 _variant;
-                if ((variantId.Length > 0) || Int32.TryParse(variantId, out _variant))
+                if ((variantId.Length > 0) && Int32.TryParse(variantId, out _variant))
                 {
                     productionData.VariantId = variantId;
                 }
@@ -385,7 +385,7 @@ namespace Enable_Tool_NG
             string prodInfo2 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").GetAttribute("value");
             {
                 Int32 _prodId;
-                if ((prodInfo2.Length > 0) || Int32.TryParse(prodInfo2, out _prodId))
+                if ((prodInfo2.Length > 0) && Int32.TryParse(prodInfo2, out _prodId))
                 {
                     productionData.ProdInfo4 = prodInfo2;
                 }
@@ -395,7 +395,7 @@ namespace Enable_Tool_NG
             
             {
                 int _prodId;
-                if ((prodInfo3.Length > 0) || int.TryParse(prodInfo3, out _prodId))
+                if ((prodInfo3.Length > 0) && int.TryParse(prodInfo3, out _prodId))
                 {
                     productionData.ProdInfo5 = prodInfo3;
                 }
@@ -404,7 +404,7 @@ namespace Enable_Tool_NG
             string hwMagicCode = _webBrowser1.Document.GetElementById("newHW_Magic_Code").GetAttribute("value");
             {
                 Int32 _prodId;
-                if ((hwMagicCode.Length > 0) || Int32.TryParse(hwMagicCode, out _prodId))
+                if ((hwMagicCode.Length > 0) && Int32.TryParse(hwMagicCode, out _prodId))
                 {
                     productionData.HwMagicCode = hwMagicCode;
                 }

@@ -757,7 +757,7 @@ namespace Enable_Tool_NG.Tests
         }
 
         private static readonly string[] EolVariables = Describe("PROD_M_HW_ID1", "PROD_M_HW_ID2", "PROD_M_HW_ID3", "PROD_M_HW_ID4", "PROD_M_BSW_Ver_Release",
-            "SM_State", "APP_C_Speed", "CM_Voltage", "TEMP_Motor", "BCF_Current|Current|0.5");
+            "SM_State", "APP_C_Speed", "CM_Voltage", "TEMP_Motor", "BCF_Current|Current|0.5", "PROD_M_Prod_Month");
 
         /// <summary>
         /// The EOL test's files in the working directory: firmware, snapshot, label logo and the
@@ -820,6 +820,11 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal("Starte Lizensierung", Control(_form, "Label_EOL_Hints").Text);
                 Assert.Contains("Licensing Manager: " + Resources.str_Could_not_connect_to_server, Program.DebugString);
                 Assert.Equal("WRITE_LICENSE", Value(_form, "_eolTestStatus").ToString());
+
+                // the portal page's values go to the unit; an empty date field is left out
+                Program.DebugString = "";
+                LoadLicensingData.WriteProductionDataToController(new ProductionData { ProdYear = "", ProdMonth = "5" });
+                Assert.Contains(TestData.ReachedPort, Program.DebugString);
             });
         }
 
