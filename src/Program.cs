@@ -177,12 +177,7 @@ namespace Enable_Tool_NG
                 if (Process.GetProcessesByName(Path.GetFileNameWithoutExtension(Assembly.GetEntryAssembly().Location)).Count() > 1)
                 {
                     Messagebox.AskQuestion(Resources.str_Another_Instance_Is_Running_Already, Resources.str_Unable_to_start, MessageBoxButtons.OK, MessageBoxIcon.Error);
-
-                    EndTask("Enable_Tool_NG");
-                    EndTask("Enable_Tool_NG_de");
-                    EndTask("Enable_Tool_NG_fr");
-                    EndTask("Enable_Tool_NG_es");
-                    EndTask("Enable_Tool_NG_en");
+                    return;
                 }
 
                 // Ensure that ET can start by deleting leftover updater and files (due to access rights in Windows 7)
