@@ -451,9 +451,11 @@ namespace Enable_Tool_NG
             // disable button initially          
             ButtonServiceTicket.Enabled = false;
 
-            Form createServiceTicket = new ServiceTicket();
-            createServiceTicket.BringToFront();
-            createServiceTicket.ShowDialog();
+            using (Form createServiceTicket = new ServiceTicket())
+            {
+                createServiceTicket.BringToFront();
+                createServiceTicket.ShowDialog();
+            }
 
             // enable button again          
             ButtonServiceTicket.Enabled = true;

@@ -70,13 +70,15 @@ namespace Enable_Tool_NG
                     smtpClient.Send(mail);
                     return true;
                 }
-                catch (Exception)
+                catch (Exception _ex)
                 {
+                    WriteDebug.DeveloperMessage("In eMail.send: " + _ex);
                     return false;
                 }
                 finally
                 {
                     mail.Dispose();
+                    smtpClient.Dispose();
                 }
             }
             catch (Exception _ex)
