@@ -148,6 +148,10 @@ namespace Enable_Tool_NG.Tests
                 Assert.Equal("1", Sql("SELECT CAST(COUNT(*) AS CHAR) FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
                 Assert.Equal("Grace", Sql("SELECT userName FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
                 Assert.Equal("O'Brien `&` Sons; DROP", Sql("SELECT userCompany FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
+                // threads that read at the same time take turns on the one connection
+                string[] reads = new string[40];
+                System.Threading.Tasks.Parallel.For(0, reads.Length, _i => reads[_i] = SqlGeneralServices.GetColumnValue("ET_Licenses", "License_Request", "userName", "hostHddId", hddId));
+                Assert.All(reads, _read => Assert.Equal("Grace", _read));
                 // a column the table does not have is an error, not a new column
                 Assert.False(SqlGeneralServices.UpdateColumnValue("ET_Licenses", "License_Request", "userName`; DROP TABLE License_Request; --", "x", "hostHddId", hddId));
                 Assert.Equal("1", Sql("SELECT CAST(COUNT(*) AS CHAR) FROM ET_Licenses.License_Request WHERE hostHddId = @p0", hddId));
@@ -172,7 +176,8 @@ namespace Enable_Tool_NG.Tests
                     AddUser();
                     // two snapshots of the allowed unit: the statistics come from the one with the longer power-on time
                     Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, APP_Disp_Total_Distance, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, @p1, @p2, @p3), (@p0, @p1, @p4, @p5)", allowed, "12-7-3", "20", "1000", "10", "900");
-                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID) VALUES (@p0, @p1)", foreign, "5-1-3");
+                    // another customer's project id that holds the user's "12-7"
+                    Sql("INSERT INTO ET_Snapshots.PE_LifeCycleData (HW_ID, OEM_Client_Project_ID, SYS_INFO_MEM_Time_PowerOn_Total) VALUES (@p0, @p1, @p2)", foreign, "112-7-3", "5");
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", allowed, "earlier entry");
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log) VALUES (@p0, @p1)", foreign, "foreign entry");
                     TestData.SelectVariablesConfig(TestData.WriteVariablesConfig("PE_VARIABLES_CONFIG.xml", 1, "100", "Motor controller", "Log:"));
@@ -186,6 +191,7 @@ namespace Enable_Tool_NG.Tests
                             MetroFramework.Controls.MetroTextBox serial = TestData.Get<MetroFramework.Controls.MetroTextBox>(ticket, "textBoxSerialNumber");
                             RichTextBox history = TestData.Get<RichTextBox>(ticket, "richTextBoxServiceHistory");
                             RichTextBox request = TestData.Get<RichTextBox>(ticket, "richTextBoxServiceRequest");
+                            Assert.False(TestData.Get<Button>(ticket, "button_ServiceRequestSubmit").Enabled);
 
                             serial.Text = foreign;
                             TestData.Call(ticket, "buttonChangeSerialNumber_Click", null, EventArgs.Empty);
@@ -193,7 +199,8 @@ namespace Enable_Tool_NG.Tests
                             Assert.Equal("", history.Text);
                             Assert.True(request.ReadOnly);
 
-                            serial.Text = allowed;
+                            // the serial as typed, with spaces around it
+                            serial.Text = " " + allowed + " ";
                             TestData.Call(ticket, "buttonChangeSerialNumber_Click", null, EventArgs.Empty);
                             Assert.Equal("earlier entry\n", history.Text);
                             Assert.StartsWith(Resources.str_ODO + " 20\n" + Resources.str_Time_power_on1 + " 1000\n", TestData.Get<RichTextBox>(ticket, "richTextBoxStatisticalData").Text);
@@ -230,7 +237,7 @@ namespace Enable_Tool_NG.Tests
                 {
                     AddUser();
                     Sql("INSERT INTO ET_Snapshots.PE_Service (HW_ID, Service_History_Log, Control_Command, Command_Description) VALUES (@p0, @p1, @p2, @p3)", hwId, "earlier entry", "1", "Write VIN");
-                    ConnectUnit("PROD_M_HW_ID1=1", "PROD_M_HW_ID2=2", "PROD_M_HW_ID3=3", "PROD_M_HW_ID4=9201");
+                    ConnectUnit("PROD_M_HW_ID1=1", "PROD_M_HW_ID2=2", "PROD_M_HW_ID3=3", "PROD_M_HW_ID4=9201", "EEPROM_Do_Store=0");
 
                     Ui.Run(() =>
                     {
@@ -242,11 +249,18 @@ namespace Enable_Tool_NG.Tests
                             Assert.True(Services.RunServiceJob("PE"));
                             Assert.Equal(Resources.str_Nothing_to_do_here, dialogs.Titles.Last());
                             Assert.Equal(3, dialogs.Titles.Count);
+
+                            // command 2 stores what it wrote as well
+                            Sql("UPDATE ET_Snapshots.PE_Service SET Control_Command = @p1 WHERE HW_ID = @p0", hwId, "2");
+                            Program.DebugString = "";
+                            Assert.True(Services.RunServiceJob("PE"));
+                            Assert.Equal(Resources.str_Done, dialogs.Titles.Last());
+                            Assert.Contains(TestData.ReachedPort, Program.DebugString);
                         }
                     });
 
                     Assert.Equal("0", Sql("SELECT Control_Command FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
-                    Assert.Matches(@"^\*+\n\d\d-\d\d-\d\d \d\d:\d\d:\d\d by Lovelace Ada:\nRunning special job: Write VIN\nearlier entry$", (string)Sql("SELECT Service_History_Log FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
+                    Assert.Matches(@"^(\*+\n\d\d-\d\d-\d\d \d\d:\d\d:\d\d by Lovelace Ada:\nRunning special job: Write VIN\n){2}earlier entry$", (string)Sql("SELECT Service_History_Log FROM ET_Snapshots.PE_Service WHERE HW_ID = @p0", hwId));
                 }
                 finally
                 {
