@@ -436,6 +436,7 @@ namespace Enable_Tool_NG.Tests
                 TestData.SetConnectionState(States.STATE_APP_MODE);
                 string path = Path.Combine(directory.Path, "unit.p");
                 bool created = false;
+                bool createdInMissingFolder = true;
                 Dialogs dialogs = null;
                 SignatureDialog signature = null;
                 Ui.Run(() =>
@@ -444,11 +445,14 @@ namespace Enable_Tool_NG.Tests
                     using (signature = new SignatureDialog(true, "12", "7", "3", "201", "202", "203", "204"))
                     {
                         created = CreateSnapshotClass.CreateSnapshot(path);
+                        // a file that cannot be written is no snapshot
+                        createdInMissingFolder = CreateSnapshotClass.CreateSnapshot(Path.Combine(directory.Path, "missing", "unit.p"));
                     }
                 });
 
                 Assert.True(created);
-                Assert.Equal(1, signature.Shown);
+                Assert.False(createdInMissingFolder);
+                Assert.Equal(2, signature.Shown);
                 Assert.Equal(new[] { Resources.str_Your_snapshot_was_stored }, dialogs.Messages);
                 Assert.DoesNotContain("APP_C_Speed", File.ReadAllText(path));
                 string[] lines = DecryptFile.DecryptPFile(path);

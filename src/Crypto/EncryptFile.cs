@@ -123,7 +123,8 @@ namespace Enable_Tool_NG.Crypto
             }
             catch (Exception)
             {
-
+                // A failed write reaches the caller, which reports it
+                throw;
             }
         }
 
