@@ -113,6 +113,7 @@ namespace Enable_Tool_NG.Crypto
                 }
                 StreamReader sr = new StreamReader(inputFile);
                 string[] linesArray = sr.ReadToEnd().Split(new string[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
+                sr.Close();
                 return linesArray;
             }
             catch (Exception ex)
@@ -191,6 +192,7 @@ namespace Enable_Tool_NG.Crypto
 
             MemoryStream memStream = new MemoryStream();
             FileInfo _file = new FileInfo(inputFile);
+            FileStream _fileToBeDecrypt = null;
 
             try
             {
@@ -215,7 +217,7 @@ namespace Enable_Tool_NG.Crypto
                 EalgorithmSpec.Key = key;
                 EalgorithmSpec.IV = iv;
 
-                FileStream _fileToBeDecrypt = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Delete);
+                _fileToBeDecrypt = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Delete);
 
                 var decryptor = EalgorithmSpec.CreateDecryptor(key, iv);
 
@@ -238,8 +240,10 @@ namespace Enable_Tool_NG.Crypto
                decryptStream.Close();
                 return pathTosave;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                _fileToBeDecrypt?.Close();
+                DeveloperMessage("Catching decryption error: \n" + ex.ToString());
             }
 
             return "";
