@@ -243,9 +243,9 @@ namespace Enable_Tool_NG
                 {
                     Program.UserWorkingDirectory = openFileDialog_.FileName;
                     bool wasEncrypted = false;
-                    // string.Equals compares ordinally, so the extension must match the resource
-                    // text in case as well. Any other extension is flashed as a plain file.
-                    if (Path.GetExtension(openFileDialog_.FileName).Equals(Resources.str_eef))
+                    // The extension is compared in any letter case. Any other extension is
+                    // flashed as a plain file.
+                    if (Path.GetExtension(openFileDialog_.FileName).Equals(Resources.str_eef, StringComparison.OrdinalIgnoreCase))
                     {
                         realFileToFlash = DecryptFile.DecryptEEFFile(openFileDialog_.FileName);
                         wasEncrypted = true;

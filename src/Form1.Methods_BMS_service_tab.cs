@@ -313,9 +313,9 @@ namespace Enable_Tool_NG
                         {
                             bool encryptedDfuFile = false;
                             string afterDfuFilePath;
-                            // Extension check is case-sensitive, so ".EEF" is handled as an
-                            // unencrypted file.
-                            if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef"))
+                            // The extension is compared in any letter case, so ".EEF" is
+                            // decrypted as well.
+                            if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef", StringComparison.OrdinalIgnoreCase))
                             {
                                 afterDfuFilePath = DecryptFile.DecryptEEFFile(LabelBmsUpdateFirmware.Text);
                                 encryptedDfuFile = true;

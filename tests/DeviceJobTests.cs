@@ -254,6 +254,16 @@ namespace Enable_Tool_NG.Tests
                 // entering the bootloader drops the application connection
                 Assert.Equal(States.STATE_NOT_CONNECTED, ConnectionManager.GetConnectionStatus());
                 File.Delete(dfuFile);
+
+                // the extension in capitals is decrypted as well
+                WriteFirmware("FW_5302.EEF");
+                TestData.SetConnectionState(States.STATE_DFU_MODE);
+                using (new FileDialogs(Path.GetFullPath("FW_5302.EEF")))
+                {
+                    TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                }
+                Assert.Equal(image, File.ReadAllBytes(CryptoDb.GetString("DFUFilePath")));
+                File.Delete(CryptoDb.GetString("DFUFilePath"));
             });
         }
 
