@@ -206,8 +206,8 @@ namespace Enable_Tool_NG
         /// </summary>
         private void BmsUpdate()
         {
-            // Each call runs one step, so progress needs repeated calls; any exception ends this
-            // call and unlocks the buttons without moving the state to ERROR.
+            // Each call runs one step, so progress needs repeated calls; any exception moves the
+            // state to ERROR, which ends the update on the next call.
             try
             {
                 //Timout check:
@@ -334,8 +334,7 @@ namespace Enable_Tool_NG
                                 if (!result)
                                 {
                                     // OK lets the user flash firmware whose hardware type does not
-                                    // match; Cancel or any other answer leaves the state
-                                    // unchanged, so the step asks again on the next call.
+                                    // match; Cancel ends the update.
                                     var buttonResult = Messagebox.AskQuestion(Resources.str_SW_does_not_match_the_HW_Type_Current_HW + $"\n" + Resources.str_Would_you_like_to_flash_anyway, Resources.str_Confirm_Flashing, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
 
                                     if (buttonResult.Equals(DialogResult.OK))
@@ -345,6 +344,7 @@ namespace Enable_Tool_NG
                                     else if (buttonResult.Equals(DialogResult.Cancel))
                                     {
                                         result = false;
+                                        SetBmsUpdateState(BmsUpdateStates.ERROR);
                                     }
                                 }
 
@@ -615,6 +615,14 @@ namespace Enable_Tool_NG
                     case BmsUpdateStates.ERROR:
                         UpdateLabelText(LabelBmsUpdateStatus, Resources.str_An_error_occured);
                         WriteDebug.UserMessage(Resources.str_An_error_occured);
+                        //Lock up the excluded variables again, as WRITE_SNAPSHOT does
+                        foreach (string parameter in bmsCalibrationparameterList)
+                        {
+                            if (!Variables.WriteAccessDeniedList.Contains(parameter))
+                            {
+                                Variables.WriteAccessDeniedList.Add(parameter);
+                            }
+                        }
                         //Unlock update button
                         UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
                         UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
@@ -632,10 +640,8 @@ namespace Enable_Tool_NG
             catch (Exception ex)
             {
                 WriteDebug.DeveloperMessage("Catching in bmsupdate(): " + ex.ToString());
-                bmsUpdateTaskAlreadyRunning = false;
-                UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
-                UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
-                UpdateButtonState(buttonBmsUpdateStart, true);
+                // The ERROR state reports the error and ends the update on the next call
+                SetBmsUpdateState(BmsUpdateStates.ERROR);
             }
         }
     }

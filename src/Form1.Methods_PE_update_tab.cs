@@ -17,8 +17,8 @@ namespace Enable_Tool_NG
         /// </summary>
         private void PeUpdate()
         {
-            // Each call runs one step, so progress needs repeated calls; any exception ends this
-            // call and unlocks the buttons without moving the state to ERROR.
+            // Each call runs one step, so progress needs repeated calls; any exception moves the
+            // state to ERROR, which ends the update on the next call.
             try
             {
                 //Timout check:
@@ -140,8 +140,7 @@ namespace Enable_Tool_NG
                                 if (!result)
                                 {
                                     // OK lets the user flash firmware whose hardware type does not
-                                    // match; Cancel or any other answer leaves the state
-                                    // unchanged, so the step asks again on the next call.
+                                    // match; Cancel ends the update.
                                     var buttonResult = Messagebox.AskQuestion(Resources.str_SW_does_not_match_the_HW_Type_Current_HW + $"\n" + Resources.str_Would_you_like_to_flash_anyway, Resources.str_Confirm_Flashing, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
 
                                     if (buttonResult.Equals(DialogResult.OK))
@@ -151,6 +150,7 @@ namespace Enable_Tool_NG
                                     else if (buttonResult.Equals(DialogResult.Cancel))
                                     {
                                         result = false;
+                                        SetPeUpdateState(PeUpdateStates.ERROR);
                                     }
                                 }
 
@@ -421,6 +421,14 @@ namespace Enable_Tool_NG
                     case PeUpdateStates.ERROR:
                         UpdateLabelText(LabelPeUpdateStatus, Resources.str_An_error_occured);
                         WriteDebug.UserMessage(Resources.str_An_error_occured);
+                        //Lock up the excluded variables again, as WRITE_SNAPSHOT does
+                        foreach (string parameter in peCalibrationparameterList)
+                        {
+                            if (!Variables.WriteAccessDeniedList.Contains(parameter))
+                            {
+                                Variables.WriteAccessDeniedList.Add(parameter);
+                            }
+                        }
                         //Unlock update button
                         UpdateButtonState(buttonPeUpdateSelectFirmware, true);
                         UpdateButtonState(buttonPeUpdateSelectSnapshot, true);
@@ -438,10 +446,8 @@ namespace Enable_Tool_NG
             catch (Exception ex)
             {
                 WriteDebug.DeveloperMessage("Catching in peupdate(): " + ex.ToString());
-                peUpdateTaskAlreadyRunning = false;
-                UpdateButtonState(buttonPeUpdateSelectFirmware, true);
-                UpdateButtonState(buttonPeUpdateSelectSnapshot, true);
-                UpdateButtonState(buttonPeUpdateStart, true);
+                // The ERROR state reports the error and ends the update on the next call
+                SetPeUpdateState(PeUpdateStates.ERROR);
             }
         }
 

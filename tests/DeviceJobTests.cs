@@ -430,11 +430,12 @@ namespace Enable_Tool_NG.Tests
                 Assert.Single(lines, _l => _l.StartsWith("BSW_C_BSW_ET_Dataset_ID1="));
 
                 // flashing needs the licence session, which is not loaded behind the start gate:
-                // its check throws, and the update ends before the unit is sent to the bootloader
+                // its check throws, and the update ends with an error before the unit is sent to
+                // the bootloader
                 Assert.Matches(@"Catching in (pe|bms)update\(\): System.FormatException(.|\n)*LicenseCheckLocal.GetRemainingDays", Program.DebugString);
-                Assert.Equal("SEND_ECU_TO_BOOTLOADER", State(_form, machine));
-                Assert.Equal(Resources.str_Sending_ECU_to_bootloader_mode_Be, Control(_form, machine.Status).Text);
-                Assert.Equal(new[] { Resources.str_Warning }, _dialogs.Titles);
+                Assert.Equal("ERROR", State(_form, machine));
+                Assert.Equal(Resources.str_An_error_occured, Control(_form, machine.Status).Text);
+                Assert.Equal(new[] { Resources.str_Warning, Resources.str_Write_Snapshot }, _dialogs.Titles);
                 Assert.Equal("", CryptoDb.GetString("DFUFilePath"));
                 Ui.Pump(200);
                 Assert.True(start.Enabled);
@@ -525,11 +526,13 @@ namespace Enable_Tool_NG.Tests
                 Assert.Contains("SET_C_Prod_Info_1", Variables.WriteAccessDeniedList);
                 Assert.Equal("DISCONNECT_AFTER_SNAPSHOT", State(_form, machine));
 
-                // a backup line without a value ends the update
+                // a backup line without a value ends the update, and the parameters are locked again
                 EncryptFile.EncryptPFileFromString("InstantSnapshotType=0;\nbroken;\n", backup);
                 Step(_form, machine, "MERGE_DATA");
                 Assert.Equal("ERROR", State(_form, machine));
                 Assert.Equal(Resources.str_Something_is_wrong_with_the_backup, Control(_form, machine.Status).Text);
+                Step(_form, machine);
+                Assert.Single(Variables.WriteAccessDeniedList, "SET_C_Prod_Info_1");
             });
         }
 
