@@ -334,6 +334,8 @@ namespace Enable_Tool_NG.Tests
         {
             Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
             Sql("DELETE FROM ET_Licenses.ReleaseNotesSoftware WHERE softwareReleasePackage = @p0", "SRP-TEST-1");
+            DeleteRows();
+            Program.ApplicationStates applicationState = Program.StateOfApplication;
             using (WorkingDirectory directory = new WorkingDirectory())
             using (SavedState saved = new SavedState())
             {
@@ -345,10 +347,16 @@ namespace Enable_Tool_NG.Tests
                     // as the version check sets them when the database names newer versions
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", true);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", true);
+                    DialogResult answer = DialogResult.No;
+                    bool askedFromOtherThread = false;
 
                     Ui.Run(() =>
                     {
-                        using (Dialogs dialogs = new Dialogs((_title, _message) => DialogResult.No))
+                        using (Dialogs dialogs = new Dialogs((_title, _message) =>
+                        {
+                            askedFromOtherThread |= Application.OpenForms.Cast<Form>().Any(_f => _f.Name == "MetroMessageBox" && _f.InvokeRequired);
+                            return answer;
+                        }))
                         using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
                         {
                             Button update = TestData.Get<Button>(form, "btnUpdateEnableTool");
@@ -364,6 +372,32 @@ namespace Enable_Tool_NG.Tests
                             update.PerformClick();
                             Assert.Single(dialogs.Titles);
                             Assert.True(form.Visible);
+
+                            // the licence timer's version check asks on the window's thread
+                            VariableConfigXmlProvider.User_Role = "100";
+                            AddUser();
+                            Sql("UPDATE ET_Licenses.Session_Setup SET enableToolTargetVersion = @p0, softwareReleasePackageVersion = @p1 WHERE uniqueUserId = @p2", "98.7", "SRP-TEST-1", UserId);
+                            CryptoDb.Set("Dongle_ID0", "TEST-DONGLE-1");
+                            CryptoDb.Set("minimumRequiredEnableToolVersion", 0);
+                            UpdateService.SearchForUpdates();
+                            for (DateTime end = DateTime.Now.AddSeconds(20); dialogs.Titles.Count < 2 && DateTime.Now < end;)
+                            {
+                                Ui.Pump(50);
+                            }
+                            Assert.Equal(new[] { Resources.str_Update_available, Resources.str_Update_available }, dialogs.Titles);
+                            Assert.False(askedFromOtherThread);
+
+                            // Yes starts the updater of the working directory and closes the application
+                            File.WriteAllText("Enable_Tool_Updater.exe", "#!/bin/sh\ntouch updater_started\n");
+                            System.Diagnostics.Process.Start("chmod", "+x Enable_Tool_Updater.exe").WaitForExit();
+                            answer = DialogResult.Yes;
+                            update.PerformClick();
+                            Assert.True(form.IsDisposed);
+                            for (DateTime end = DateTime.Now.AddSeconds(10); !File.Exists("updater_started") && DateTime.Now < end;)
+                            {
+                                Ui.Pump(50);
+                            }
+                            Assert.True(File.Exists("updater_started"));
                         }
                     });
                 }
@@ -372,6 +406,8 @@ namespace Enable_Tool_NG.Tests
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", false);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", false);
                     Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
+                    DeleteRows();
+                    Program.StateOfApplication = applicationState;
                 }
             }
         }

@@ -73,20 +73,26 @@ namespace Enable_Tool_NG.FTP{
             }
             // Check for updates, and show dialog if updates are available
             if(_forceEnableToolUpdate || _enableToolUpdateAvailableOnFtp || _softwareReleaseUpdateAvailableOnFtp){
-                // ManualUpdate runs here on the worker thread, so its message boxes and the form
-                // close are started from that thread.
-                ManualUpdate(_forceEnableToolUpdate);
+                // ManualUpdate shows message boxes and closes the application, so it runs in
+                // RunWorkerCompleted, on the thread that started the check.
+                _e.Result = true;
             } else{
                 WriteDebug.UserMessage(Resources.str_Version_check_done_Your_Enable_Tool + " " + Program.EtVersionString);
             }
         }
 
         /// <summary>
-        /// This handler is empty, so an exception raised in the DoWork task is never read or
-        /// reported.
+        /// Logs an exception raised in the DoWork task, or shows the update found by it
         /// </summary>
         private static void backgroundWorkerUpdateInstallation_Completed(object                     _sender,
-                                                                         RunWorkerCompletedEventArgs _e){ }
+                                                                         RunWorkerCompletedEventArgs _e){
+            if(_e.Error != null){
+                WriteDebug.DeveloperMessage("Catching in backgroundWorkerUpdateInstallation_Task(): " +
+                                            _e.Error);
+            } else if(_e.Result != null){
+                ManualUpdate(_forceEnableToolUpdate);
+            }
+        }
 
         internal static void ManualUpdate(bool _forcedUpdate){
             // getting release notes
@@ -206,11 +212,11 @@ namespace Enable_Tool_NG.FTP{
             var latestUpdaterOnFile =
                     Path.Combine(Directory.GetCurrentDirectory(), "Enable_Tool_Updater.exe");
             if(File.Exists(latestUpdaterOnFile)){
-                File.ReadAllBytes(latestUpdaterOnFile);
+                System.Diagnostics.Process.Start(latestUpdaterOnFile);
             }
-            // This closes whichever form is active at this moment. If no form of this application
-            // is active, ActiveForm is null and this line throws.
-            Form.ActiveForm.FindForm().Close();
+            // The application closes, whichever of its forms is active, so the updater can
+            // replace it.
+            Application.Exit();
         }
     }
 
@@ -324,10 +330,10 @@ namespace Enable_Tool_NG.FTP{
                             // loop subfolders
                             var filesInSubfolderFtp = session.ListDirectory(targetFolder + "/" + subfolder);
                             foreach(RemoteFileInfo fileEntryInFtp in filesInSubfolderFtp.Files){
-                                // This is a substring match, so "1.2.xml" also matches a name such
-                                // as "11.2.xml". The first match in listing order wins and ends
+                                // The name must end in "V" and the version, so "V1.2.xml" does not
+                                // match "V11.2.xml". The first match in listing order wins and ends
                                 // the search.
-                                if(!fileEntryInFtp.Name.Contains(_swVersion + ".xml")){
+                                if(!fileEntryInFtp.Name.EndsWith("V" + _swVersion + ".xml")){
                                     continue;
                                 }
                                 // The trailing backslash makes GetFiles save the file under its
