@@ -130,8 +130,8 @@ namespace Enable_Tool_NG
             // Must be reset, because each loader below skips its work once a document is present.
             TargetedA2LXmlDocument = null;
 
-            // The trailing dot stops "V12" from matching "V123". The download path passes no dot,
-            // so it matches more loosely.
+            // The trailing dot stops "V12" from matching "V123", and the "V" stops "V1.2" from
+            // matching "V11.2".
             Variables.LoadTargetedA2LXmlFromLocalFolder("V" + _targetedEcuSwVersion + "_" + Program.ResourceFileLanguage + ".");
             if (TargetedA2LXmlDocument == null)
             {
@@ -157,12 +157,12 @@ namespace Enable_Tool_NG
                   _return = Download.DownloadVariablesXml(_targetedEcuSwVersion);
                   if (!_return.Equals(""))
                   {
-                     Variables.LoadTargetedA2LXmlFromTempFolder(_targetedEcuSwVersion);
+                     Variables.LoadTargetedA2LXmlFromTempFolder("V" + _targetedEcuSwVersion + ".");
                   }
                }
                else
                {
-                  Variables.LoadTargetedA2LXmlFromTempFolder(_targetedEcuSwVersion + "_" + Program.ResourceFileLanguage);
+                  Variables.LoadTargetedA2LXmlFromTempFolder("V" + _targetedEcuSwVersion + "_" + Program.ResourceFileLanguage + ".");
                }
             }
 
