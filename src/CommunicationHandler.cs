@@ -291,14 +291,25 @@ namespace Enable_Tool_NG
                     {
                         WriteDebug.UserMessage(Resources.str_Device_is_ready_for_update);
 
-                        Enable_Tool_NG.DFU.DFU.WriteDFUFileToController(
+                        if (Enable_Tool_NG.DFU.DFU.WriteDFUFileToController(
                             CryptoDb.GetString("DFUFilePath"),
-                            Enable_Tool_NG.DFU.GetDevicesInDFUMode.DFU_DevicePath);
-
-                        WriteDebug.UserMessage(Resources.str_Erasing_Flash);
-                        ConnectionManager.NotifyDfuErasingStarted(
-                            "bgWorker_CommHandler_Task",
-                            254);
+                            Enable_Tool_NG.DFU.GetDevicesInDFUMode.DFU_DevicePath))
+                        {
+                            WriteDebug.UserMessage(Resources.str_Erasing_Flash);
+                            ConnectionManager.NotifyDfuErasingStarted(
+                                "bgWorker_CommHandler_Task",
+                                254);
+                        }
+                        else
+                        {
+                            // The file could not be written: it is dropped, so it is not tried
+                            // again on every run.
+                            WriteDebug.UserMessage(Resources.str_Update_Error);
+                            CryptoDb.Set("DFUFilePath", "");
+                            ConnectionManager.NotifyConnectionLost(
+                                "bgWorker_CommHandler_Task",
+                                254);
+                        }
                     }
                     //if update file is empty and device not connected in DfuMode 
                     else if (dfuConnectedPath.Length == 0 && CryptoDb.GetString("DFUFilePath").Length == 0)

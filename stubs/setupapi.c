@@ -31,3 +31,9 @@ int SetupDiGetDeviceInterfaceDetail(void *deviceInfoSet, void *deviceInterfaceDa
 {
     return 0;
 }
+
+/* The set is static, nothing to free */
+int SetupDiDestroyDeviceInfoList(void *deviceInfoSet)
+{
+    return 1;
+}

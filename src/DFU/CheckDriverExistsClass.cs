@@ -81,10 +81,11 @@ namespace Enable_Tool_NG.DFU
             if (!CheckIfDriverExists(strPath1) || !CheckIfDriverExists(strPath2))
             {
                 Messagebox.AskQuestion(Resources.str_Virtual_COM_Port_drivers_are_about_to + Resources.str_Disconnect_the_controller_for_now_if_plugged + "\n" + Resources.str_Restart_the_Enable_Tool_after, Resources.str_Driver_Installation, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                // The installer is started without waiting for it, and the main form is closed
-                // straight after, so the tool has to be restarted once installation ends.
+                // The installer is started without waiting for it, and the tool is closed
+                // straight after, whichever window is active, so the tool has to be restarted
+                // once installation ends.
                 System.Diagnostics.Process.Start(Path.Combine(Path.GetTempPath(), Program.GetTempFolder(), driverInstallerResource));
-                Form.ActiveForm.FindForm().Close();
+                Application.Exit();
             }                       
         }
     }

@@ -310,7 +310,8 @@ namespace Enable_Tool_NG.DFU
                         {
                             if (Alternate == 0)
                             {
-                                var sb = new System.Text.StringBuilder();
+                                // Room for the longest image name, as the 260-byte name in UmMAPPING
+                                var sb = new System.Text.StringBuilder(260);
                                 STDFUFILES_GetImageName(pImagePart, sb);
                                 DFU.TargetName = sb.ToString();
 
@@ -322,6 +323,11 @@ namespace Enable_Tool_NG.DFU
                     }
                 }
             }
+            // Only the name of the alternate-0 image is kept, not the image itself
+            if (pImageToWrite != IntPtr.Zero)
+            {
+                STDFUFILES_DestroyImage(ref pImageToWrite);
+            }
             // Runs even when the open failed, in which case the handle is still zero.
             STDFUFILES_CloseDFUFile(handle);
         }
@@ -329,13 +335,14 @@ namespace Enable_Tool_NG.DFU
         /// <summary>
         /// Writes the first alternate-0 image in the file to the device at m_CurrDFUName. The
         /// operation starts asynchronously, its code is stored in opCode, and the method returns
-        /// true in every case.
+        /// true only when the operation was launched.
         /// </summary>
         internal unsafe static bool WriteDFUFileToController(string dfuFilePath, string m_CurrDFUName)
         {
             Byte nbImages = 0;
             IntPtr handle = IntPtr.Zero;
             bool found = false;
+            bool launched = false;
             IntPtr pImageToWrite = IntPtr.Zero;
 
             DFU.DFUThreadContext ctx = new DFUThreadContext();
@@ -404,11 +411,11 @@ namespace Enable_Tool_NG.DFU
                     STDFUFILES_FilterImageForOperation(pImageToWrite, ref pFirmwareMapping2, 3, false);
                     STDFUFILES_FilterImageForOperation(DFU.returnImage, ref pFirmwareMapping2, 1, false);
 
-                    DFU.STDFUPRT_LaunchOperation(ref ctx, ref DFU.opCode);
+                    launched = DFU.STDFUPRT_LaunchOperation(ref ctx, ref DFU.opCode) == STDFU_NOERROR;
                 }
             }
 
-            return true;
+            return launched;
         }
         /// <summary>
         /// Builds an image from the device's own mapping and launches operation 1 on it, the same

@@ -79,11 +79,17 @@ namespace Enable_Tool_NG.DFU
                                 ifDetailDFU.Size = 5;
                             }
                             else
+                            {
+                                SetupDiDestroyDeviceInfoList(hInfoSetDFU);
                                 throw new Exception("Operating system is neither 32 nor 64 bits!");
+                            }
 
                         //if ifDetail too small then an exception is thrown
                         if (Marshal.SizeOf(ifDetailDFU) < lpRequiredSizeDFU)
+                        {
+                            SetupDiDestroyDeviceInfoList(hInfoSetDFU);
                             throw new Exception("ifDetail too small");
+                        }
 
                         if (SetupDiGetDeviceInterfaceDetail(hInfoSetDFU, ref ifdDFU, ref ifDetailDFU, lpRequiredSizeDFU, ref lpRequiredSizeDFU, IntPtr.Zero))
                         {
@@ -92,6 +98,7 @@ namespace Enable_Tool_NG.DFU
                         }
                     }
                     GetDevicesInDFUMode.DFU_DevicePath = myDevicePathDFU;
+                    SetupDiDestroyDeviceInfoList(hInfoSetDFU);
                 }
             }
         }

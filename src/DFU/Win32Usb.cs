@@ -46,5 +46,8 @@ namespace Enable_Tool_NG.DFU
 
         [DllImport("setupapi.dll", SetLastError = true, CharSet = CharSet.Auto)]
         protected static extern bool SetupDiGetDeviceInterfaceDetail(IntPtr _deviceInfoSet, ref DeviceInterfaceData _deviceInterfaceData, ref DeviceInterfaceDetailData _deviceInterfaceDetailData, uint _deviceInterfaceDetailDataSize, ref uint _requiredSize, IntPtr _deviceInfoData);
+
+        [DllImport("setupapi.dll", SetLastError = true)]
+        protected static extern bool SetupDiDestroyDeviceInfoList(IntPtr _deviceInfoSet);
     }
 }
