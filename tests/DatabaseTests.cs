@@ -96,6 +96,25 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
+        /// Runs posted work on the thread of a window, as the thread's synchronization context
+        /// does under .NET (Mono's posts to the thread of the process's first window)
+        /// </summary>
+        private sealed class WindowContext : System.Threading.SynchronizationContext
+        {
+            private readonly Control _window;
+
+            internal WindowContext(Control _window)
+            {
+                this._window = _window;
+            }
+
+            public override void Post(System.Threading.SendOrPostCallback _callback, object _state)
+            {
+                _window.BeginInvoke(_callback, new object[] { _state });
+            }
+        }
+
+        /// <summary>
         /// Keeps the shared state the tests change and puts it back
         /// </summary>
         private sealed class SavedState : IDisposable
@@ -379,6 +398,7 @@ namespace Enable_Tool_NG.Tests
                             Sql("UPDATE ET_Licenses.Session_Setup SET enableToolTargetVersion = @p0, softwareReleasePackageVersion = @p1 WHERE uniqueUserId = @p2", "98.7", "SRP-TEST-1", UserId);
                             CryptoDb.Set("Dongle_ID0", "TEST-DONGLE-1");
                             CryptoDb.Set("minimumRequiredEnableToolVersion", 0);
+                            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowContext(form));
                             UpdateService.SearchForUpdates();
                             for (DateTime end = DateTime.Now.AddSeconds(20); dialogs.Titles.Count < 2 && DateTime.Now < end;)
                             {
