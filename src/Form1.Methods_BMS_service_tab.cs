@@ -205,8 +205,8 @@ namespace Enable_Tool_NG
         /// </summary>
         private void BmsUpdate()
         {
-            // Each call runs one step, so progress needs repeated calls; any exception ends this
-            // call and unlocks the buttons without moving the state to ERROR.
+            // Each call runs one step, so progress needs repeated calls; any exception moves the
+            // state to ERROR, which ends the update on the next call.
             try
             {
                 //Timout check:
@@ -312,9 +312,9 @@ namespace Enable_Tool_NG
                         {
                             bool encryptedDfuFile = false;
                             string afterDfuFilePath;
-                            // Extension check is case-sensitive, so ".EEF" is handled as an
-                            // unencrypted file.
-                            if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef"))
+                            // The extension is compared in any letter case, so ".EEF" is
+                            // decrypted as well.
+                            if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef", StringComparison.OrdinalIgnoreCase))
                             {
                                 afterDfuFilePath = DecryptFile.DecryptEEFFile(LabelBmsUpdateFirmware.Text);
                                 encryptedDfuFile = true;
@@ -333,8 +333,7 @@ namespace Enable_Tool_NG
                                 if (!result)
                                 {
                                     // OK lets the user flash firmware whose hardware type does not
-                                    // match; Cancel or any other answer leaves the state
-                                    // unchanged, so the step asks again on the next call.
+                                    // match; Cancel ends the update.
                                     var buttonResult = Messagebox.AskQuestion(Resources.str_SW_does_not_match_the_HW_Type_Current_HW + $"\n" + Resources.str_Would_you_like_to_flash_anyway, Resources.str_Confirm_Flashing, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
 
                                     if (buttonResult.Equals(DialogResult.OK))
@@ -344,6 +343,7 @@ namespace Enable_Tool_NG
                                     else if (buttonResult.Equals(DialogResult.Cancel))
                                     {
                                         result = false;
+                                        SetBmsUpdateState(BmsUpdateStates.ERROR);
                                     }
                                 }
 
@@ -614,6 +614,14 @@ namespace Enable_Tool_NG
                     case BmsUpdateStates.ERROR:
                         UpdateLabelText(LabelBmsUpdateStatus, Resources.str_An_error_occured);
                         WriteDebug.UserMessage(Resources.str_An_error_occured);
+                        //Lock up the excluded variables again, as WRITE_SNAPSHOT does
+                        foreach (string parameter in bmsCalibrationparameterList)
+                        {
+                            if (!Variables.WriteAccessDeniedList.Contains(parameter))
+                            {
+                                Variables.WriteAccessDeniedList.Add(parameter);
+                            }
+                        }
                         //Unlock update button
                         UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
                         UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
@@ -631,10 +639,8 @@ namespace Enable_Tool_NG
             catch (Exception ex)
             {
                 WriteDebug.DeveloperMessage("Catching in bmsupdate(): " + ex.ToString());
-                bmsUpdateTaskAlreadyRunning = false;
-                UpdateButtonState(buttonBmsUpdateSelectFirmware, true);
-                UpdateButtonState(buttonBmsUpdateSelectSnapshot, true);
-                UpdateButtonState(buttonBmsUpdateStart, true);
+                // The ERROR state reports the error and ends the update on the next call
+                SetBmsUpdateState(BmsUpdateStates.ERROR);
             }
         }
     }

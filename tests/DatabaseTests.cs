@@ -96,6 +96,25 @@ namespace Enable_Tool_NG.Tests
         }
 
         /// <summary>
+        /// Runs posted work on the thread of a window, as the thread's synchronization context
+        /// does under .NET (Mono's posts to the thread of the process's first window)
+        /// </summary>
+        private sealed class WindowContext : System.Threading.SynchronizationContext
+        {
+            private readonly Control _window;
+
+            internal WindowContext(Control _window)
+            {
+                this._window = _window;
+            }
+
+            public override void Post(System.Threading.SendOrPostCallback _callback, object _state)
+            {
+                _window.BeginInvoke(_callback, new object[] { _state });
+            }
+        }
+
+        /// <summary>
         /// Keeps the shared state the tests change and puts it back
         /// </summary>
         private sealed class SavedState : IDisposable
@@ -348,6 +367,8 @@ namespace Enable_Tool_NG.Tests
         {
             Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
             Sql("DELETE FROM ET_Licenses.ReleaseNotesSoftware WHERE softwareReleasePackage = @p0", "SRP-TEST-1");
+            DeleteRows();
+            Program.ApplicationStates applicationState = Program.StateOfApplication;
             using (WorkingDirectory directory = new WorkingDirectory())
             using (SavedState saved = new SavedState())
             {
@@ -359,10 +380,16 @@ namespace Enable_Tool_NG.Tests
                     // as the version check sets them when the database names newer versions
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", true);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", true);
+                    DialogResult answer = DialogResult.No;
+                    bool askedFromOtherThread = false;
 
                     Ui.Run(() =>
                     {
-                        using (Dialogs dialogs = new Dialogs((_title, _message) => DialogResult.No))
+                        using (Dialogs dialogs = new Dialogs((_title, _message) =>
+                        {
+                            askedFromOtherThread |= Application.OpenForms.Cast<Form>().Any(_f => _f.Name == "MetroMessageBox" && _f.InvokeRequired);
+                            return answer;
+                        }))
                         using (Form1 form = TestData.OpenForm1("100", "Parameters:APP_C_Speed", "serviceTab", "Log"))
                         {
                             Button update = TestData.Get<Button>(form, "btnUpdateEnableTool");
@@ -378,6 +405,33 @@ namespace Enable_Tool_NG.Tests
                             update.PerformClick();
                             Assert.Single(dialogs.Titles);
                             Assert.True(form.Visible);
+
+                            // the licence timer's version check asks on the window's thread
+                            VariableConfigXmlProvider.User_Role = "100";
+                            AddUser();
+                            Sql("UPDATE ET_Licenses.Session_Setup SET enableToolTargetVersion = @p0, softwareReleasePackageVersion = @p1 WHERE uniqueUserId = @p2", "98.7", "SRP-TEST-1", UserId);
+                            CryptoDb.Set("Dongle_ID0", "TEST-DONGLE-1");
+                            CryptoDb.Set("minimumRequiredEnableToolVersion", 0);
+                            System.Threading.SynchronizationContext.SetSynchronizationContext(new WindowContext(form));
+                            UpdateService.SearchForUpdates();
+                            for (DateTime end = DateTime.Now.AddSeconds(20); dialogs.Titles.Count < 2 && DateTime.Now < end;)
+                            {
+                                Ui.Pump(50);
+                            }
+                            Assert.Equal(new[] { Resources.str_Update_available, Resources.str_Update_available }, dialogs.Titles);
+                            Assert.False(askedFromOtherThread);
+
+                            // Yes starts the updater of the working directory and closes the application
+                            File.WriteAllText("Enable_Tool_Updater.exe", "#!/bin/sh\ntouch updater_started\n");
+                            System.Diagnostics.Process.Start("chmod", "+x Enable_Tool_Updater.exe").WaitForExit();
+                            answer = DialogResult.Yes;
+                            update.PerformClick();
+                            Assert.True(form.IsDisposed);
+                            for (DateTime end = DateTime.Now.AddSeconds(10); !File.Exists("updater_started") && DateTime.Now < end;)
+                            {
+                                Ui.Pump(50);
+                            }
+                            Assert.True(File.Exists("updater_started"));
                         }
                     });
                 }
@@ -386,6 +440,8 @@ namespace Enable_Tool_NG.Tests
                     SetStatic(typeof(UpdateService), "_enableToolUpdateAvailableOnFtp", false);
                     SetStatic(typeof(UpdateService), "_softwareReleaseUpdateAvailableOnFtp", false);
                     Sql("DELETE FROM ET_Licenses.ReleaseNotesEnableTool WHERE ET_Version = @p0", "98.7");
+                    DeleteRows();
+                    Program.StateOfApplication = applicationState;
                 }
             }
         }

@@ -262,6 +262,16 @@ namespace Enable_Tool_NG.Tests
                 // entering the bootloader drops the application connection
                 Assert.Equal(States.STATE_NOT_CONNECTED, ConnectionManager.GetConnectionStatus());
                 File.Delete(dfuFile);
+
+                // the extension in capitals is decrypted as well
+                WriteFirmware("FW_5302.EEF");
+                TestData.SetConnectionState(States.STATE_DFU_MODE);
+                using (new FileDialogs(Path.GetFullPath("FW_5302.EEF")))
+                {
+                    TestData.Call(_form, "btnUpdateEcu_Click", null, EventArgs.Empty);
+                }
+                Assert.Equal(image, File.ReadAllBytes(CryptoDb.GetString("DFUFilePath")));
+                File.Delete(CryptoDb.GetString("DFUFilePath"));
             });
         }
 
@@ -428,11 +438,12 @@ namespace Enable_Tool_NG.Tests
                 Assert.Single(lines, _l => _l.StartsWith("BSW_C_BSW_ET_Dataset_ID1="));
 
                 // flashing needs the licence session, which is not loaded behind the start gate:
-                // its check throws, and the update ends before the unit is sent to the bootloader
+                // its check throws, and the update ends with an error before the unit is sent to
+                // the bootloader
                 Assert.Matches(@"Catching in (pe|bms)update\(\): System.FormatException(.|\n)*LicenseCheckLocal.GetRemainingDays", Program.DebugString);
-                Assert.Equal("SEND_ECU_TO_BOOTLOADER", State(_form, machine));
-                Assert.Equal(Resources.str_Sending_ECU_to_bootloader_mode_Be, Control(_form, machine.Status).Text);
-                Assert.Equal(new[] { Resources.str_Warning }, _dialogs.Titles);
+                Assert.Equal("ERROR", State(_form, machine));
+                Assert.Equal(Resources.str_An_error_occured, Control(_form, machine.Status).Text);
+                Assert.Equal(new[] { Resources.str_Warning, Resources.str_Write_Snapshot }, _dialogs.Titles);
                 Assert.Equal("", CryptoDb.GetString("DFUFilePath"));
                 Ui.Pump(200);
                 Assert.True(start.Enabled);
@@ -523,11 +534,13 @@ namespace Enable_Tool_NG.Tests
                 Assert.Contains("SET_C_Prod_Info_1", Variables.WriteAccessDeniedList);
                 Assert.Equal("DISCONNECT_AFTER_SNAPSHOT", State(_form, machine));
 
-                // a backup line without a value ends the update
+                // a backup line without a value ends the update, and the parameters are locked again
                 EncryptFile.EncryptPFileFromString("InstantSnapshotType=0;\nbroken;\n", backup);
                 Step(_form, machine, "MERGE_DATA");
                 Assert.Equal("ERROR", State(_form, machine));
                 Assert.Equal(Resources.str_Something_is_wrong_with_the_backup, Control(_form, machine.Status).Text);
+                Step(_form, machine);
+                Assert.Single(Variables.WriteAccessDeniedList, "SET_C_Prod_Info_1");
             });
         }
 
