@@ -557,7 +557,7 @@ namespace Enable_Tool_NG
                     {
                         case ".p":
                         {
-                            Program.UserWorkingDirectory = openFileDialog2.FileName;
+                            Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog2.FileName);
                             EncryptedFileLocationText.Text = openFileDialog2.FileName;
                             string[] decryptedString;
                             decryptedString = DecryptFile.DecryptPFile(openFileDialog2.FileName);
@@ -592,7 +592,7 @@ namespace Enable_Tool_NG
                         {
                             if (SessionSetup.getCurrentUserRole().Equals("911"))
                             {
-                                Program.UserWorkingDirectory = openFileDialog2.FileName;
+                                Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog2.FileName);
                                 EncryptedFileLocationText.Text = openFileDialog2.FileName;
                                 XmlDocument decryptedFile = DecryptFile.DecryptEncryptedXmlFilesManually(
                                     openFileDialog2.FileName);
@@ -650,7 +650,7 @@ namespace Enable_Tool_NG
                         case ".m":
                         case ".p":
                         {
-                            Program.UserWorkingDirectory = openFileDialog1.FileName;
+                            Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog1.FileName);
                             EncryptedPFileLocationText.Text = openFileDialog1.FileName;
                             string[] encryptedString = File.ReadAllLines(openFileDialog1.FileName);
                             EncryptionStatusLabel.Text = Resources.str_Encryption_Status_Successful;
@@ -672,7 +672,7 @@ namespace Enable_Tool_NG
                         {
                             if (SessionSetup.getCurrentUserRole().Equals("911"))
                             {
-                                Program.UserWorkingDirectory = openFileDialog1.FileName;
+                                Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog1.FileName);
                                 EncryptedPFileLocationText.Text = openFileDialog1.FileName;
                                 SaveFileDialog sf = new SaveFileDialog
                                 {
@@ -772,7 +772,7 @@ namespace Enable_Tool_NG
 
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                Program.UserWorkingDirectory = openFileDialog1.FileName;              
+                Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog1.FileName);              
                 LabelPeUpdateFirmware.Text = openFileDialog1.FileName;
             }
         }
@@ -788,7 +788,7 @@ namespace Enable_Tool_NG
             };
             if (openFileDialog1.ShowDialog() == DialogResult.OK)
             {
-                Program.UserWorkingDirectory = openFileDialog1.FileName;
+                Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog1.FileName);
                 LabelPeUpdateSnapshot.Text = openFileDialog1.FileName;
             }
         }

@@ -390,7 +390,7 @@ namespace Enable_Tool_NG
             if (eefFile.ShowDialog() != DialogResult.OK) return;
             // The working directory is updated even when the extension check below rejects the
             // file.
-            Program.UserWorkingDirectory = eefFile.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(eefFile.FileName);
             if (!Path.GetExtension(eefFile.FileName).Equals(".eef")) return;
             EOL_Textbox_Flashfile.Text = eefFile.FileName;
         }
@@ -404,7 +404,7 @@ namespace Enable_Tool_NG
                 Multiselect = false
             };
             if (snapshotFile.ShowDialog() != DialogResult.OK) return;
-            Program.UserWorkingDirectory = snapshotFile.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(snapshotFile.FileName);
             if (!Path.GetExtension(snapshotFile.FileName).Equals(".p")) return;
             EOL_Textbox_Snapshot.Text = snapshotFile.FileName;
         }
@@ -418,7 +418,7 @@ namespace Enable_Tool_NG
                 Multiselect = false
             };
             if (logoFile.ShowDialog() != DialogResult.OK) return;
-            Program.UserWorkingDirectory = logoFile.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(logoFile.FileName);
             if (!Path.GetExtension(logoFile.FileName).Equals(".bmp")) return;
             EOL_Textbox_CustLabel.Text = logoFile.FileName;
         }
@@ -432,7 +432,7 @@ namespace Enable_Tool_NG
                 Multiselect = false
             };
             if (eolConfig.ShowDialog() != DialogResult.OK) return;
-            Program.UserWorkingDirectory = eolConfig.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(eolConfig.FileName);
             if (!Path.GetExtension(eolConfig.FileName).Equals(".xml")) return;
             EOL_Textbox_EOL_Config.Text = eolConfig.FileName;
             _eolTestConfigNameWithPath = eolConfig.FileName;
@@ -610,7 +610,7 @@ namespace Enable_Tool_NG
             };
 
             if (logoFile.ShowDialog() != DialogResult.OK) return;
-            Program.UserWorkingDirectory = logoFile.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(logoFile.FileName);
             if (!Path.GetExtension(logoFile.FileName).Equals(".bmp")) return;
 
             string customLogofilename = logoFile.FileName;

@@ -240,7 +240,7 @@ namespace Enable_Tool_NG
                 openFileDialog_.Multiselect = false;
                 if (openFileDialog_.ShowDialog() == DialogResult.OK)
                 {
-                    Program.UserWorkingDirectory = openFileDialog_.FileName;
+                    Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog_.FileName);
                     bool wasEncrypted = false;
                     // The extension is compared in any letter case. Any other extension is
                     // flashed as a plain file.
