@@ -33,17 +33,25 @@ namespace Enable_Tool_NG.Tests
                     }
                 });
 
-                // a developer gets the groups of the variable description and the Log tab
-                Ui.Run(() =>
+                // a developer gets the groups of the variable description and the Log tab; the
+                // later tests run in the role of the first window again
+                try
                 {
-                    using (Dialogs dialogs = new Dialogs())
-                    using (Form1 form = TestData.OpenForm1("911", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
+                    Ui.Run(() =>
                     {
-                        TabControl tabs = TestData.Get<TabControl>(form, "tabControl1");
-                        Assert.Equal(new[] { "GROUP", "Log", "tabPeService" }, tabs.TabPages.Cast<TabPage>().Select(_page => _page.Name));
-                        Assert.Equal(TestData.MotorControllerVariables.Select(_v => _v.Split('|')[0]), TestData.Get<DataGridView>(form, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(_row => _row.Cells[0].Value));
-                    }
-                });
+                        using (Dialogs dialogs = new Dialogs())
+                        using (Form1 form = TestData.OpenForm1("911", "Parameters:APP_C_Speed,SM_State", "Log:SM_State"))
+                        {
+                            TabControl tabs = TestData.Get<TabControl>(form, "tabControl1");
+                            Assert.Equal(new[] { "GROUP", "Log", "tabPeService" }, tabs.TabPages.Cast<TabPage>().Select(_page => _page.Name));
+                            Assert.Equal(TestData.MotorControllerVariables.Select(_v => _v.Split('|')[0]), TestData.Get<DataGridView>(form, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(_row => _row.Cells[0].Value));
+                        }
+                    });
+                }
+                finally
+                {
+                    VariableConfigXmlProvider.User_Role = "100";
+                }
             }
         }
     }
