@@ -34,21 +34,21 @@ namespace Enable_Tool_NG.Crypto
                 for (int i = 0; i < 8; i++)
                     _sb2.Append("," + _sb.Length);
 
-                byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                EalgorithmSpec.BlockSize = 256;
+                RijndaelManaged rijndael = new RijndaelManaged();
+                rijndael.BlockSize = 256;
 
-                byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                EalgorithmSpec.Key = key;
-                    EalgorithmSpec.IV = iv;
+                rijndael.Key = key;
+                    rijndael.IV = iv;
 
-                var decryptor = EalgorithmSpec.CreateDecryptor(key, iv);
+                var decryptor = rijndael.CreateDecryptor(key, iv);
 
                 var decryptStream = new CryptoStream(inputFileStream, decryptor, CryptoStreamMode.Read);
                 var reader = new StreamReader(decryptStream);
@@ -76,8 +76,8 @@ namespace Enable_Tool_NG.Crypto
         {
             try
             {
-                string _test = Path.GetExtension(inputFile);
-                if (_test.Equals(".p"))
+                string extension = Path.GetExtension(inputFile);
+                if (extension.Equals(".p"))
                 {
                     StringBuilder _sb = new StringBuilder();
                     _sb.Append("<FILE_ENCRYPTION_PASSWORD>");
@@ -86,23 +86,23 @@ namespace Enable_Tool_NG.Crypto
                     for (int i = 0; i < 8; i++)
                         _sb2.Append("," + _sb.Length);
 
-                    byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                    byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                    Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                    Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                    RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                    EalgorithmSpec.BlockSize = 256;
+                    RijndaelManaged rijndael = new RijndaelManaged();
+                    rijndael.BlockSize = 256;
 
-                    byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                    byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                    byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                    byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                    EalgorithmSpec.Key = key;
-                    EalgorithmSpec.IV = iv;
+                    rijndael.Key = key;
+                    rijndael.IV = iv;
 
                     FileStream inputFileStream = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Delete);
 
-                    var decryptor = EalgorithmSpec.CreateDecryptor(key, iv);
+                    var decryptor = rijndael.CreateDecryptor(key, iv);
 
                     var decryptStream = new CryptoStream(inputFileStream, decryptor, CryptoStreamMode.Read);
                     var reader = new StreamReader(decryptStream);
@@ -135,8 +135,8 @@ namespace Enable_Tool_NG.Crypto
         {
             try
             {
-                string _test = Path.GetExtension(inputFile);
-                if (_test.Equals(".xml"))
+                string extension = Path.GetExtension(inputFile);
+                if (extension.Equals(".xml"))
                 {
                     StringBuilder _sb = new StringBuilder();
                     _sb.Append("<FILE_ENCRYPTION_PASSWORD>");
@@ -145,23 +145,23 @@ namespace Enable_Tool_NG.Crypto
                     for (int i = 0; i < 8; i++)
                         _sb2.Append("," + _sb.Length);
 
-                    byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                    byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                    Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                    Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                    RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                    EalgorithmSpec.BlockSize = 256;
+                    RijndaelManaged rijndael = new RijndaelManaged();
+                    rijndael.BlockSize = 256;
 
-                    byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                    byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                    byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                    byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                    EalgorithmSpec.Key = key;
-                    EalgorithmSpec.IV = iv;
+                    rijndael.Key = key;
+                    rijndael.IV = iv;
 
                     FileStream _fileToBeDecrypt = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Delete);
 
-                    var decryptor = EalgorithmSpec.CreateDecryptor(key, iv);
+                    var decryptor = rijndael.CreateDecryptor(key, iv);
 
                     var decryptStream = new CryptoStream(_fileToBeDecrypt, decryptor, CryptoStreamMode.Read);
                     XmlDocument _readerFile = new XmlDocument();
@@ -203,23 +203,23 @@ namespace Enable_Tool_NG.Crypto
                 for (int i = 0; i < 8; i++)
                     _sb2.Append("," + _sb.Length);
 
-                byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                EalgorithmSpec.BlockSize = 256;
+                RijndaelManaged rijndael = new RijndaelManaged();
+                rijndael.BlockSize = 256;
 
-                byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                EalgorithmSpec.Key = key;
-                EalgorithmSpec.IV = iv;
+                rijndael.Key = key;
+                rijndael.IV = iv;
 
                 _fileToBeDecrypt = new FileStream(inputFile, FileMode.Open, FileAccess.Read, FileShare.Delete);
 
-                var decryptor = EalgorithmSpec.CreateDecryptor(key, iv);
+                var decryptor = rijndael.CreateDecryptor(key, iv);
 
                 var decryptStream = new CryptoStream(_fileToBeDecrypt, decryptor, CryptoStreamMode.Read);
                 string pathTosave = GetTempFilePathWithExtension(".dfu");

@@ -25,23 +25,23 @@ namespace Enable_Tool_NG.Crypto
                 for (int i = 0; i < 8; i++)
                     _sb2.Append("," + _sb.Length);
 
-                byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                EalgorithmSpec.BlockSize = keysize;
+                RijndaelManaged rijndael = new RijndaelManaged();
+                rijndael.BlockSize = keysize;
 
-                byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                EalgorithmSpec.Key = key;
-                EalgorithmSpec.IV = iv;
+                rijndael.Key = key;
+                rijndael.IV = iv;
 
                 FileStream outputFileStream = new FileStream(fileOutput, FileMode.Create);
 
-                CryptoStream cryptoStream = new CryptoStream(outputFileStream, EalgorithmSpec.CreateEncryptor(key, iv), CryptoStreamMode.Write);
+                CryptoStream cryptoStream = new CryptoStream(outputFileStream, rijndael.CreateEncryptor(key, iv), CryptoStreamMode.Write);
 
                 byte[] buffer = new byte[1024];
 
@@ -81,23 +81,23 @@ namespace Enable_Tool_NG.Crypto
                 for (int i = 0; i < 8; i++)
                     _sb2.Append("," + _sb.Length);
 
-                byte[] doFinal = Encoding.ASCII.GetBytes(_sb2.ToString());
+                byte[] salt = Encoding.ASCII.GetBytes(_sb2.ToString());
 
-                Rfc2898DeriveBytes sKeySpec = new Rfc2898DeriveBytes(_sb.ToString(), doFinal, 10000);
+                Rfc2898DeriveBytes keyDerivation = new Rfc2898DeriveBytes(_sb.ToString(), salt, 10000);
 
-                RijndaelManaged EalgorithmSpec = new RijndaelManaged();
-                EalgorithmSpec.BlockSize = keysize;
+                RijndaelManaged rijndael = new RijndaelManaged();
+                rijndael.BlockSize = keysize;
 
-                byte[] key = sKeySpec.GetBytes(EalgorithmSpec.KeySize / 8);
+                byte[] key = keyDerivation.GetBytes(rijndael.KeySize / 8);
 
-                byte[] iv = sKeySpec.GetBytes(EalgorithmSpec.BlockSize / 8);
+                byte[] iv = keyDerivation.GetBytes(rijndael.BlockSize / 8);
 
-                EalgorithmSpec.Key = key;
-                EalgorithmSpec.IV = iv;
+                rijndael.Key = key;
+                rijndael.IV = iv;
 
                 FileStream outputFileStream = new FileStream(fileOutput, FileMode.Create);
 
-                CryptoStream cryptoStream = new CryptoStream(outputFileStream, EalgorithmSpec.CreateEncryptor(key, iv), CryptoStreamMode.Write);
+                CryptoStream cryptoStream = new CryptoStream(outputFileStream, rijndael.CreateEncryptor(key, iv), CryptoStreamMode.Write);
 
                 byte[] buffer = new byte[1024];
 
