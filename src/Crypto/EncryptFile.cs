@@ -70,7 +70,7 @@ namespace Enable_Tool_NG.Crypto
         /// <summary>
         /// Encrypts a p file from a string input
         /// </summary>
-        internal static void EncryptPFileFromString(string inputFile, string fileOutput)
+        internal static void EncryptPFileFromString(string content, string fileOutput)
         {
             try
             {
@@ -103,7 +103,7 @@ namespace Enable_Tool_NG.Crypto
 
 
 
-                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(inputFile);
+                byte[] bytes = System.Text.Encoding.UTF8.GetBytes(content);
                 MemoryStream ms = new MemoryStream(bytes);
 
 
