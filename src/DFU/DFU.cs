@@ -301,14 +301,14 @@ namespace Enable_Tool_NG.DFU
                 for (int index = 0; index < nbImages; ++index)
                 {
                     IntPtr pImagePart = IntPtr.Zero;
-                    Byte Alternate = 0;
+                    Byte alternate = 0;
 
 
                     if (STDFUFILES_ReadImageFromDFUFile(handle, index, ref pImagePart) == STDFU_NOERROR)
                     {
-                        if (STDFUFILES_GetImageAlternate(pImagePart, ref Alternate) == STDFU_NOERROR)
+                        if (STDFUFILES_GetImageAlternate(pImagePart, ref alternate) == STDFU_NOERROR)
                         {
-                            if (Alternate == 0)
+                            if (alternate == 0)
                             {
                                 // Room for the longest image name, as the 260-byte name in UmMAPPING
                                 var sb = new System.Text.StringBuilder(260);
@@ -333,11 +333,11 @@ namespace Enable_Tool_NG.DFU
         }
 
         /// <summary>
-        /// Writes the first alternate-0 image in the file to the device at m_CurrDFUName. The
+        /// Writes the first alternate-0 image in the file to the device at devicePath. The
         /// operation starts asynchronously, its code is stored in opCode, and the method returns
         /// true only when the operation was launched.
         /// </summary>
-        internal unsafe static bool WriteDFUFileToController(string dfuFilePath, string m_CurrDFUName)
+        internal unsafe static bool WriteDFUFileToController(string dfuFilePath, string devicePath)
         {
             Byte nbImages = 0;
             IntPtr handle = IntPtr.Zero;
@@ -351,14 +351,14 @@ namespace Enable_Tool_NG.DFU
                 for (int index = 0; index < nbImages; ++index)
                 {
                     IntPtr pImagePart = IntPtr.Zero;
-                    Byte Alternate = 0;
+                    Byte alternate = 0;
 
 
                     if (STDFUFILES_ReadImageFromDFUFile(handle, index, ref pImagePart) == STDFU_NOERROR)
                     {
-                        if (STDFUFILES_GetImageAlternate(pImagePart, ref Alternate) == STDFU_NOERROR)
+                        if (STDFUFILES_GetImageAlternate(pImagePart, ref alternate) == STDFU_NOERROR)
                         {
-                            if (Alternate == 0)
+                            if (alternate == 0)
                             {
                                 pImageToWrite = pImagePart;
                                 found = true;
@@ -379,9 +379,9 @@ namespace Enable_Tool_NG.DFU
                 // buffer.
                 byte* p = null;
                 p = &ctx.szDevLink;
-                for (int i = 0; i < m_CurrDFUName.Length; i++)
+                for (int i = 0; i < devicePath.Length; i++)
                 {
-                    *(p++) = (byte)m_CurrDFUName[i];
+                    *(p++) = (byte)devicePath[i];
                 }
 
                 ctx.DfuGUID = DFU.GUID_DFU;
@@ -401,15 +401,15 @@ namespace Enable_Tool_NG.DFU
 
                 if (STDFUPRT_CreateMappingFromDevice(&ctx.szDevLink, &pFirmwareMapping, ref nFirmwareAlternates) == STDFU_NOERROR)
                 {
-                    DFU.UmMAPPING pFirmwareMapping2 = *pFirmwareMapping;
+                    DFU.UmMAPPING firmwareMapping = *pFirmwareMapping;
                     // Dereferences the first sector, so the device mapping must report at least
                     // one sector.
-                    DFU.MAPPINGSECTOR pFirstSector = *(pFirmwareMapping2.pSectors);
+                    DFU.MAPPINGSECTOR firstSector = *(firmwareMapping.pSectors);
                     ctx.hImage = pImageToWrite;
 
-                    STDFUFILES_FilterImageForOperation(DFU.m_BufferedImage, ref pFirmwareMapping2, 4, false);
-                    STDFUFILES_FilterImageForOperation(pImageToWrite, ref pFirmwareMapping2, 3, false);
-                    STDFUFILES_FilterImageForOperation(DFU.returnImage, ref pFirmwareMapping2, 1, false);
+                    STDFUFILES_FilterImageForOperation(DFU.m_BufferedImage, ref firmwareMapping, 4, false);
+                    STDFUFILES_FilterImageForOperation(pImageToWrite, ref firmwareMapping, 3, false);
+                    STDFUFILES_FilterImageForOperation(DFU.returnImage, ref firmwareMapping, 1, false);
 
                     launched = DFU.STDFUPRT_LaunchOperation(ref ctx, ref DFU.opCode) == STDFU_NOERROR;
                 }
@@ -422,7 +422,7 @@ namespace Enable_Tool_NG.DFU
         /// code used to filter returnImage. The method returns true whatever the native calls
         /// report.
         /// </summary>
-        internal unsafe static bool leaveDFUMode(string m_CurrDFUName)
+        internal unsafe static bool leaveDFUMode(string devicePath)
         {
             IntPtr pImageToWrite = IntPtr.Zero;
 
@@ -430,9 +430,9 @@ namespace Enable_Tool_NG.DFU
             DFU.DFUThreadContext ctx = new DFUThreadContext();
             byte* p = null;
             p = &ctx.szDevLink;
-            for (int i = 0; i < m_CurrDFUName.Length; i++)
+            for (int i = 0; i < devicePath.Length; i++)
             {
-                *(p++) = (byte)m_CurrDFUName[i];
+                *(p++) = (byte)devicePath[i];
             }
 
             ctx.DfuGUID = DFU.GUID_DFU;
@@ -445,12 +445,12 @@ namespace Enable_Tool_NG.DFU
 
             if (DFU.STDFUPRT_CreateMappingFromDevice(&ctx.szDevLink, &pFirmwareMapping, ref nFirmwareAlternates) == DFU.STDFU_NOERROR)
             {
-                DFU.UmMAPPING pFirmwareMapping2 = *pFirmwareMapping;
-                DFU.MAPPINGSECTOR pFirstSector = *(pFirmwareMapping2.pSectors);
+                DFU.UmMAPPING firmwareMapping = *pFirmwareMapping;
+                DFU.MAPPINGSECTOR firstSector = *(firmwareMapping.pSectors);
 
-                STDFUFILES_CreateImageFromMapping(ref pImageToWrite, ref pFirmwareMapping2);
+                STDFUFILES_CreateImageFromMapping(ref pImageToWrite, ref firmwareMapping);
 
-                STDFUFILES_FilterImageForOperation(pImageToWrite, ref pFirmwareMapping2, 1, false);
+                STDFUFILES_FilterImageForOperation(pImageToWrite, ref firmwareMapping, 1, false);
 
                 ctx.hImage = pImageToWrite;
 
