@@ -74,11 +74,11 @@ namespace Enable_Tool_NG.DFU
                 File.WriteAllBytes(Path.Combine(folderPath, "STTub30.sys"), Resources.STTub301);
             }
 
-            string strPath1 = Path.Combine(Path.GetTempPath(), Program.GetTempFolder(), "stmcdc.inf");
-            string strPath2 = Path.Combine(Path.GetTempPath(), Program.GetTempFolder(), "STtube.inf");
+            string stmcdcInfPath = Path.Combine(Path.GetTempPath(), Program.GetTempFolder(), "stmcdc.inf");
+            string sttubeInfPath = Path.Combine(Path.GetTempPath(), Program.GetTempFolder(), "STtube.inf");
             // Installation runs if either driver is missing; when both report present, nothing is
             // launched and the tool keeps running.
-            if (!CheckIfDriverExists(strPath1) || !CheckIfDriverExists(strPath2))
+            if (!CheckIfDriverExists(stmcdcInfPath) || !CheckIfDriverExists(sttubeInfPath))
             {
                 Messagebox.AskQuestion(Resources.str_Virtual_COM_Port_drivers_are_about_to + Resources.str_Disconnect_the_controller_for_now_if_plugged + "\n" + Resources.str_Restart_the_Enable_Tool_after, Resources.str_Driver_Installation, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 // The installer is started without waiting for it, and the tool is closed
