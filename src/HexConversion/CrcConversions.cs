@@ -49,14 +49,14 @@ namespace Enable_Tool_NG.HexConversion
         {
             int Crc = 0;
             Crc = Crc32(Crc, GetCommand(ByteArrayToHexString(_command)));
-            int _data1 = Convert.ToInt32(_value[3] * 0x1000000);
-            int _data0 = Convert.ToInt32(_value[2] * 0x10000);
-            int _data3 = Convert.ToInt32(_value[1] * 0x100);
-            int _data2 = Convert.ToInt32(_value[0]);
-            Crc = Crc32(Crc, _data1 + _data0 + _data3 + _data2);
+            int _byte3 = Convert.ToInt32(_value[3] * 0x1000000);
+            int _byte2 = Convert.ToInt32(_value[2] * 0x10000);
+            int _byte1 = Convert.ToInt32(_value[1] * 0x100);
+            int _byte0 = Convert.ToInt32(_value[0]);
+            Crc = Crc32(Crc, _byte3 + _byte2 + _byte1 + _byte0);
             Array.Reverse(_checksum);
-            int _digestTempCRC = Convert.ToInt32(ByteArrayToHexString(_checksum), 16);
-            if (Crc == _digestTempCRC)
+            int _receivedCrc = Convert.ToInt32(ByteArrayToHexString(_checksum), 16);
+            if (Crc == _receivedCrc)
                 return true;
 
             return false;

@@ -85,7 +85,7 @@ namespace Enable_Tool_NG.HexConversion
             string _digestTempCRC = "";
             string _valueTemp = "";
             int _valueConverted;
-            byte[] _settings = new byte[4];
+            byte[] _addressBytes = new byte[4];
             string _command = _identifier.Substring(1);
 
             switch (_command)
@@ -112,8 +112,8 @@ namespace Enable_Tool_NG.HexConversion
             _crcReady = 0;
             _valueConverted = Convert.ToInt32(int.Parse(_txID, NumberStyles.HexNumber));
             _crcReady = Crc32(0, _valueConverted);
-            _settings = HexStringToByteArray(_part1 + _part2 + _part3 + _part4);
-            _addressTemp = Convert.ToInt32(_settings[0] * 0x1000000 + _settings[1] * 0x10000 + _settings[2] * 0x100 + _settings[3]);
+            _addressBytes = HexStringToByteArray(_part1 + _part2 + _part3 + _part4);
+            _addressTemp = Convert.ToInt32(_addressBytes[0] * 0x1000000 + _addressBytes[1] * 0x10000 + _addressBytes[2] * 0x100 + _addressBytes[3]);
             _crcReady = Crc32(_crcReady, _addressTemp);
 
             if (_command.Equals("FLOAT"))
@@ -272,9 +272,9 @@ namespace Enable_Tool_NG.HexConversion
         /// <returns></returns> 
         private static string CompleteValue(string _string)
         {
-            int lenght = 8 - _string.Length;
+            int length = 8 - _string.Length;
 
-            for (var _i = 0; _i < lenght; _i++)
+            for (var _i = 0; _i < length; _i++)
             {
                 _string = "0" + _string;
             }
