@@ -49,10 +49,10 @@ namespace Enable_Tool_NG.HexConversion
         {
             int Crc = 0;
             Crc = Crc32(Crc, GetCommand(ByteArrayToHexString(_command)));
-            int _byte3 = Convert.ToInt32(_value[3] * 0x1000000);
-            int _byte2 = Convert.ToInt32(_value[2] * 0x10000);
-            int _byte1 = Convert.ToInt32(_value[1] * 0x100);
-            int _byte0 = Convert.ToInt32(_value[0]);
+            int _byte3 = _value[3] * 0x1000000;
+            int _byte2 = _value[2] * 0x10000;
+            int _byte1 = _value[1] * 0x100;
+            int _byte0 = _value[0];
             Crc = Crc32(Crc, _byte3 + _byte2 + _byte1 + _byte0);
             Array.Reverse(_checksum);
             int _receivedCrc = Convert.ToInt32(ByteArrayToHexString(_checksum), 16);

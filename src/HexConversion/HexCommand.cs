@@ -110,10 +110,10 @@ namespace Enable_Tool_NG.HexConversion
             _part4 = _addressHexa.Substring(8, 2);
 
             _crcReady = 0;
-            _valueConverted = Convert.ToInt32(int.Parse(_txID, NumberStyles.HexNumber));
+            _valueConverted = int.Parse(_txID, NumberStyles.HexNumber);
             _crcReady = Crc32(0, _valueConverted);
             _addressBytes = HexStringToByteArray(_part1 + _part2 + _part3 + _part4);
-            _addressTemp = Convert.ToInt32(_addressBytes[0] * 0x1000000 + _addressBytes[1] * 0x10000 + _addressBytes[2] * 0x100 + _addressBytes[3]);
+            _addressTemp = _addressBytes[0] * 0x1000000 + _addressBytes[1] * 0x10000 + _addressBytes[2] * 0x100 + _addressBytes[3];
             _crcReady = Crc32(_crcReady, _addressTemp);
 
             if (_command.Equals("FLOAT"))
