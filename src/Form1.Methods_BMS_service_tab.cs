@@ -259,27 +259,27 @@ namespace Enable_Tool_NG
 
                         var myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
                         string[] res = myAssembly.GetManifestResourceNames();
-                        var assemblyAN = myAssembly.GetName();
+                        var assemblyName = myAssembly.GetName();
                         // Per-build subfolder, for example "Enable_Tool_NG.MSIL.1.2.3.4", keeps
                         // backups of different builds apart.
-                        var appSubPath = string.Format("{0}.{1}.{2}", assemblyAN.Name, assemblyAN.ProcessorArchitecture, assemblyAN.Version);
+                        var appSubPath = string.Format("{0}.{1}.{2}", assemblyName.Name, assemblyName.ProcessorArchitecture, assemblyName.Version);
 
                         //create Temp folders
-                        string newTmpPathTimestamps = Path.Combine(Path.GetTempPath(), appSubPath, "BmsBackupSnap");
+                        string backupFolder = Path.Combine(Path.GetTempPath(), appSubPath, "BmsBackupSnap");
 
-                        DateTime timestampActiveInProgressFlashActivateSnapshot = System.DateTime.Now;
+                        DateTime backupTime = System.DateTime.Now;
                         // Only the snapshot content gets this timestamp; the file name has the
                         // four hardware ID parts instead.
-                        string nameWithTimestampActiveInProgressFlashActivateSnapshot = timestampActiveInProgressFlashActivateSnapshot.ToString("yyMMddHHmmss");
+                        string backupTimestamp = backupTime.ToString("yyMMddHHmmss");
 
                         // Built from the hardware ID alone, so the same unit always maps to the
                         // same backup file.
-                        string nameWithHwidAndTimestamp = "BmsBackup_" + Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
-                        instantSnapshotNameWithPath = Path.Combine(newTmpPathTimestamps, nameWithHwidAndTimestamp + ".p");
+                        string backupName = "BmsBackup_" + Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
+                        instantSnapshotNameWithPath = Path.Combine(backupFolder, backupName + ".p");
 
-                        if (!Directory.Exists(newTmpPathTimestamps))
+                        if (!Directory.Exists(backupFolder))
                         {
-                            Directory.CreateDirectory(newTmpPathTimestamps);
+                            Directory.CreateDirectory(backupFolder);
                         }
                         // An existing file is kept, not overwritten, and is reused as the backup
                         // for this run.
@@ -289,7 +289,7 @@ namespace Enable_Tool_NG
                         }
                         else
                         {
-                            CreateSnapshotClass.CreateInstantSnapshot(instantSnapshotNameWithPath, nameWithTimestampActiveInProgressFlashActivateSnapshot, UploadLifeCycleData.ResetTypeState.BEFORE_UPDATE);
+                            CreateSnapshotClass.CreateInstantSnapshot(instantSnapshotNameWithPath, backupTimestamp, UploadLifeCycleData.ResetTypeState.BEFORE_UPDATE);
                         }
 
                         // Checked again after creation because CreateInstantSnapshot reports no
@@ -311,24 +311,24 @@ namespace Enable_Tool_NG
                         if (LicenseCheckLocal.CheckLicensedSession() == true)
                         {
                             bool encryptedDfuFile = false;
-                            string afterDfuFilePath;
+                            string dfuFilePath;
                             // The extension is compared in any letter case, so ".EEF" is
                             // decrypted as well.
                             if (Path.GetExtension(LabelBmsUpdateFirmware.Text).Equals(".eef", StringComparison.OrdinalIgnoreCase))
                             {
-                                afterDfuFilePath = DecryptFile.DecryptEEFFile(LabelBmsUpdateFirmware.Text);
+                                dfuFilePath = DecryptFile.DecryptEEFFile(LabelBmsUpdateFirmware.Text);
                                 encryptedDfuFile = true;
                             }
                             else
                             {
-                                afterDfuFilePath = LabelBmsUpdateFirmware.Text;
+                                dfuFilePath = LabelBmsUpdateFirmware.Text;
                             }
 
                             // If the unit is not in app mode, nothing happens and the state stays
                             // until the timeout.
                             if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
                             {
-                                bool result = Variables.ReadHwType(afterDfuFilePath);
+                                bool result = Variables.ReadHwType(dfuFilePath);
 
                                 if (!result)
                                 {
@@ -350,7 +350,7 @@ namespace Enable_Tool_NG
                                 if (result)
                                 {
                                     //Set background worker arguments
-                                    CryptoDb.Set("DFUFilePath", afterDfuFilePath);
+                                    CryptoDb.Set("DFUFilePath", dfuFilePath);
                                     // These keys are the hand-off to the code that writes the
                                     // firmware, and they must be set before EnterBootLoaderMode.
                                     CryptoDb.Set("EncryptedDFUFile", encryptedDfuFile);
@@ -444,28 +444,28 @@ namespace Enable_Tool_NG
                                         // it, so "A=B=1.5;x" gives name "A=B" and value "1.5". A
                                         // line with no '=' throws and ends this call.
                                         int lastEqualsSign = info.LastIndexOf("=", StringComparison.Ordinal);
-                                        string parameteridnumber = info.Substring(0, lastEqualsSign);
-                                        string valueidnumber = info.Substring(lastEqualsSign + 1,
+                                        string parameterName = info.Substring(0, lastEqualsSign);
+                                        string parameterValue = info.Substring(lastEqualsSign + 1,
                                             info.Length - 1 - lastEqualsSign);
                                         double doubleResult;
                                         // Accepts both a comma and a dot as the decimal separator;
                                         // the raw string, not the parsed number, is what gets
                                         // written.
-                                        if (double.TryParse(valueidnumber.Replace(',', '.'), NumberStyles.Float,
+                                        if (double.TryParse(parameterValue.Replace(',', '.'), NumberStyles.Float,
                                             CultureInfo.InvariantCulture, out doubleResult))
                                         {
                                             foreach (string parameterInList in bmsCalibrationparameterList)
                                             {
-                                                if (parameteridnumber.Equals(parameterInList))
+                                                if (parameterName.Equals(parameterInList))
                                                 {
-                                                    Variable varBmsServiceParameter = Variables.GetVariableInstanceByName(parameteridnumber, "BmsUpdate");
+                                                    Variable varBmsServiceParameter = Variables.GetVariableInstanceByName(parameterName, "BmsUpdate");
                                                     // After the first failed write, no further writes
                                                     // are tried in this pass.
                                                     if ((varBmsServiceParameter != null) && mergeIsSuccessful)
                                                     {
                                                         // A true result from SafeWriteToEcu is treated as
                                                         // failure here.
-                                                        mergeIsSuccessful = !EcuReadWrite.SafeWriteToEcu(Variables.GetVariableInstanceByName(parameteridnumber, "BmsUpdate"), valueidnumber, "BmsUpdate", 507);
+                                                        mergeIsSuccessful = !EcuReadWrite.SafeWriteToEcu(Variables.GetVariableInstanceByName(parameterName, "BmsUpdate"), parameterValue, "BmsUpdate", 507);
                                                     }
                                                 }
                                             }
