@@ -65,7 +65,6 @@ namespace Enable_Tool_NG
                         UpdateLabelText(LabelPeUpdateStatus, Resources.str_Creating_backup_snapshot);
 
                         var myAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-                        string[] res = myAssembly.GetManifestResourceNames();
                         var assemblyName = myAssembly.GetName();
                         // Per-build subfolder, for example "Enable_Tool_NG.MSIL.1.2.3.4", keeps
                         // backups of different builds apart.
