@@ -131,7 +131,7 @@ namespace Enable_Tool_NG.FTP{
                 if(SessionSetup.getCurrentUserRole().Equals("911")){
                     WriteDebug.UserMessage("Skipping update dialog in developer mode");
                 } else{
-                    var userdecission = Messagebox.AskQuestion(
+                    var userDecision = Messagebox.AskQuestion(
                                                                etReleaseNotes + "\n" +
                                                                sWReleaseNotes + "\n" +
                                                                Resources.str_Do_you_want_to_continue,
@@ -140,7 +140,7 @@ namespace Enable_Tool_NG.FTP{
                                                                MessageBoxIcon.Asterisk);
                     // The field is checked as well as the parameter. A forced update found earlier
                     // therefore still starts the updater even if the user answers No.
-                    if(userdecission == DialogResult.Yes || _forceEnableToolUpdate){
+                    if(userDecision == DialogResult.Yes || _forceEnableToolUpdate){
                         CallEnableToolUpdater();
                     }
                 }
@@ -149,13 +149,13 @@ namespace Enable_Tool_NG.FTP{
 
         private static string GetReleaseNotesEnableTool(string _etVersion){
             try{
-                var rn =
+                var releaseNotes =
                         SqlGeneralServices.GetColumnValue("ET_Licenses",
                                                           "ReleaseNotesEnableTool",
                                                           Program.ResourceFileLanguage,
                                                           "ET_Version",
                                                           _etVersion);
-                var rd =
+                var releaseDate =
                         SqlGeneralServices.GetColumnValue("ET_Licenses",
                                                           "ReleaseNotesEnableTool",
                                                           "releaseDate",
@@ -163,11 +163,11 @@ namespace Enable_Tool_NG.FTP{
                                                           _etVersion);
                 // The notes in the current resource language and the release date must both be
                 // present. If either is empty, the fallback text is returned.
-                if(rn.Equals("") || rd.Equals("")){
+                if(releaseNotes.Equals("") || releaseDate.Equals("")){
                     return "No release notes were found for Enable-Tool V" + _etVersion + "\n";
                 }
                 // Example: version "2.3" with date D and notes N gives "V2.3 (D):\nN".
-                return "V" + _etVersion + " (" + rd + "):\n" + rn;
+                return "V" + _etVersion + " (" + releaseDate + "):\n" + releaseNotes;
             } catch(Exception ex){
                 WriteDebug.DeveloperMessage("Catching in getReleaseNotesEnableTool(): " +
                                             ex);
@@ -179,13 +179,13 @@ namespace Enable_Tool_NG.FTP{
 
         private static string GetReleaseNotesSoftware(string _softwareReleasePackage){
             try{
-                var rn =
+                var releaseNotes =
                         SqlGeneralServices.GetColumnValue("ET_Licenses",
                                                           "ReleaseNotesSoftware",
                                                           Program.ResourceFileLanguage,
                                                           "softwareReleasePackage",
                                                           _softwareReleasePackage);
-                var rd =
+                var releaseDate =
                         SqlGeneralServices.GetColumnValue("ET_Licenses",
                                                           "ReleaseNotesSoftware",
                                                           "releaseDate",
@@ -193,10 +193,10 @@ namespace Enable_Tool_NG.FTP{
                                                           _softwareReleasePackage);
                 // The same rule applies as for the tool notes: the language text and the release
                 // date must both be non-empty.
-                if(rn.Equals("") || rd.Equals("")){
+                if(releaseNotes.Equals("") || releaseDate.Equals("")){
                     return "No release notes were found for software release package " + _softwareReleasePackage + "\n";
                 }
-                return "V" + _softwareReleasePackage + " (" + rd + "):\n" + rn;
+                return "V" + _softwareReleasePackage + " (" + releaseDate + "):\n" + releaseNotes;
             } catch(Exception ex){
                 WriteDebug.DeveloperMessage("Catching in getReleaseNotesEnableTool(): " +
                                             ex);
