@@ -82,7 +82,7 @@ namespace Enable_Tool_NG.HexConversion
             string _crc3 = "";
             string _crc4 = "";
             int _crcReady = 0;
-            string _digestTempCRC = "";
+            string _convertedCRC = "";
             string _valueTemp = "";
             int _valueConverted;
             byte[] _addressBytes = new byte[4];
@@ -167,14 +167,14 @@ namespace Enable_Tool_NG.HexConversion
             }
 
             _crcReady = Crc32(_crcReady, Convert.ToInt64(_physicalValue));
-            _digestTempCRC = "";
-            _digestTempCRC = CompleteValue(_crcReady.ToString("x"));
-            _crc1 = _digestTempCRC.Substring(0, 2);
-            _crc2 = _digestTempCRC.Substring(2, 2);
-            _crc3 = _digestTempCRC.Substring(4, 2);
-            _crc4 = _digestTempCRC.Substring(6, 2);
-            _digestTempCRC = _crc4 + _crc3 + _crc2 + _crc1;
-            return _txID + _part4 + _part3 + _part2 + _part1 + _valueTemp + _digestTempCRC;
+            _convertedCRC = "";
+            _convertedCRC = CompleteValue(_crcReady.ToString("x"));
+            _crc1 = _convertedCRC.Substring(0, 2);
+            _crc2 = _convertedCRC.Substring(2, 2);
+            _crc3 = _convertedCRC.Substring(4, 2);
+            _crc4 = _convertedCRC.Substring(6, 2);
+            _convertedCRC = _crc4 + _crc3 + _crc2 + _crc1;
+            return _txID + _part4 + _part3 + _part2 + _part1 + _valueTemp + _convertedCRC;
         }
 
 
