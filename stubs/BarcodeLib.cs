@@ -1,4 +1,4 @@
-// Stand-in for the BarcodeLib library (namespace BarcodeLib), with the members src/Form1.5.cs uses.
+// Stand-in for the BarcodeLib library (namespace BarcodeLib), with the members src/Form1.LabelPrintingAndConstructor.cs uses.
 // The bars are encoded by the NuGet package ZXing.Net 0.16.11 (CODE_128, UPC_A); the image and its
 // text label are drawn here with System.Drawing.
 using System;

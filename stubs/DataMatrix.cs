@@ -1,4 +1,4 @@
-// Stand-in for the DataMatrix .NET library (namespace DataMatrix), with the members src/Form1.5.cs
+// Stand-in for the DataMatrix .NET library (namespace DataMatrix), with the members src/Form1.LabelPrintingAndConstructor.cs
 // uses. The symbol is encoded by the NuGet package ZXing.Net 0.16.11 (BarcodeFormat.DATA_MATRIX);
 // the modules are drawn here with System.Drawing.
 using System.Drawing;
