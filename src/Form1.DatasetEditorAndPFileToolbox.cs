@@ -337,10 +337,10 @@ namespace Enable_Tool_NG
                 return null;
             }
             XmlNode root = _masterXmlFile.DocumentElement;
-            XmlNodeList _1st = root.ChildNodes;
-            foreach (XmlNode _2nd in _1st)
+            XmlNodeList variableGroups = root.ChildNodes;
+            foreach (XmlNode variableGroup in variableGroups)
             {
-                foreach (XmlNode variable in _2nd.ChildNodes)
+                foreach (XmlNode variable in variableGroup.ChildNodes)
                 {
                     allVariablesNames.Add(variable["NAME"].InnerText);
                 }
@@ -467,9 +467,9 @@ namespace Enable_Tool_NG
 
 
         #region E-File -> M-File MANUALLY PARSING
-        static string[] prepare_pFile(string[] _sr)
+        static string[] prepare_pFile(string[] _snapshotLines)
         {
-            List<string> rawlinelist = new List<string>(_sr);
+            List<string> rawlinelist = new List<string>(_snapshotLines);
             List<string> preparedlinelist = new List<string>();
             List<string> blacklistedWords = new List<string>();
             blacklistedWords.Add("_M_");
@@ -499,9 +499,9 @@ namespace Enable_Tool_NG
             return preparedlinelist.ToArray();
         }
 
-        static string[] RemoveHiddenInfofromPfile(string[] _sr)
+        static string[] RemoveHiddenInfofromPfile(string[] _snapshotLines)
         {
-            List<string> rawlinelist = new List<string>(_sr);
+            List<string> rawlinelist = new List<string>(_snapshotLines);
             List<string> preparedlinelist = new List<string>();
             List<string> blacklistedWords = new List<string>();
             if (!SessionSetup.getCurrentUserRole().Equals("911"))
@@ -683,9 +683,9 @@ namespace Enable_Tool_NG
                                 };
                                 if (sf.ShowDialog() == DialogResult.OK)
                                 {
-                                   List <string> y = new List<string>(File.ReadAllLines(openFileDialog1.FileName));
+                                   List <string> xmlLines = new List<string>(File.ReadAllLines(openFileDialog1.FileName));
 
-                                    EncryptFile.EncryptPFileFromString(string.Join("\n", y), sf.FileName);
+                                    EncryptFile.EncryptPFileFromString(string.Join("\n", xmlLines), sf.FileName);
                                     EncryptionStatusLabel.Text = Resources.str_Encryption_Status_Successful;
                                 }
                             }

@@ -260,7 +260,7 @@ namespace Enable_Tool_NG
                     // This handler is attached again on every completed load in these states. Each
                     // page load gets a new Document, so handlers from earlier pages do not fire
                     // twice.
-                    webBrowserEolTab.Document.Body.MouseDown += Body_MouseDown2;
+                    webBrowserEolTab.Document.Body.MouseDown += EolTab_MouseDown;
                     switch (_e.Url.AbsolutePath) {
                         case "/home.php":
                             LoadLicensingData.LoadHomePage(webBrowserEolTab);
@@ -331,7 +331,7 @@ namespace Enable_Tool_NG
             }
         }
 
-        private void Body_MouseDown2(object _sender, HtmlElementEventArgs _e)
+        private void EolTab_MouseDown(object _sender, HtmlElementEventArgs _e)
         {
             var buttonpressedId = _e.MouseButtonsPressed;
 
