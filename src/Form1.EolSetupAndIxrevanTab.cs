@@ -63,7 +63,7 @@ namespace Enable_Tool_NG
                 {
                     Variable variableToAdd = new Variable();
                     variableToAdd.Name = node.Name;
-                    variableToAdd.LongIdentifier = Convert.ToString(node.InnerText);
+                    variableToAdd.LongIdentifier = node.InnerText;
                     try {
                         variableToAdd.Scaling = 1;
                         variableToAdd.RawValue = Convert.ToDouble(node.InnerText, CultureInfo.InvariantCulture);
@@ -177,10 +177,9 @@ namespace Enable_Tool_NG
                 var hwIdChar = Variables.GetHwIdLongString();
                 var timerUserMessageStart = System.DateTime.Now;
                 WriteDebug.UserMessage("Starting upload to database");
-                var dt = DateTime.Now;
                 // The timestamp is taken once before the loop, so every attempt writes the same
                 // value.
-                var formattedDateTime = dt.ToString("yyMMddHHmmss");
+                var formattedDateTime = DateTime.Now.ToString("yyMMddHHmmss");
                 // Up to five attempts are made. Only the result of the last call (the log append)
                 // decides whether to stop, so a failure in the first three updates alone does not
                 // trigger a retry.
@@ -464,9 +463,8 @@ namespace Enable_Tool_NG
             var speedValue = (trackBarSpeedEco.Value*GetVehiclesMaxAllowedSpeedFromProjectCode(SessionSetup.getCurrentUserOemId() +
                     "-" + SessionSetup.getCurrentUserClientId() + "-" + SessionSetup.getcurrentUserProjectId()))/100.0;
             labelSpeedEco.Text = trackBarSpeedEco.Value + " %";
-            var setValueInDb = speedValue;
-            if (!(setValueInDb > 0.5 && setValueInDb < 12.5)) return;
-            Variables.SafeWriteToEcu("APP_C_Ride_Mode_0_Speed_Limit", setValueInDb);
+            if (!(speedValue > 0.5 && speedValue < 12.5)) return;
+            Variables.SafeWriteToEcu("APP_C_Ride_Mode_0_Speed_Limit", speedValue);
         }
 
         private void trackBarSpeedCustom_Scroll(object _sender, EventArgs _e)
@@ -474,11 +472,10 @@ namespace Enable_Tool_NG
             var speedValue = (trackBarSpeedCustom.Value * GetVehiclesMaxAllowedSpeedFromProjectCode(SessionSetup.getCurrentUserOemId() +
                     "-" + SessionSetup.getCurrentUserClientId() + "-" + SessionSetup.getcurrentUserProjectId()))/100.0;
             labelSpeedCustom.Text = trackBarSpeedCustom.Value + " %";
-            var setValueInDb = speedValue;
             // The same bound is used for all four ride modes. Values at exactly 0.5 or 12.5 are
             // rejected too.
-            if (!(setValueInDb > 0.5 && setValueInDb < 12.5)) return;
-            Variables.SafeWriteToEcu("APP_C_Ride_Mode_1_Speed_Limit", setValueInDb);
+            if (!(speedValue > 0.5 && speedValue < 12.5)) return;
+            Variables.SafeWriteToEcu("APP_C_Ride_Mode_1_Speed_Limit", speedValue);
         }
 
         private void trackBarSpeedSport_Scroll(object _sender, EventArgs _e)
@@ -487,9 +484,8 @@ namespace Enable_Tool_NG
                    "-" + SessionSetup.getCurrentUserClientId() + "-" + SessionSetup.getcurrentUserProjectId()))/100.0;
 
             labelSpeedSport.Text = trackBarSpeedSport.Value + " %";
-            var setValueInDb =speedValue;
-            if (!(setValueInDb > 0.5 && setValueInDb < 12.5)) return;
-            Variables.SafeWriteToEcu("APP_C_Ride_Mode_2_Speed_Limit", setValueInDb);
+            if (!(speedValue > 0.5 && speedValue < 12.5)) return;
+            Variables.SafeWriteToEcu("APP_C_Ride_Mode_2_Speed_Limit", speedValue);
         }
 
         private void trackBarSpeedWheely_Scroll(object _sender, EventArgs _e)
@@ -498,9 +494,8 @@ namespace Enable_Tool_NG
                    "-" + SessionSetup.getCurrentUserClientId() + "-" + SessionSetup.getcurrentUserProjectId()))/100.0;
 
             labelSpeedWheely.Text = trackBarSpeedWheely.Value + " %";
-            var setValueInDb = speedValue;
-            if (!(setValueInDb > 0.5 && setValueInDb < 12.5)) return;
-            Variables.SafeWriteToEcu("APP_C_Ride_Mode_3_Speed_Limit", setValueInDb);
+            if (!(speedValue > 0.5 && speedValue < 12.5)) return;
+            Variables.SafeWriteToEcu("APP_C_Ride_Mode_3_Speed_Limit", speedValue);
         }
 
 
