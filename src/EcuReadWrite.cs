@@ -25,7 +25,7 @@ namespace Enable_Tool_NG
         /// Written by the DataReceived handler and handed out by GetResponse. Every path keeps it
         /// at exactly 10 bytes.
         /// </summary>
-        private static volatile byte[] _ecuResponceArray = new byte[10];
+        private static volatile byte[] _ecuResponseArray = new byte[10];
         internal static volatile List<string> PortIgnoreList = new List<string>(); // List with COMxx position that are not allowed to open for communication with ECU.
         /// <summary>
         /// Set by the serial event thread and polled by FindEcuOnPort. Volatile makes the polling
@@ -253,29 +253,29 @@ namespace Enable_Tool_NG
                     // queued, and discovery times out.
                     if (_mySerialPort.BytesToRead == 10)
                     {
-                        _ecuResponceArray = new byte[_mySerialPort.BytesToRead];
-                        _mySerialPort.Read(_ecuResponceArray, 0, _mySerialPort.BytesToRead);
+                        _ecuResponseArray = new byte[_mySerialPort.BytesToRead];
+                        _mySerialPort.Read(_ecuResponseArray, 0, _mySerialPort.BytesToRead);
                     }
                     else
                     {
                         return;
                     }
-                    byte[] serialChecksumBytes = _ecuResponceArray.Take(2).ToArray();
-                    byte[] serialCmdBytes = _ecuResponceArray.Skip(2).Take(4).ToArray();
-                    byte[] serialPayloadBytes = _ecuResponceArray.Skip(6).Take(4).ToArray();
+                    byte[] serialChecksumBytes = _ecuResponseArray.Take(2).ToArray();
+                    byte[] serialCmdBytes = _ecuResponseArray.Skip(2).Take(4).ToArray();
+                    byte[] serialPayloadBytes = _ecuResponseArray.Skip(6).Take(4).ToArray();
 
                     bool isCrcCorrect = CrcConversions.CrcOutput(serialChecksumBytes, serialCmdBytes, serialPayloadBytes);
                     if (isCrcCorrect)
                     {
                         // Converting the result from the MCU to a variable scale (readable number)
                         // Get the HW_TYPE from the MCU that the GCU is programmed with.
-                        string temp = HexCommand.ByteArrayToHexString(_ecuResponceArray);
+                        string temp = HexCommand.ByteArrayToHexString(_ecuResponseArray);
                         // Hex characters 4 to 11 are bytes 2 to 5, the command field, which
                         // carries the hardware type as a UWORD.
                         temp = temp.Substring(4, 8);
                         string hw_type = HexCommand.ConvertHexStringToDouble(temp, "UWORD").ToString(System.Globalization.CultureInfo.InvariantCulture);//Get ECU hardware type
-                        string hexString_payloadBytes = HexCommand.ByteArrayToHexString(serialChecksumBytes);
-                        double cmdByte = HexCommand.ConvertHexStringToDouble(hexString_payloadBytes + "0000", "UBYTE");//Get first command byte. If ack =2 otherwise =1
+                        string hexString_checksumBytes = HexCommand.ByteArrayToHexString(serialChecksumBytes);
+                        double cmdByte = HexCommand.ConvertHexStringToDouble(hexString_checksumBytes + "0000", "UBYTE");//Get first command byte. If ack =2 otherwise =1
                         // Accepted only when both the hardware type matches the loaded
                         // configuration and the first byte reads 2.
                         if ((int.Parse(hw_type) == VariableConfigXmlProvider.HWType)&(cmdByte==2))
@@ -310,7 +310,7 @@ namespace Enable_Tool_NG
                     {
                         // Reads into the existing array in place, so the reference GetResponse
                         // returns holds this frame.
-                        _mySerialPort.Read(_ecuResponceArray, 0, _mySerialPort.BytesToRead);
+                        _mySerialPort.Read(_ecuResponseArray, 0, _mySerialPort.BytesToRead);
                         _readCompleted = true;
                     }
                     else
@@ -366,7 +366,7 @@ namespace Enable_Tool_NG
         }
 
         // _readCommand is a byte[] send to the ECU to request data. GetResponse() sends the _readCommand var to ECU, serial port DataReceivedEvent()
-        // catches the response in @_ecuResponceArray
+        // catches the response in @_ecuResponseArray
         private static byte[] GetResponse(byte[] _readCommand)
         {
             // Reset before sending, so only a frame handled after this point ends the wait.
@@ -399,8 +399,8 @@ namespace Enable_Tool_NG
             }
 
             // Always return a 10 byte array. It might be filled with all zeros
-            if (_ecuResponceArray.Length == 10)
-                return _ecuResponceArray;
+            if (_ecuResponseArray.Length == 10)
+                return _ecuResponseArray;
             var dummy = new byte[10];
             return dummy;
         }
@@ -429,8 +429,8 @@ namespace Enable_Tool_NG
                 {
                     return "0";
                 }
-                string hexString_cmdBytes = HexCommand.ByteArrayToHexString(serialChecksumBytes);
-                double ackByte = HexCommand.ConvertHexStringToDouble(hexString_cmdBytes + "0000", "UBYTE");
+                string hexString_checksumBytes = HexCommand.ByteArrayToHexString(serialChecksumBytes);
+                double ackByte = HexCommand.ConvertHexStringToDouble(hexString_checksumBytes + "0000", "UBYTE");
 
                 // Here the first byte must be 0, unlike discovery, which expects 2.
                 if (ackByte != 0)
@@ -507,7 +507,7 @@ namespace Enable_Tool_NG
                             {
                                 // All-zero reference frame, matching what GetResponse yields when
                                 // no reply arrived.
-                                var dummy = new byte[10];
+                                var allZeroFrame = new byte[10];
                                 // A bad address format is only logged; the read is still sent.
                                 if (!Regex.IsMatch(simpleVariableForReading.Address, @"^0x([0-9a-fA-F]{4}|[0-9a-fA-F]{8})"))
                                 {
@@ -517,7 +517,7 @@ namespace Enable_Tool_NG
                                 byte[] ecuResponseBytes = GetResponse(readCmd);
 
                                 // Check that the returned byte string does not equal "0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00"
-                                if (!HexCommand.ByteArrayToHexString(ecuResponseBytes).Equals(HexCommand.ByteArrayToHexString(dummy)))
+                                if (!HexCommand.ByteArrayToHexString(ecuResponseBytes).Equals(HexCommand.ByteArrayToHexString(allZeroFrame)))
                                 {
                                     string hexString_ecuResponseBytes = HexCommand.ByteArrayToHexString(ecuResponseBytes);
                                     if (hexString_ecuResponseBytes.Length == 0)
@@ -640,13 +640,13 @@ namespace Enable_Tool_NG
                     return true;
                 }
                 double number2Write = 0.0;
-                double number2WriteAsInt;
+                double enteredNumber;
                 // Check that what the user entered is a double
-                if (double.TryParse(_valueToWrite.Replace(",", "."), System.Globalization.NumberStyles.Float, Program.CultureInfo, out number2WriteAsInt))
+                if (double.TryParse(_valueToWrite.Replace(",", "."), System.Globalization.NumberStyles.Float, Program.CultureInfo, out enteredNumber))
                 {
                     // Raw value = entered value / Scaling. For example, 3.6 with Scaling 0.1 gives
                     // 35.99999…, and rounding to 10 places makes it 36.
-                    number2Write = number2WriteAsInt / _selectedVariableForWriting.Scaling;
+                    number2Write = enteredNumber / _selectedVariableForWriting.Scaling;
                     // Round number to remove floating point errors, ex 3.600000262 --> 3.60000026
                     // Keep 10 digits, but remove the the floating point errors
                     number2Write = Math.Round(number2Write, 10, MidpointRounding.AwayFromZero);
@@ -666,7 +666,7 @@ namespace Enable_Tool_NG
                 // types are checked in rounded raw counts.
                 if (_selectedVariableForWriting.Datatype.Contains("FLOAT"))
                 {
-                    number2CatchInt = number2WriteAsInt;
+                    number2CatchInt = enteredNumber;
                     max2catch = _selectedVariableForWriting.Max + 0.00001;
                     min2catch = _selectedVariableForWriting.Min - 0.00001;
                 }
@@ -674,7 +674,7 @@ namespace Enable_Tool_NG
                 {
                     // E.g. 12.34 with Scaling 0.1 gives 123.4, which rounds to 123; Min and Max
                     // are rounded the same way.
-                    number2CatchInt = Math.Round(((number2WriteAsInt) / _selectedVariableForWriting.Scaling), 0, MidpointRounding.AwayFromZero);
+                    number2CatchInt = Math.Round(((enteredNumber) / _selectedVariableForWriting.Scaling), 0, MidpointRounding.AwayFromZero);
                     max2catch = Math.Round((_selectedVariableForWriting.Max / _selectedVariableForWriting.Scaling), 0, MidpointRounding.AwayFromZero);
                     min2catch = Math.Round((_selectedVariableForWriting.Min / _selectedVariableForWriting.Scaling), 0, MidpointRounding.AwayFromZero);
                 }

@@ -711,7 +711,7 @@ namespace Enable_Tool_NG.Tests
             }) { IsBackground = true }.Start();
         }
 
-        private static readonly FieldInfo _receiveBufferField = typeof(EcuReadWrite).GetField("_ecuResponceArray", BindingFlags.NonPublic | BindingFlags.Static);
+        private static readonly FieldInfo _receiveBufferField = typeof(EcuReadWrite).GetField("_ecuResponseArray", BindingFlags.NonPublic | BindingFlags.Static);
 
         /// <summary>
         /// True when the write gates refuse the value; false when it reaches the (missing) port
