@@ -401,8 +401,7 @@ namespace Enable_Tool_NG
             // Always return a 10 byte array. It might be filled with all zeros
             if (_ecuResponseArray.Length == 10)
                 return _ecuResponseArray;
-            var dummy = new byte[10];
-            return dummy;
+            return new byte[10];
         }
 
         /// <summary>
