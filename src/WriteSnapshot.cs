@@ -64,7 +64,7 @@ namespace Enable_Tool_NG
 
             if (ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE)
             {
-                StringBuilder stringBuilder01 = new StringBuilder();
+                StringBuilder writeErrors = new StringBuilder();
                 String[] variableValuePairs = DecryptFile.DecryptPFile(_filePath);
 
                 // If the update flags cannot be cleared, the write is aborted before any value
@@ -106,9 +106,9 @@ namespace Enable_Tool_NG
 
                         // Splits on the last '='. For "A_C_X=12.5" the name is "A_C_X" and the
                         // value is "12.5". A line with no '=' gives -1 and Substring throws.
-                        int numberOfDilimiterLetters = splitString.LastIndexOf("=", StringComparison.Ordinal);
+                        int delimiterIndex = splitString.LastIndexOf("=", StringComparison.Ordinal);
 
-                        string variableName = splitString.Substring(0, numberOfDilimiterLetters);
+                        string variableName = splitString.Substring(0, delimiterIndex);
                         if (CheckifVariableIsLookUpTableOrMap(variableName))
                         {
                             continue;
@@ -124,7 +124,7 @@ namespace Enable_Tool_NG
                         {
                             // Takes everything after the '=' to the end of the segment. For length
                             // 10 and '=' at index 5, that is 4 characters starting at index 6.
-                            string variableValue = splitString.Substring((numberOfDilimiterLetters + 1), (splitString.Length - 1) - numberOfDilimiterLetters);
+                            string variableValue = splitString.Substring((delimiterIndex + 1), (splitString.Length - 1) - delimiterIndex);
 
                             Variable variable = Variables.GetVariableInstanceByName(variableName, "RewriteAllVariablesFromSnapShot");
                             if (variable == null) { continue; }
@@ -134,7 +134,7 @@ namespace Enable_Tool_NG
                             // value that does not parse is recorded as an error and not written.
                             if (!Double.TryParse(variableValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out floatValue))
                             {
-                                stringBuilder01.AppendLine(Properties.Resources.str_invalid_value_entered + variableName);
+                                writeErrors.AppendLine(Properties.Resources.str_invalid_value_entered + variableName);
                                 continue;
                             }
 
@@ -172,14 +172,14 @@ namespace Enable_Tool_NG
 
                             if(!Variables.SafeWriteToEcu(variableName, floatValue))
                             {
-                                stringBuilder01.AppendLine(Properties.Resources.str_Did_not_write + variableName); // this found all variables that could not be written
+                                writeErrors.AppendLine(Properties.Resources.str_Did_not_write + variableName); // this found all variables that could not be written
                             }
                         }
                     }
 
                     // An empty error buffer means every value parsed and was written. Only then do
                     // monitoring and the branding writes start.
-                    if (stringBuilder01.ToString().Length == 0)
+                    if (writeErrors.ToString().Length == 0)
                     {
                         // The thread is started before the branding writes, so its 15 s reset
                         // watch already covers them.
@@ -201,7 +201,7 @@ namespace Enable_Tool_NG
                         // failed to write variables
                         Variables.Trigger_ECU_Reset();
                         // snapshot failed
-                        WriteDebug.DeveloperMessage("Fehler beim Snapshot: " + stringBuilder01);
+                        WriteDebug.DeveloperMessage("Fehler beim Snapshot: " + writeErrors);
                         // After a failed write the ECU is reset, and the user is told the snapshot
                         // could not be stored.
                         if (showSuccesFailDialog) xDialog.Messagebox.AskQuestion(Properties.Resources.str_Your_snapshot_could_not_be_store_You, Properties.Resources.str_Ooops, MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -374,10 +374,10 @@ namespace Enable_Tool_NG
                     string splitString = stringArray[0];
                     if (splitString == null) { continue; }
 
-                    int numberOfDilimiterLetters = splitString.LastIndexOf("=", StringComparison.Ordinal);
+                    int delimiterIndex = splitString.LastIndexOf("=", StringComparison.Ordinal);
                     // If the same name appears more than once, the last occurrence wins.
-                    variableName = splitString.Substring(0, numberOfDilimiterLetters);
-                    string variableValue = splitString.Substring((numberOfDilimiterLetters + 1), (splitString.Length - 1) - numberOfDilimiterLetters);
+                    variableName = splitString.Substring(0, delimiterIndex);
+                    string variableValue = splitString.Substring((delimiterIndex + 1), (splitString.Length - 1) - delimiterIndex);
 
                     if (variableName.Equals("BSW_C_BSW_ET_Auth_Client_OEM_ID")) { _oemIdSnapshot = variableValue.Trim(); }
                     if (variableName.Equals("BSW_C_BSW_ET_Auth_Client_Sub_ID")) { _clientIdSnapshot = variableValue.Trim(); }
@@ -528,10 +528,10 @@ namespace Enable_Tool_NG
                     string[] stringArray = variableValuePair.Split(';');
                     string splitString = stringArray[0];
                     if (splitString == null) { continue; }
-                    int numberOfDilimiterLetters = splitString.LastIndexOf("=", StringComparison.Ordinal);
+                    int delimiterIndex = splitString.LastIndexOf("=", StringComparison.Ordinal);
 
-                    string variableName = splitString.Substring(0, numberOfDilimiterLetters);
-                    string variableValue = splitString.Substring((numberOfDilimiterLetters + 1), (splitString.Length - 1) - numberOfDilimiterLetters);
+                    string variableName = splitString.Substring(0, delimiterIndex);
+                    string variableValue = splitString.Substring((delimiterIndex + 1), (splitString.Length - 1) - delimiterIndex);
 
                     if (variableName.Equals(TargetedVariableName))
                     {
