@@ -407,7 +407,7 @@ namespace Enable_Tool_NG
                     var parameterName = eolConfigVariable.Name.Replace("EOL_STATIC_CheckAboveKeepNegativeResult_", "");
                     var currentTestResult = GetCurrentResult(parameterName, "CheckAboveKeepNegativeResult"); //Get Current result
 
-                    var compareResult = EOL_Compare_Threshold__Above(parameterName, eolConfigVariable.PhysicalValue, currentTestResult, "KeepNegativeResult");
+                    var compareResult = EOL_Compare_Threshold_Above(parameterName, eolConfigVariable.PhysicalValue, currentTestResult, "KeepNegativeResult");
                     var liveValue = Math.Round(Variables.GetDoubleFromDb(parameterName, 100), 1);
 
                     SetResult(parameterName, "CheckAboveKeepNegativeResult", liveValue, compareResult);
@@ -422,7 +422,7 @@ namespace Enable_Tool_NG
                     var parameterName = eolConfigVariable.Name.Replace("EOL_STATIC_CheckAboveKeepPositiveResult_", "");
                     var currentTestResult = GetCurrentResult(parameterName, "CheckAboveKeepPositiveResult"); //Get Current result
 
-                    var compareResult = EOL_Compare_Threshold__Above(parameterName, eolConfigVariable.PhysicalValue, currentTestResult, "KeepPositiveResult");
+                    var compareResult = EOL_Compare_Threshold_Above(parameterName, eolConfigVariable.PhysicalValue, currentTestResult, "KeepPositiveResult");
                     var liveValue = Math.Round(Variables.GetDoubleFromDb(parameterName, 100), 1);
 
                     SetResult(parameterName, "CheckAboveKeepPositiveResult", liveValue, compareResult);
@@ -909,7 +909,7 @@ namespace Enable_Tool_NG
         /// Strictly greater than the threshold, so a value equal to it fails. Latching works the
         /// same way as in EolCompare_Values.
         /// </summary>
-        private static bool EOL_Compare_Threshold__Above(string _variable, double _threshold, string _currentTestState, string _type)
+        private static bool EOL_Compare_Threshold_Above(string _variable, double _threshold, string _currentTestState, string _type)
         {
             bool result = false;
 
