@@ -541,7 +541,7 @@ namespace Enable_Tool_NG
                     if (speedLimitValueRaw > 105) {
                         speedLimitValueRaw = 105;
                     }
-                    trackBarSpeedEco.Value = Convert.ToInt32(speedLimitValueRaw);
+                    trackBarSpeedEco.Value = speedLimitValueRaw;
                     labelSpeedEco.Text = trackBarSpeedEco.Value + " %";
                     speedLimitValueRaw =
                         Convert.ToInt32(100*Variables.GetDoubleFromDb("APP_C_Ride_Mode_1_Speed_Limit",2500)/GetVehiclesMaxAllowedSpeedFromProjectCode(
@@ -549,7 +549,7 @@ namespace Enable_Tool_NG
                     if (speedLimitValueRaw > 105) {
                         speedLimitValueRaw = 105;
                     }
-                    trackBarSpeedCustom.Value = Convert.ToInt32(speedLimitValueRaw);
+                    trackBarSpeedCustom.Value = speedLimitValueRaw;
                     labelSpeedCustom.Text = trackBarSpeedCustom.Value + " %";
                     speedLimitValueRaw =
                         Convert.ToInt32(100*Variables.GetDoubleFromDb("APP_C_Ride_Mode_2_Speed_Limit",2500)/GetVehiclesMaxAllowedSpeedFromProjectCode(
@@ -557,7 +557,7 @@ namespace Enable_Tool_NG
                     if (speedLimitValueRaw > 105) {
                         speedLimitValueRaw = 105;
                     }
-                    trackBarSpeedSport.Value = Convert.ToInt32(speedLimitValueRaw);
+                    trackBarSpeedSport.Value = speedLimitValueRaw;
                     labelSpeedSport.Text = trackBarSpeedSport.Value + " %";
                     speedLimitValueRaw =
                         Convert.ToInt32(100*Variables.GetDoubleFromDb("APP_C_Ride_Mode_3_Speed_Limit",2500)/GetVehiclesMaxAllowedSpeedFromProjectCode(
@@ -565,7 +565,7 @@ namespace Enable_Tool_NG
                     if (speedLimitValueRaw > 105) {
                         speedLimitValueRaw = 105;
                     }
-                    trackBarSpeedWheely.Value = Convert.ToInt32(speedLimitValueRaw);
+                    trackBarSpeedWheely.Value = speedLimitValueRaw;
                     labelSpeedWheely.Text = trackBarSpeedWheely.Value + " %";
                 } else {
 
