@@ -339,7 +339,7 @@ namespace Enable_Tool_NG
                                 ref _context);
                     // opCode is cleared whenever the status call does not report the expected
                     // error code, so the next stop or launch in this tick runs with opCode 0.
-                    if (_context.ErrorCode != DFU.DFU.STDFU_ERROR_OFFSET)
+                    if (_context.ErrorCode != DFU.DFU.STDFU_NOERROR)
                     {
                         DFU.DFU.opCode = 0;
                     }
@@ -414,7 +414,7 @@ namespace Enable_Tool_NG
                     DFU.DFU.STDFUPRT_GetOperationStatus(
                                 DFU.DFU.opCode,
                                 ref _context);
-                    if (_context.ErrorCode != DFU.DFU.STDFU_ERROR_OFFSET)
+                    if (_context.ErrorCode != DFU.DFU.STDFU_NOERROR)
                     {
                         DFU.DFU.opCode = 0;
                     }
@@ -488,7 +488,7 @@ namespace Enable_Tool_NG
                                 DFU.DFU.opCode,
                                 ref _context);
 
-                    if (_context.ErrorCode != DFU.DFU.STDFU_ERROR_OFFSET)
+                    if (_context.ErrorCode != DFU.DFU.STDFU_NOERROR)
                     {
                         DFU.DFU.opCode = 0;
                     }

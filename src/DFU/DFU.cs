@@ -236,7 +236,7 @@ namespace Enable_Tool_NG.DFU
         /// </summary>
         internal const UInt32 STDFU_ERROR_OFFSET = 0x12340000;
 
-        private const UInt32 STDFU_NOERROR = 0x12340000;
+        internal const UInt32 STDFU_NOERROR = 0x12340000;
 
         private const Byte STATE_IDLE = 0;
         private const Byte STATE_DETACH = 1;
