@@ -64,32 +64,32 @@ namespace Enable_Tool_NG
                 _webBrowser1.Document.GetElementById("Controller_Production_Day").InnerText = prodDay;
             }
 
-            HtmlElement prodInfo0Element = _webBrowser1.Document.GetElementById("Controller_Production_ProjectID");
-            if (prodInfo0Element != null &&  prodInfo2 != null)
+            HtmlElement prodInfo2Element = _webBrowser1.Document.GetElementById("Controller_Production_ProjectID");
+            if (prodInfo2Element != null &&  prodInfo2 != null)
             {
                 _webBrowser1.Document.GetElementById("Controller_Production_ProjectID").InnerText = prodInfo2;
             }
 
-            HtmlElement prodInfo1Element = _webBrowser1.Document.GetElementById("Controller_Production_VariantID");
-            if (prodInfo1Element != null && prodInfo3 != null)
+            HtmlElement prodInfo3Element = _webBrowser1.Document.GetElementById("Controller_Production_VariantID");
+            if (prodInfo3Element != null && prodInfo3 != null)
             {
                 _webBrowser1.Document.GetElementById("Controller_Production_VariantID").InnerText = prodInfo3;
             }
 
-            HtmlElement prodInfo2Element = _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_4");
-            if (prodInfo2Element != null &&  prodInfo4 != null)
+            HtmlElement prodInfo4Element = _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_4");
+            if (prodInfo4Element != null &&  prodInfo4 != null)
             {
                 _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_4").InnerText = prodInfo4;
             }
 
-            HtmlElement prodInfo3Element = _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_5");
-            if (prodInfo3Element != null && prodInfo5 != null)
+            HtmlElement prodInfo5Element = _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_5");
+            if (prodInfo5Element != null && prodInfo5 != null)
             {
                 _webBrowser1.Document.GetElementById("Controller_Production_newPROD_C_HW_PROD_INFO_5").InnerText = prodInfo5;
             }
 
-            HtmlElement prodInfo4Element = _webBrowser1.Document.GetElementById("Controller_Production_newHW_Magic_Code");
-            if (prodInfo4Element != null && prodInfo6 != null)
+            HtmlElement prodInfo6Element = _webBrowser1.Document.GetElementById("Controller_Production_newHW_Magic_Code");
+            if (prodInfo6Element != null && prodInfo6 != null)
             {
                 _webBrowser1.Document.GetElementById("Controller_Production_newHW_Magic_Code").InnerText = prodInfo6;
             }
@@ -97,16 +97,16 @@ namespace Enable_Tool_NG
             // These read the text the portal rendered into its "new" fields. Any of these IDs
             // missing from the page throws a NullReferenceException before any match row is
             // written.
-            string webYear = _webBrowser1.Document.GetElementById("newDay").InnerText;
+            string webDay = _webBrowser1.Document.GetElementById("newDay").InnerText;
             string webMonth = _webBrowser1.Document.GetElementById("newMonth").InnerText;
-            string webDay = _webBrowser1.Document.GetElementById("newYear").InnerText;
-            string webPrdouctionId5 = _webBrowser1.Document.GetElementById("newProjectID").InnerText;
-            string webPrdouctionId6 = _webBrowser1.Document.GetElementById("newVariantID").InnerText;
-            string webPrdouctionId7 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").InnerText;
-            string webPrdouctionId8 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").InnerText;
-            string webPrdouctionId9 = _webBrowser1.Document.GetElementById("newHW_Magic_Code").InnerText;
+            string webYear = _webBrowser1.Document.GetElementById("newYear").InnerText;
+            string webProjectId = _webBrowser1.Document.GetElementById("newProjectID").InnerText;
+            string webVariantId = _webBrowser1.Document.GetElementById("newVariantID").InnerText;
+            string webProdInfo4 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").InnerText;
+            string webProdInfo5 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").InnerText;
+            string webHwMagicCode = _webBrowser1.Document.GetElementById("newHW_Magic_Code").InnerText;
             
-            if (webDay == prodYear)
+            if (webYear == prodYear)
             {
                 HtmlElement       matchProductionYear = _webBrowser1.Document.GetElementById("Match_Production_Year");
                 matchProductionYear.InnerText = "true";
@@ -134,7 +134,7 @@ namespace Enable_Tool_NG
                 ChangeStyle(matchProductionMonth, "red");
             }
 
-            if (webYear.Equals(prodDay))
+            if (webDay.Equals(prodDay))
             {
                 HtmlElement       matchProductionDay = _webBrowser1.Document.GetElementById("Match_Production_Day");
                 matchProductionDay.InnerText = "True";
@@ -149,79 +149,79 @@ namespace Enable_Tool_NG
 
             // The identifier rows compare raw text as well, so a number formatted differently on
             // the portal shows as a mismatch even when the value is the same.
-            if (webPrdouctionId5.Equals(prodInfo2))
+            if (webProjectId.Equals(prodInfo2))
             {
-                HtmlElement       matchProductionPrdouctionId5 =
+                HtmlElement       matchProductionProjectId =
                     _webBrowser1.Document.GetElementById("Match_Production_ProjectID");
-                matchProductionPrdouctionId5.InnerText = "True";
-                ChangeStyle(matchProductionPrdouctionId5, "green");
+                matchProductionProjectId.InnerText = "True";
+                ChangeStyle(matchProductionProjectId, "green");
             }
             else
             {
-                HtmlElement       matchProductionPrdouctionId5 =
+                HtmlElement       matchProductionProjectId =
                     _webBrowser1.Document.GetElementById("Match_Production_ProjectID");
-                matchProductionPrdouctionId5.InnerText = "False";
-                ChangeStyle(matchProductionPrdouctionId5, "red");
+                matchProductionProjectId.InnerText = "False";
+                ChangeStyle(matchProductionProjectId, "red");
             }
 
-            if (webPrdouctionId6.Equals(prodInfo3))
+            if (webVariantId.Equals(prodInfo3))
             {
-                HtmlElement       matchProductionPrdouctionId6 =
+                HtmlElement       matchProductionVariantId =
                     _webBrowser1.Document.GetElementById("Match_Production_VariantID");
-                matchProductionPrdouctionId6.InnerText = "True";
-                ChangeStyle(matchProductionPrdouctionId6, "green");
+                matchProductionVariantId.InnerText = "True";
+                ChangeStyle(matchProductionVariantId, "green");
             }
             else
             {
-                HtmlElement       matchProductionPrdouctionId6 =
+                HtmlElement       matchProductionVariantId =
                     _webBrowser1.Document.GetElementById("Match_Production_VariantID");
-                matchProductionPrdouctionId6.InnerText = "False";
-                ChangeStyle(matchProductionPrdouctionId6, "red");
+                matchProductionVariantId.InnerText = "False";
+                ChangeStyle(matchProductionVariantId, "red");
             }
 
-            if (webPrdouctionId7.Equals(prodInfo4))
+            if (webProdInfo4.Equals(prodInfo4))
             {
-                HtmlElement       matchProductionPrdouctionId7 =
+                HtmlElement       matchProductionProdInfo4 =
                     _webBrowser1.Document.GetElementById("Match_Production_newPROD_C_HW_PROD_INFO_4");
-                matchProductionPrdouctionId7.InnerText = "True";
-                ChangeStyle(matchProductionPrdouctionId7, "green");
+                matchProductionProdInfo4.InnerText = "True";
+                ChangeStyle(matchProductionProdInfo4, "green");
             }
             else
             {
-                HtmlElement       matchProductionPrdouctionId7 =
+                HtmlElement       matchProductionProdInfo4 =
                     _webBrowser1.Document.GetElementById("Match_Production_newPROD_C_HW_PROD_INFO_4");
-                matchProductionPrdouctionId7.InnerText = "False";
-                ChangeStyle(matchProductionPrdouctionId7, "red");
+                matchProductionProdInfo4.InnerText = "False";
+                ChangeStyle(matchProductionProdInfo4, "red");
             }
 
-            if (webPrdouctionId8.Equals(prodInfo5))
+            if (webProdInfo5.Equals(prodInfo5))
             {
-                HtmlElement       matchProductionPrdouctionId8 =
+                HtmlElement       matchProductionProdInfo5 =
                     _webBrowser1.Document.GetElementById("Match_Production_newPROD_C_HW_PROD_INFO_5");
-                matchProductionPrdouctionId8.InnerText = "True";
-                ChangeStyle(matchProductionPrdouctionId8, "green");
+                matchProductionProdInfo5.InnerText = "True";
+                ChangeStyle(matchProductionProdInfo5, "green");
             }
             else
             {
-                HtmlElement       matchProductionPrdouctionId8 =
+                HtmlElement       matchProductionProdInfo5 =
                     _webBrowser1.Document.GetElementById("Match_Production_newPROD_C_HW_PROD_INFO_5");
-                matchProductionPrdouctionId8.InnerText = "False";
-                ChangeStyle(matchProductionPrdouctionId8, "red");
+                matchProductionProdInfo5.InnerText = "False";
+                ChangeStyle(matchProductionProdInfo5, "red");
             }
 
-            if (webPrdouctionId9.Equals(prodInfo6))
+            if (webHwMagicCode.Equals(prodInfo6))
             {
-                HtmlElement       matchProductionPrdouctionId9 =
+                HtmlElement       matchProductionHwMagicCode =
                     _webBrowser1.Document.GetElementById("Match_Production_newHW_Magic_Code");
-                matchProductionPrdouctionId9.InnerText = "True";
-                ChangeStyle(matchProductionPrdouctionId9, "green");
+                matchProductionHwMagicCode.InnerText = "True";
+                ChangeStyle(matchProductionHwMagicCode, "green");
             }
             else
             {
-                HtmlElement       matchProductionPrdouctionId9 =
+                HtmlElement       matchProductionHwMagicCode =
                     _webBrowser1.Document.GetElementById("Match_Production_newHW_Magic_Code");
-                matchProductionPrdouctionId9.InnerText = "False";
-                ChangeStyle(matchProductionPrdouctionId9, "red");
+                matchProductionHwMagicCode.InnerText = "False";
+                ChangeStyle(matchProductionHwMagicCode, "red");
             }
         }
         /// <summary>
@@ -300,15 +300,15 @@ namespace Enable_Tool_NG
                 ProdMonth = _webBrowser1.Document.GetElementById("newMonth").InnerText,
                 ProdYear = _webBrowser1.Document.GetElementById("newYear").InnerText
             };
-            string _productId = _webBrowser1.Document.GetElementById("newProjectID").InnerText;
+            string projectId = _webBrowser1.Document.GetElementById("newProjectID").InnerText;
             {
                 Int32 _project;
                 // Only text that parses as a whole number is kept; anything else leaves the
                 // property null, so it is not written. For example, "12" is kept, while "AB" and
                 // "" become null.
-                if ((_productId.Length > 0) && Int32.TryParse(_productId, out _project))
+                if ((projectId.Length > 0) && Int32.TryParse(projectId, out _project))
                 {
-                    productionData.ProjectId = _productId;
+                    productionData.ProjectId = projectId;
                 }
             }
 
@@ -321,22 +321,22 @@ namespace Enable_Tool_NG
                 }
             }
 
-            string prodInfo2 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").InnerText;
+            string prodInfo4 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").InnerText;
             {
                 Int32 _prodId;
-                if ((prodInfo2.Length > 0) && Int32.TryParse(prodInfo2, out _prodId))
+                if ((prodInfo4.Length > 0) && Int32.TryParse(prodInfo4, out _prodId))
                 {
-                    productionData.ProdInfo4 = prodInfo2;
+                    productionData.ProdInfo4 = prodInfo4;
                 }
             }
 
-            string prodInfo3 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").InnerText;
+            string prodInfo5 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").InnerText;
             
             {
                 int _prodId;
-                if ((prodInfo3.Length > 0) && int.TryParse(prodInfo3, out _prodId))
+                if ((prodInfo5.Length > 0) && int.TryParse(prodInfo5, out _prodId))
                 {
-                    productionData.ProdInfo5 = prodInfo3;
+                    productionData.ProdInfo5 = prodInfo5;
                 }
             }
 
@@ -362,14 +362,14 @@ namespace Enable_Tool_NG
                 ProdMonth = _webBrowser1.Document.GetElementById("newMonth").GetAttribute("value"),
                 ProdYear = _webBrowser1.Document.GetElementById("newYear").GetAttribute("value")
             };
-            string _productId = _webBrowser1.Document.GetElementById("newProjectID").GetAttribute("value");
+            string projectId = _webBrowser1.Document.GetElementById("newProjectID").GetAttribute("value");
             {
                 Int32 _project;
                 // Here too, empty or non-numeric text leaves the property null and is not
                 // written to the unit.
-                if ((_productId.Length > 0) && Int32.TryParse(_productId, out _project))
+                if ((projectId.Length > 0) && Int32.TryParse(projectId, out _project))
                 {
-                    productionData.ProjectId = _productId;
+                    productionData.ProjectId = projectId;
                 }
             }
 
@@ -382,22 +382,22 @@ namespace Enable_Tool_NG
                 }
             }
 
-            string prodInfo2 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").GetAttribute("value");
+            string prodInfo4 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_4").GetAttribute("value");
             {
                 Int32 _prodId;
-                if ((prodInfo2.Length > 0) && Int32.TryParse(prodInfo2, out _prodId))
+                if ((prodInfo4.Length > 0) && Int32.TryParse(prodInfo4, out _prodId))
                 {
-                    productionData.ProdInfo4 = prodInfo2;
+                    productionData.ProdInfo4 = prodInfo4;
                 }
             }
 
-            string prodInfo3 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").GetAttribute("value");
+            string prodInfo5 = _webBrowser1.Document.GetElementById("newPROD_C_HW_PROD_INFO_5").GetAttribute("value");
             
             {
                 int _prodId;
-                if ((prodInfo3.Length > 0) && int.TryParse(prodInfo3, out _prodId))
+                if ((prodInfo5.Length > 0) && int.TryParse(prodInfo5, out _prodId))
                 {
-                    productionData.ProdInfo5 = prodInfo3;
+                    productionData.ProdInfo5 = prodInfo5;
                 }
             }
 
