@@ -28,22 +28,22 @@ namespace Enable_Tool_NG
             {
                 // Rows are looked up by exact HW_ID in the table named after the ECU type, for
                 // example "MCU" gives "MCU_Service".
-                System.Data.DataTable Df = Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.GetDataTableExactPrimKey("ET_Snapshots", _ecuType + "_Service", "HW_ID", HwId);
+                System.Data.DataTable serviceTable = Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.GetDataTableExactPrimKey("ET_Snapshots", _ecuType + "_Service", "HW_ID", HwId);
 
-                if (Df == null)
+                if (serviceTable == null)
                 {
                     return false;
                 }
                     // With no row, or no Control_Command column, the command stays 0 and falls
                     // through to the "nothing to do" message.
                     int iCommand = 0;
-                    string sommandDescription = "";
+                    string commandDescription = "";
 
                     // If more than one row matches, every row adds its values to the list and the
                     // last row decides the command and description.
-                    foreach (System.Data.DataRow row in Df.Rows)
+                    foreach (System.Data.DataRow row in serviceTable.Rows)
                     {
-                        foreach (System.Data.DataColumn col in Df.Columns)
+                        foreach (System.Data.DataColumn col in serviceTable.Columns)
                         {
                             #region Since customer demand we need to check if variabel exists in ET_Variables table and exclude if not there
                             // Only columns that name a known variable become write pairs, so
@@ -71,7 +71,7 @@ namespace Enable_Tool_NG
                             }
                             if (col.ColumnName.Equals("Command_Description"))
                             {
-                                sommandDescription = Convert.ToString(row[col]);
+                                commandDescription = Convert.ToString(row[col]);
                             }
                         }
                         #endregion                
@@ -79,18 +79,18 @@ namespace Enable_Tool_NG
 
                         // Abort is only a starting value; the branches below compare against OK
                         // alone, so any other answer skips the job.
-                        DialogResult Diares = DialogResult.Abort;
+                        DialogResult dialogResult = DialogResult.Abort;
 
                         switch (iCommand)
                         {
                             case 1:
-                                Diares = Messagebox.AskQuestion(
+                                dialogResult = Messagebox.AskQuestion(
                                     Enable_Tool_NG.Properties.Resources.str_If_you_do_not_want_to_run_this_service,
-                                    Enable_Tool_NG.Properties.Resources.str_Do_you_want_to_run_the_one_time_service + " " + sommandDescription,
+                                    Enable_Tool_NG.Properties.Resources.str_Do_you_want_to_run_the_one_time_service + " " + commandDescription,
                                 System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Information);
 
 
-                                if (Diares == DialogResult.OK)
+                                if (dialogResult == DialogResult.OK)
                                 {
                                     // The user's names come from the license session so the
                                     // history log records who started the job.
@@ -102,7 +102,7 @@ namespace Enable_Tool_NG
                                     // Firstname:" followed by the job line, and it is appended to
                                     // the history, not replacing it.
                                     log = log + System.DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " by " + Userlastname + " " + UserFirstname + ":\n";
-                                    log = log + "Running special job: " + sommandDescription;
+                                    log = log + "Running special job: " + commandDescription;
                                     Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.updateColumnValue_addText("ET_Snapshots", _ecuType + "_Service", "Service_History_Log", log, "HW_ID", HwId);
 
 
@@ -124,10 +124,10 @@ namespace Enable_Tool_NG
                                         // Command 1 makes the written values persistent on the
                                         // unit; command 2 below does the same.
                                         Variables.StoreParameters();
-                                        Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + " " + sommandDescription + " " +
+                                        Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + " " + commandDescription + " " +
                                             Enable_Tool_NG.Properties.Resources.str_Special_service_job_finished, Enable_Tool_NG.Properties.Resources.str_Done, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 
-                                        WriteDebug.UserMessage(Enable_Tool_NG.Properties.Resources.str_Special_service_job + sommandDescription + Enable_Tool_NG.Properties.Resources.str_okay_Storing_parameters);
+                                        WriteDebug.UserMessage(Enable_Tool_NG.Properties.Resources.str_Special_service_job + commandDescription + Enable_Tool_NG.Properties.Resources.str_okay_Storing_parameters);
 
                                     }
 
@@ -136,23 +136,23 @@ namespace Enable_Tool_NG
                                 break;
 
                             case 2:
-                                Diares = DialogResult.Abort;
+                                dialogResult = DialogResult.Abort;
                                 // Command 2 follows the same log, reset and verify steps as
                                 // command 1, with different prompt wording.
-                                Diares = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_If_you_do_not_want_to_run_this_service,
+                                dialogResult = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_If_you_do_not_want_to_run_this_service,
                                     Enable_Tool_NG.Properties.Resources.str_One_Time_Service_Job
                                     +
-                                    " '" + sommandDescription + "' " + Enable_Tool_NG.Properties.Resources.str_will_be_run,
+                                    " '" + commandDescription + "' " + Enable_Tool_NG.Properties.Resources.str_will_be_run,
                                 System.Windows.Forms.MessageBoxButtons.OKCancel, System.Windows.Forms.MessageBoxIcon.Information);
 
-                                if (Diares == DialogResult.OK)
+                                if (dialogResult == DialogResult.OK)
                                 {
                                     string Userlastname = Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.GetColumnValue("ET_Licenses", "Session_Setup", "userSurname", "uniqueUserId", CryptoDb.GetString("uniqueUserId"));
                                     string UserFirstname = Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.GetColumnValue("ET_Licenses", "Session_Setup", "userName", "uniqueUserId", CryptoDb.GetString("uniqueUserId"));
 
                                     string log = "***************************\n";
                                     log = log + System.DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " by " + Userlastname + " " + UserFirstname + ":\n";
-                                    log = log + "Running special job: " + sommandDescription;
+                                    log = log + "Running special job: " + commandDescription;
                                     Enable_Tool_NG.MYSQL_DATA.SqlGeneralServices.updateColumnValue_addText("ET_Snapshots", _ecuType + "_Service", "Service_History_Log", log, "HW_ID", HwId);
 
 
@@ -171,9 +171,9 @@ namespace Enable_Tool_NG
                                         // argument every database read here passes.
                                         Variables.SafeWriteToEcu("PROD_M_Prod_Immo", Variables.GetDoubleFromDb("PROD_C_LIC_ID", 5000));
                                         Variables.StoreParameters();
-                                        Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + sommandDescription + " " + Enable_Tool_NG.Properties.Resources.str_Special_service_job_finished, Enable_Tool_NG.Properties.Resources.str_Done, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
+                                        Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_Special_service_job + commandDescription + " " + Enable_Tool_NG.Properties.Resources.str_Special_service_job_finished, Enable_Tool_NG.Properties.Resources.str_Done, System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Information);
 
-                                        WriteDebug.UserMessage(Enable_Tool_NG.Properties.Resources.str_Special_service_job + sommandDescription + Enable_Tool_NG.Properties.Resources.str_okay_Storing_parameters);
+                                        WriteDebug.UserMessage(Enable_Tool_NG.Properties.Resources.str_Special_service_job + commandDescription + Enable_Tool_NG.Properties.Resources.str_okay_Storing_parameters);
 
                                     }
 
@@ -202,26 +202,26 @@ namespace Enable_Tool_NG
         /// </summary>
         internal static void PrepareDeliveryToCustomer()
         {
-            DialogResult Diares = DialogResult.Abort;
+            DialogResult dialogResult = DialogResult.Abort;
             // The configured hardware type only picks the warning text; types 1 and 3 warn about
             // ODO, trip and energy, type 2 only about fault codes.
             switch (VariableConfigXmlProvider.HWType)
             {
                 case 1:
-                    Diares = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_The_total_kilometers_ODO_and_trip + "\n" +
+                    dialogResult = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_The_total_kilometers_ODO_and_trip + "\n" +
                         Enable_Tool_NG.Properties.Resources.str_The_energy_meter_will_be_reset + "\n" +
                         Enable_Tool_NG.Properties.Resources.str_The_errorcode_memory_and_errorcode + "\n" +
                         Enable_Tool_NG.Properties.Resources.str_Do_you_want_to_continue,
                             Enable_Tool_NG.Properties.Resources.str_Prepare_for_delivery_to_customer, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                     break;
                 case 2:
-                    Diares = Messagebox.AskQuestion(
+                    dialogResult = Messagebox.AskQuestion(
                         Enable_Tool_NG.Properties.Resources.str_The_errorcode_memory_and_errorcode + "\n" +
                          Enable_Tool_NG.Properties.Resources.str_Do_you_want_to_continue,
                             Enable_Tool_NG.Properties.Resources.str_Prepare_for_delivery_to_customer, MessageBoxButtons.OKCancel, MessageBoxIcon.Warning);
                     break;
                 case 3:
-                    Diares = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_The_total_kilometers_ODO_and_trip + "\n" +
+                    dialogResult = Messagebox.AskQuestion(Enable_Tool_NG.Properties.Resources.str_The_total_kilometers_ODO_and_trip + "\n" +
                         Enable_Tool_NG.Properties.Resources.str_The_energy_meter_will_be_reset + "\n" +
                         Enable_Tool_NG.Properties.Resources.str_The_errorcode_memory_and_errorcode + "\n" +
                          Enable_Tool_NG.Properties.Resources.str_Do_you_want_to_continue,
@@ -234,7 +234,7 @@ namespace Enable_Tool_NG
                     return;
 
             }
-            if (Diares == DialogResult.OK)
+            if (dialogResult == DialogResult.OK)
             {
                 // Writing needs a live connection in application mode; otherwise the user is told
                 // to connect and nothing is changed.
