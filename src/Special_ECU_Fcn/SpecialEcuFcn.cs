@@ -26,22 +26,22 @@ namespace Enable_Tool_NG.Special_ECU_Fcn
             // The hardware type is read first so it can be tested for NaN before converting;
             // Convert.ToUInt32 throws OverflowException on NaN, so converting without this check
             // could end the call with an exception.
-            double tmp = Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000);
+            double hwTypeValue = Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000);
             // Stays 0 when the read gives NaN, and 0 matches none of the branches below, so an
             // unreadable type clears nothing.
-            uint PROD_M_HW_Type = 0;
-            if (!Double.IsNaN(tmp))
+            uint hwType = 0;
+            if (!Double.IsNaN(hwTypeValue))
             {
-                // This reads the database a second time rather than reusing tmp, so the converted
+                // This reads the database a second time rather than reusing hwTypeValue, so the converted
                 // value comes from a separate read from the one checked for NaN. Convert.ToUInt32
                 // rounds to the nearest integer with ties to even, so 1.4 becomes 1 and 2.5
                 // becomes 2; a negative value below -0.5 or one above UInt32.MaxValue throws
                 // OverflowException.
-                PROD_M_HW_Type = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000));
+                hwType = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000));
             }
             // Type 1 clears the widest set of names: nine trace values with their timestamps, the
             // per-fault counters, and then nine error-code and odometer pairs.
-            if (PROD_M_HW_Type == 1)
+            if (hwType == 1)
             {
                 Variables.SafeWriteToEcu("ERR_MEM_Trace1_a", Convert.ToDouble("0"));
                 Variables.SafeWriteToEcu("ERR_MEM_Trace1_b", Convert.ToDouble("0"));
@@ -115,7 +115,7 @@ namespace Enable_Tool_NG.Special_ECU_Fcn
                 Variables.SafeWriteToEcu("ERR_MEM_Trace_8_Errorcode", Convert.ToDouble("0"));
                 Variables.SafeWriteToEcu("ERR_MEM_Trace_8_ODO", Convert.ToDouble("0"));
             }
-            else if (PROD_M_HW_Type == 2)
+            else if (hwType == 2)
             {
                 // Type 2 clears its own counter names, then the same nine trace values and
                 // timestamps as type 1, written in pairs, then ten warning slots.
@@ -181,7 +181,7 @@ namespace Enable_Tool_NG.Special_ECU_Fcn
                 Variables.SafeWriteToEcu("ERR_MEM_Trace_Warning9", Convert.ToDouble("0"));
 
             }
-            else if (PROD_M_HW_Type == 3)
+            else if (hwType == 3)
             {
                 // Type 3 clears a small set of counters, including CAN timeouts kept per peer,
                 // then the same nine trace and timestamp pairs. Any other type value writes
