@@ -157,7 +157,7 @@ namespace Enable_Tool_NG
             switch (valueOf("InstantSnapshot_HW_Type"))
             {
                 case "1":
-                    return SqlGeneralServices.UploadPEinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
+                    return SqlGeneralServices.UploadPEInstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
                         valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
                         valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
                         valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"), valueOf("APP_Disp_Total_Distance"),
@@ -170,7 +170,7 @@ namespace Enable_Tool_NG
                         valueOf("SDC_MEM_EEEPROM_Active_Page"), valueOf("SDC_MEM_DC_Voltage_Max"), valueOf("SDC_MEM_DC_Current_Max"), valueOf("SDC_MEM_AC_Current_Max"),
                         valueOf("SDC_MEM_Time_Derating_Temp_FET"), valueOf("SDC_MEM_Num_FET_Temp_Cycles_60_100"));
                 case "2":
-                    return SqlGeneralServices.UploadBmSinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
+                    return SqlGeneralServices.UploadBMSInstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
                         valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
                         valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
                         valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"),
@@ -184,7 +184,7 @@ namespace Enable_Tool_NG
                         valueOf("SDC_MEM_Curr_Level_Cntr_6"), valueOf("SDC_MEM_Curr_Level_Cntr_7"), valueOf("SDC_MEM_Curr_Level_Cntr_8"), valueOf("SDC_MEM_Curr_Level_Cntr_9"), valueOf("SDC_MEM_Curr_Level_Cntr_10"),
                         valueOf("SDC_MEM_Curr_Level_Cntr_11"));
                 case "3":
-                    return SqlGeneralServices.UploadBcMinstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
+                    return SqlGeneralServices.UploadBCMInstantSnap("ET_Snapshots", hwId, uploadUser, uploadDate, uploadTime,
                         valueOf("InstantSnapshot_HW_Type"), valueOf("InstantSnapshotDateTime"), valueOf("InstantSnapshotType"), Program.EtVersionString, oemClientProjectId,
                         valueOf("PROD_M_BSW_Ver_Release"), valueOf("BSW_C_BSW_ET_Dataset_ID1"), valueOf("BSW_C_BSW_ET_Dataset_ID2"), valueOf("BSW_C_BSW_ET_Dataset_ID3"), valueOf("BSW_C_BSW_ET_Dataset_ID4"),
                         valueOf("BSW_C_BSW_ET_Dataset_User"), valueOf("BSW_C_BSW_ET_Dataset_Date"), valueOf("APP_Disp_Total_Distance"),

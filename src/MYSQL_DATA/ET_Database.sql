@@ -258,7 +258,7 @@ CREATE TABLE IF NOT EXISTS BCM_LifeCycleData (
 );
 
 DROP PROCEDURE IF EXISTS CreatePEInstantSnapEntry;
--- Parameters in the order of SqlGeneralServices.UploadPEinstantSnap
+-- Parameters in the order of SqlGeneralServices.UploadPEInstantSnap
 CREATE PROCEDURE CreatePEInstantSnapEntry(
     IN _HW_ID VARCHAR(64),
     IN _Upload_User VARCHAR(64),
@@ -333,7 +333,7 @@ CREATE PROCEDURE CreatePEInstantSnapEntry(
         _SDC_MEM_Num_FET_Temp_Cycles_60_100);
 
 DROP PROCEDURE IF EXISTS CreateBMSInstantSnapEntry;
--- Parameters in the order of SqlGeneralServices.UploadBmSinstantSnap
+-- Parameters in the order of SqlGeneralServices.UploadBMSInstantSnap
 CREATE PROCEDURE CreateBMSInstantSnapEntry(
     IN _HW_ID VARCHAR(64),
     IN _Upload_User VARCHAR(64),
@@ -412,7 +412,7 @@ CREATE PROCEDURE CreateBMSInstantSnapEntry(
         _SDC_MEM_Curr_Level_Cntr_9, _SDC_MEM_Curr_Level_Cntr_10, _SDC_MEM_Curr_Level_Cntr_11);
 
 DROP PROCEDURE IF EXISTS CreateBCMInstantSnapEntry;
--- Parameters in the order of SqlGeneralServices.UploadBcMinstantSnap
+-- Parameters in the order of SqlGeneralServices.UploadBCMInstantSnap
 CREATE PROCEDURE CreateBCMInstantSnapEntry(
     IN _HW_ID VARCHAR(64),
     IN _Upload_User VARCHAR(64),

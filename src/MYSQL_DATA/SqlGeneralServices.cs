@@ -430,7 +430,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             else return null;
         }
 
-        internal static Boolean UploadPEinstantSnap(String _databaseName,
+        internal static Boolean UploadPEInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType, String _snapshotTime,
             String _snapshotType, String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1,
             String _bswCBswEtDatasetId2, String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser,
@@ -483,7 +483,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
         }
 
 
-        internal static Boolean UploadBmSinstantSnap(String _databaseName,
+        internal static Boolean UploadBMSInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType, String _snapshotTime, String _snapshotType,
             String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1, String _bswCBswEtDatasetId2,
             String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser, String _bswCBswEtDatasetDate,
@@ -534,7 +534,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnCode;
         }
 
-        internal static Boolean UploadBcMinstantSnap(String _databaseName,
+        internal static Boolean UploadBCMInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType,
             String _snapshotTime, String _snapshotType, String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1,
             String _bswCBswEtDatasetId2, String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser, String _bswCBswEtDatasetDate,
