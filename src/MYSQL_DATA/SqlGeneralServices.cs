@@ -254,7 +254,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnCode;
         }
 
-        private static String GetColumnameToDetectTheMostRecentEntry(String _databaseNameAndTableName)
+        private static String GetColumnNameToDetectTheMostRecentEntry(String _databaseNameAndTableName)
         {
             switch (_databaseNameAndTableName)
             {
@@ -287,7 +287,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
 
                     if (dataTable.Rows.Count > 0)
                     {
-                        String mostRecent = GetColumnameToDetectTheMostRecentEntry(_databaseName + "." + _tableName);
+                        String mostRecent = GetColumnNameToDetectTheMostRecentEntry(_databaseName + "." + _tableName);
                         DataColumn mostRecentColIndi = new DataColumn("");
                         foreach (DataColumn col in dataTable.Columns) { if (col.ColumnName.Equals(mostRecent)) { mostRecentColIndi = col; } }
                         Boolean bypassMostRecent = mostRecentColIndi.ColumnName.Equals("");
@@ -304,7 +304,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
                                 }
                                 else 
                                 {
-                                    if (IsthisEntryMostRecent(mostRecentVal, row, mostRecentColIndi)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColIndi].ToString().Replace(',', '.')); }
+                                    if (IsThisEntryMostRecent(mostRecentVal, row, mostRecentColIndi)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColIndi].ToString().Replace(',', '.')); }
                                     else continue; 
                                 }
                             }
@@ -325,7 +325,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnValue;
         }
 
-        private static Boolean IsthisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColIndi)
+        private static Boolean IsThisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColIndi)
         {
             try { double mostRecentCheck = Convert.ToDouble(_row[_mostRecentColIndi].ToString().Replace(',', '.')); if (_mostRecent <= mostRecentCheck) { return true; } } catch { return false; };
             return false;
