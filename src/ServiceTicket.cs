@@ -96,7 +96,7 @@ namespace Enable_Tool_NG
             }
         }
 
-        private void LoadServiceHistroy()
+        private void LoadServiceHistory()
         {
                string oem = "";
 
@@ -192,7 +192,7 @@ namespace Enable_Tool_NG
             richTextBoxServiceRequest.Text = "";
 
 
-            LoadServiceHistroy();
+            LoadServiceHistory();
             LoadStatisticalData();
 
             // This is used as an information box with only an OK button.
@@ -263,7 +263,7 @@ namespace Enable_Tool_NG
                 _serviceRequestHwId = textBoxSerialNumber.Text.Trim();
 
 
-                LoadServiceHistroy();
+                LoadServiceHistory();
                 LoadStatisticalData();
 
                 button_ServiceRequestSubmit.Enabled = true;
