@@ -77,8 +77,8 @@ namespace Enable_Tool_NG
 
         #region Device specific definitions
         private const int HW_TYPE1_NUMBER_PE = 1;
-        private const int HW_TYPE1_NUMBER_BMS = 2;
-        private const int HW_TYPE1_NUMBER_BCM = 3;
+        private const int HW_TYPE2_NUMBER_BMS = 2;
+        private const int HW_TYPE3_NUMBER_BCM = 3;
 
         private const string HW_TYPE1_SHORT_NAME_PE = "PE";
         private const string HW_TYPE2_SHORT_NAME_BMS = "BMS";
@@ -503,9 +503,9 @@ namespace Enable_Tool_NG
                 case 1:     // PE
                     return HW_TYPE1_NUMBER_PE;
                 case 2:     // BMS
-                    return HW_TYPE1_NUMBER_BMS;
+                    return HW_TYPE2_NUMBER_BMS;
                 case 3:     // BCM
-                    return HW_TYPE1_NUMBER_BCM;
+                    return HW_TYPE3_NUMBER_BCM;
             }
             return 0;
         }
