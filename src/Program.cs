@@ -229,7 +229,7 @@ namespace Enable_Tool_NG
                 }
                 try
                 {
-                    DebugInfoCpuCores = DetermineNumberOfProcessCores();
+                    DebugInfoCpuCores = DetermineNumberOfProcessorCores();
                 }
                 catch
                 {
@@ -349,14 +349,14 @@ namespace Enable_Tool_NG
             return false;
         }
 
-        private static int DetermineNumberOfProcessCores()
+        private static int DetermineNumberOfProcessorCores()
         {
-            RegistryKey processor_name = Registry.LocalMachine;
+            RegistryKey localMachineKey = Registry.LocalMachine;
             string[] nameList;
 
             try
             {
-                nameList = processor_name.OpenSubKey("HARDWARE").OpenSubKey("DESCRIPTION").OpenSubKey("System").OpenSubKey("CentralProcessor").GetSubKeyNames();
+                nameList = localMachineKey.OpenSubKey("HARDWARE").OpenSubKey("DESCRIPTION").OpenSubKey("System").OpenSubKey("CentralProcessor").GetSubKeyNames();
             }
             catch
             {
@@ -516,14 +516,14 @@ namespace Enable_Tool_NG
         /// <param name="taskname">E.g. Winscp.exe</param>
         private static void EndTask(string taskname)
         {
-            string processName_without_exe = taskname;
-            string processName_with_exe = taskname.Replace(".exe", "");
+            string processName = taskname;
+            string processNameWithoutExe = taskname.Replace(".exe", "");
 
             try
             {
                 if (taskname.Contains(".exe"))
                 {
-                    foreach (Process process in Process.GetProcessesByName(processName_with_exe))
+                    foreach (Process process in Process.GetProcessesByName(processNameWithoutExe))
                     {
                         WriteDebug.DeveloperMessage("Killing process: " + process);
                         process.Kill();
@@ -531,7 +531,7 @@ namespace Enable_Tool_NG
                 }
                 else if (!taskname.Contains(".exe"))
                 {
-                    foreach (Process process in Process.GetProcessesByName(processName_without_exe))
+                    foreach (Process process in Process.GetProcessesByName(processName))
                     {
                         WriteDebug.DeveloperMessage("Killing process: " + process);
                         process.Kill();
