@@ -368,8 +368,7 @@ namespace Enable_Tool_NG
 
         private static Assembly CurrentDomain_AssemblyResolve(object _sender, ResolveEventArgs _args)
         {
-            var resolvedAssembly = EmbeddedDllClass.Get(_args.Name);
-            return resolvedAssembly;
+            return EmbeddedDllClass.Get(_args.Name);
         }
 
         /// <summary>
