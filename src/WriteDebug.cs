@@ -53,18 +53,18 @@ namespace Enable_Tool_NG
 
             try
             {
-                int _DebugLength = Program.DebugString.Length;
+                int debugLength = Program.DebugString.Length;
 
-                if (_DebugLength > 50000)
+                if (debugLength > 50000)
                 {
-                    _DebugLength = 50000;
+                    debugLength = 50000;
                 }
 
-                if (_DebugLength != 0)
+                if (debugLength != 0)
                 {
                     // Keeps at most 50,000 characters of the old log before prepending, so memory
                     // stays bounded.
-                    Program.DebugString = Program.DebugString.Substring(0, _DebugLength);
+                    Program.DebugString = Program.DebugString.Substring(0, debugLength);
                 }
 
                 Program.DebugString = (DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " in " + ConnectionManager.GetStateName().ToLower() + ": " + _text + "\n" + Program.DebugString);
