@@ -55,9 +55,9 @@ namespace Enable_Tool_NG
             {
                 int debugLength = Program.DebugString.Length;
 
-                if (debugLength > 50000)
+                if (debugLength > Program.MAX_DEBUG_STRING_LENGTH)
                 {
-                    debugLength = 50000;
+                    debugLength = Program.MAX_DEBUG_STRING_LENGTH;
                 }
 
                 if (debugLength != 0)
