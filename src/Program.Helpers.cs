@@ -45,7 +45,7 @@ namespace Enable_Tool_NG
 
         internal static List<string> GetPermissionString()
         {
-            List<string> _retList = new List<string>();
+            List<string> permissionStrings = new List<string>();
 
             List<string> foundPermissions = CryptoDb.GetList("projectPermission");
             foreach (string foundPermission in foundPermissions)
@@ -53,15 +53,15 @@ namespace Enable_Tool_NG
                 if (foundPermission.Split('-').ToList().Count != 4)
                 {
                     WriteDebug.DeveloperMessage("Invalid entry in checkVariableConfigAgainstDatabasePermission(): " + foundPermission);
-                    _retList.Add("Invalid permission: " + foundPermission);
+                    permissionStrings.Add("Invalid permission: " + foundPermission);
                 }
                 else
                 {
                     List<string> splitted = foundPermission.Split('-').ToList();
-                    _retList.Add(GetUserRoleString(splitted[0]) + ": " + splitted[1] + "-" + splitted[2] + "-" + splitted[3]);
+                    permissionStrings.Add(GetUserRoleString(splitted[0]) + ": " + splitted[1] + "-" + splitted[2] + "-" + splitted[3]);
                 }
             }
-            return _retList;
+            return permissionStrings;
         }
 
         internal static string GetHwTypeString(double _hwType)
