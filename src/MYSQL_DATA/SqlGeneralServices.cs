@@ -288,9 +288,9 @@ namespace Enable_Tool_NG.MYSQL_DATA
                     if (dataTable.Rows.Count > 0)
                     {
                         String mostRecent = GetColumnNameToDetectTheMostRecentEntry(_databaseName + "." + _tableName);
-                        DataColumn mostRecentColIndi = new DataColumn("");
-                        foreach (DataColumn col in dataTable.Columns) { if (col.ColumnName.Equals(mostRecent)) { mostRecentColIndi = col; } }
-                        Boolean bypassMostRecent = mostRecentColIndi.ColumnName.Equals("");
+                        DataColumn mostRecentColumn = new DataColumn("");
+                        foreach (DataColumn col in dataTable.Columns) { if (col.ColumnName.Equals(mostRecent)) { mostRecentColumn = col; } }
+                        Boolean bypassMostRecent = mostRecentColumn.ColumnName.Equals("");
 
                         Double mostRecentVal = 0;
                         foreach (DataRow row in dataTable.Rows)
@@ -304,7 +304,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
                                 }
                                 else 
                                 {
-                                    if (IsThisEntryMostRecent(mostRecentVal, row, mostRecentColIndi)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColIndi].ToString().Replace(',', '.')); }
+                                    if (IsThisEntryMostRecent(mostRecentVal, row, mostRecentColumn)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColumn].ToString().Replace(',', '.')); }
                                     else continue; 
                                 }
                             }
@@ -325,9 +325,9 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnValue;
         }
 
-        private static Boolean IsThisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColIndi)
+        private static Boolean IsThisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColumn)
         {
-            try { double mostRecentCheck = Convert.ToDouble(_row[_mostRecentColIndi].ToString().Replace(',', '.')); if (_mostRecent <= mostRecentCheck) { return true; } } catch { return false; };
+            try { double mostRecentCheck = Convert.ToDouble(_row[_mostRecentColumn].ToString().Replace(',', '.')); if (_mostRecent <= mostRecentCheck) { return true; } } catch { return false; };
             return false;
         }
 
