@@ -77,8 +77,8 @@ namespace Enable_Tool_NG
 
         #region Device specific definitions
         private const int HW_TYPE1_NUMBER_PE = 1;
-        private const int HW_TYPE1_NUMBER_BMS = 2;
-        private const int HW_TYPE1_NUMBER_BCM = 3;
+        private const int HW_TYPE2_NUMBER_BMS = 2;
+        private const int HW_TYPE3_NUMBER_BCM = 3;
 
         private const string HW_TYPE1_SHORT_NAME_PE = "PE";
         private const string HW_TYPE2_SHORT_NAME_BMS = "BMS";
@@ -229,7 +229,7 @@ namespace Enable_Tool_NG
                 }
                 try
                 {
-                    DebugInfoCpuCores = DetermineNumberOfProcessCores();
+                    DebugInfoCpuCores = DetermineNumberOfProcessorCores();
                 }
                 catch
                 {
@@ -349,14 +349,14 @@ namespace Enable_Tool_NG
             return false;
         }
 
-        private static int DetermineNumberOfProcessCores()
+        private static int DetermineNumberOfProcessorCores()
         {
-            RegistryKey processor_name = Registry.LocalMachine;
+            RegistryKey localMachineKey = Registry.LocalMachine;
             string[] nameList;
 
             try
             {
-                nameList = processor_name.OpenSubKey("HARDWARE").OpenSubKey("DESCRIPTION").OpenSubKey("System").OpenSubKey("CentralProcessor").GetSubKeyNames();
+                nameList = localMachineKey.OpenSubKey("HARDWARE").OpenSubKey("DESCRIPTION").OpenSubKey("System").OpenSubKey("CentralProcessor").GetSubKeyNames();
             }
             catch
             {
@@ -368,8 +368,7 @@ namespace Enable_Tool_NG
 
         private static Assembly CurrentDomain_AssemblyResolve(object _sender, ResolveEventArgs _args)
         {
-            var resolvedAssembly = EmbeddedDllClass.Get(_args.Name);
-            return resolvedAssembly;
+            return EmbeddedDllClass.Get(_args.Name);
         }
 
         /// <summary>
@@ -503,9 +502,9 @@ namespace Enable_Tool_NG
                 case 1:     // PE
                     return HW_TYPE1_NUMBER_PE;
                 case 2:     // BMS
-                    return HW_TYPE1_NUMBER_BMS;
+                    return HW_TYPE2_NUMBER_BMS;
                 case 3:     // BCM
-                    return HW_TYPE1_NUMBER_BCM;
+                    return HW_TYPE3_NUMBER_BCM;
             }
             return 0;
         }
@@ -516,14 +515,14 @@ namespace Enable_Tool_NG
         /// <param name="taskname">E.g. Winscp.exe</param>
         private static void EndTask(string taskname)
         {
-            string processName_without_exe = taskname;
-            string processName_with_exe = taskname.Replace(".exe", "");
+            string processName = taskname;
+            string processNameWithoutExe = taskname.Replace(".exe", "");
 
             try
             {
                 if (taskname.Contains(".exe"))
                 {
-                    foreach (Process process in Process.GetProcessesByName(processName_with_exe))
+                    foreach (Process process in Process.GetProcessesByName(processNameWithoutExe))
                     {
                         WriteDebug.DeveloperMessage("Killing process: " + process);
                         process.Kill();
@@ -531,7 +530,7 @@ namespace Enable_Tool_NG
                 }
                 else if (!taskname.Contains(".exe"))
                 {
-                    foreach (Process process in Process.GetProcessesByName(processName_without_exe))
+                    foreach (Process process in Process.GetProcessesByName(processName))
                     {
                         WriteDebug.DeveloperMessage("Killing process: " + process);
                         process.Kill();

@@ -254,7 +254,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnCode;
         }
 
-        private static String GetColumnameToDetectTheMostRecentEntry(String _databaseNameAndTableName)
+        private static String GetColumnNameToDetectTheMostRecentEntry(String _databaseNameAndTableName)
         {
             switch (_databaseNameAndTableName)
             {
@@ -287,10 +287,10 @@ namespace Enable_Tool_NG.MYSQL_DATA
 
                     if (dataTable.Rows.Count > 0)
                     {
-                        String mostRecent = GetColumnameToDetectTheMostRecentEntry(_databaseName + "." + _tableName);
-                        DataColumn mostRecentColIndi = new DataColumn("");
-                        foreach (DataColumn col in dataTable.Columns) { if (col.ColumnName.Equals(mostRecent)) { mostRecentColIndi = col; } }
-                        Boolean bypassMostRecent = mostRecentColIndi.ColumnName.Equals("");
+                        String mostRecent = GetColumnNameToDetectTheMostRecentEntry(_databaseName + "." + _tableName);
+                        DataColumn mostRecentColumn = new DataColumn("");
+                        foreach (DataColumn col in dataTable.Columns) { if (col.ColumnName.Equals(mostRecent)) { mostRecentColumn = col; } }
+                        Boolean bypassMostRecent = mostRecentColumn.ColumnName.Equals("");
 
                         Double mostRecentVal = 0;
                         foreach (DataRow row in dataTable.Rows)
@@ -304,7 +304,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
                                 }
                                 else 
                                 {
-                                    if (IsthisEntryMostRecent(mostRecentVal, row, mostRecentColIndi)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColIndi].ToString().Replace(',', '.')); }
+                                    if (IsThisEntryMostRecent(mostRecentVal, row, mostRecentColumn)) { returnValue = Convert.ToString(row[col]); mostRecentVal = Convert.ToDouble(row[mostRecentColumn].ToString().Replace(',', '.')); }
                                     else continue; 
                                 }
                             }
@@ -325,9 +325,9 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnValue;
         }
 
-        private static Boolean IsthisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColIndi)
+        private static Boolean IsThisEntryMostRecent(double _mostRecent, DataRow _row, DataColumn _mostRecentColumn)
         {
-            try { double mostRecentCheck = Convert.ToDouble(_row[_mostRecentColIndi].ToString().Replace(',', '.')); if (_mostRecent <= mostRecentCheck) { return true; } } catch { return false; };
+            try { double mostRecentCheck = Convert.ToDouble(_row[_mostRecentColumn].ToString().Replace(',', '.')); if (_mostRecent <= mostRecentCheck) { return true; } } catch { return false; };
             return false;
         }
 
@@ -430,7 +430,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             else return null;
         }
 
-        internal static Boolean UploadPEinstantSnap(String _databaseName,
+        internal static Boolean UploadPEInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType, String _snapshotTime,
             String _snapshotType, String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1,
             String _bswCBswEtDatasetId2, String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser,
@@ -483,7 +483,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
         }
 
 
-        internal static Boolean UploadBmSinstantSnap(String _databaseName,
+        internal static Boolean UploadBMSInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType, String _snapshotTime, String _snapshotType,
             String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1, String _bswCBswEtDatasetId2,
             String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser, String _bswCBswEtDatasetDate,
@@ -534,7 +534,7 @@ namespace Enable_Tool_NG.MYSQL_DATA
             return returnCode;
         }
 
-        internal static Boolean UploadBcMinstantSnap(String _databaseName,
+        internal static Boolean UploadBCMInstantSnap(String _databaseName,
             String _hwId, String _uploadUser, String _uploadDate, String _uploadTime, String _hardwareType,
             String _snapshotTime, String _snapshotType, String _etVersion, String _oemClientProjectId, String _prodMBswVerRelease, String _bswCBswEtDatasetId1,
             String _bswCBswEtDatasetId2, String _bswCBswEtDatasetId3, String _bswCBswEtDatasetId4, String _bswCBswEtDatasetUser, String _bswCBswEtDatasetDate,
