@@ -1,5 +1,5 @@
 // Stand-in for WPF's System.Windows.Input Keyboard, Key, Mouse and MouseButtonState (PresentationCore,
-// which Mono lacks), with the members src/Form1.3.cs, src/Form1.7.cs and src/VariablesConfigSelection.cs
+// which Mono lacks), with the members src/Form1.3.cs, src/Form1.UserActions.cs and src/VariablesConfigSelection.cs
 // use. No package does this: the key and left-button state is tracked from the WinForms messages of the
 // UI thread through an IMessageFilter (Application.AddMessageFilter).
 using System.Collections.Generic;
