@@ -5,10 +5,7 @@ using Enable_Tool_NG.Tabs_Operations;
 using MetroFramework;
 using MetroFramework.Components;
 using MetroFramework.Controls;
-using MetroFramework.Drawing;
-using MetroFramework.Fonts;
 using MetroFramework.Forms;
-using MetroFramework.Interfaces;
 
 
 

@@ -395,16 +395,3 @@ namespace MetroFramework.Components
         }
     }
 }
-
-// Form1.8.cs names these namespaces in using lines and takes nothing from them.
-namespace MetroFramework.Drawing
-{
-}
-
-namespace MetroFramework.Fonts
-{
-}
-
-namespace MetroFramework.Interfaces
-{
-}
