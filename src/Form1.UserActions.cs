@@ -130,7 +130,7 @@ namespace Enable_Tool_NG
 
                 // This check runs after the connection check, so a disconnected user without those
                 // roles is not moved to the service tab.
-                if ((VariableConfigXmlProvider.HWType == 2) &&
+                if ((VariableConfigXmlProvider.HWType == (int)VariableConfigXmlProvider.HwTypeXmlAttribut.HW_TYPE_BMS) &&
                     ((SessionSetup.getCurrentUserRole() != "123")
                     && (SessionSetup.getCurrentUserRole() != "911")))
                 {
@@ -221,7 +221,7 @@ namespace Enable_Tool_NG
         {
             // Block access for BMS users to this function. BMS user need to go through Service Functions.
             if ((ConnectionManager.GetConnectionStatus() == ConnectionManager.ConnectionManagerStates.STATE_APP_MODE) &&
-                (VariableConfigXmlProvider.HWType == 2) &&
+                (VariableConfigXmlProvider.HWType == (int)VariableConfigXmlProvider.HwTypeXmlAttribut.HW_TYPE_BMS) &&
                 (SessionSetup.getCurrentUserRole() != "123") && (SessionSetup.getCurrentUserRole() != "911"))
             {
                 // if BMS then only Service screen is selectable

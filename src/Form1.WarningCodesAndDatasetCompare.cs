@@ -40,7 +40,7 @@ namespace Enable_Tool_NG
       // bit order.
       switch (VariableConfigXmlProvider.HWType)
       {
-        case 1:
+        case (int)HardwareReleaseDataType.MotorController:
           if (num1 == 0U)
           {
             str = "-";
@@ -213,7 +213,7 @@ namespace Enable_Tool_NG
 
           break;
         // In this layout, bits 0 to 10 have resource texts and bits 11 to 31 are listed by weight.
-        case 2:
+        case (int)HardwareReleaseDataType.BMS:
           if (num1 == 0U)
           {
             str = "-";
@@ -385,7 +385,7 @@ namespace Enable_Tool_NG
           break;
         // No bit in this layout has a resource text, so every set bit is listed by its weight. For
         // example, code 5 builds "1, 4, ".
-        case 3:
+        case (int)HardwareReleaseDataType.RegenControl:
           if (num1 == 0U)
           {
             str = "-";
