@@ -23,17 +23,17 @@ namespace Enable_Tool_NG
     /// </summary>
     private static string GetWarningcodeClearText(double _warningcodeF32)
     {
-      string str = "";
-      uint num1;
+      string warnings = "";
+      uint warningcode;
       // NaN is read as 0, so it shows "-". Convert.ToUInt32 rounds to the nearest integer and
       // throws OverflowException for values below 0 or above uint.MaxValue.
       if (double.IsNaN(_warningcodeF32))
       {
-        num1 = 0U;
+        warningcode = 0U;
       }
       else
       {
-        num1 = Convert.ToUInt32(_warningcodeF32);
+        warningcode = Convert.ToUInt32(_warningcodeF32);
       }
 
       // Each case tests the bits from low to high, so the text parts always appear in ascending
@@ -41,533 +41,533 @@ namespace Enable_Tool_NG
       switch (VariableConfigXmlProvider.HWType)
       {
         case (int)HardwareReleaseDataType.MotorController:
-          if (num1 == 0U)
+          if (warningcode == 0U)
           {
-            str = "-";
+            warnings = "-";
           }
           else
           {
-            str = "";
+            warnings = "";
           }
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
           {
-            str = str + "-" + ", ";
-          }
-
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
-          {
-            str += Resources.str_Current_sensor_offset;
+            warnings = warnings + "-" + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
           {
-            str += Resources.str_err_Powerstage;
+            warnings += Resources.str_Current_sensor_offset;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
           {
-            str += Resources.str_Temp_MCU;
+            warnings += Resources.str_err_Powerstage;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
           {
-            str = str + "-" + ", ";
+            warnings += Resources.str_Temp_MCU;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
           {
-            str += Resources.str_ODO_OTP_check_allowance_required;
+            warnings = warnings + "-" + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
           {
-            str += Resources.str_Temp_Phase;
+            warnings += Resources.str_ODO_OTP_check_allowance_required;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
           {
-            str += Resources.str_Temp_Phase;
+            warnings += Resources.str_Temp_Phase;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
           {
-            str += Resources.str_Temp_Phase;
+            warnings += Resources.str_Temp_Phase;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
           {
-            str += Resources.str_Temp_Motor;
+            warnings += Resources.str_Temp_Phase;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
           {
-            str += Resources.str_Throttle_Check_pending;
+            warnings += Resources.str_Temp_Motor;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings += Resources.str_Throttle_Check_pending;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
           {
-            str += Resources.str_Brake_Check_pending;
+            warnings = warnings + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
+          }
+
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
+          {
+            warnings += Resources.str_Brake_Check_pending;
           }
 
           // From here on, set bits are listed by weight. For example, code 8192 + 16384 = 24576
           // builds "8192, 16384, ".
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
           break;
         // In this layout, bits 0 to 10 have resource texts and bits 11 to 31 are listed by weight.
         case (int)HardwareReleaseDataType.BMS:
-          if (num1 == 0U)
+          if (warningcode == 0U)
           {
-            str = "-";
+            warnings = "-";
           }
           else
           {
-            str = "";
+            warnings = "";
           }
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
           {
-            str += Resources.str_SOC_low;
-          }
-
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
-          {
-            str += Resources.str_Temperature_FET;
+            warnings += Resources.str_SOC_low;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
           {
-            str += Resources.str_Temperature_cells;
+            warnings += Resources.str_Temperature_FET;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
           {
-            str += Resources.str_Cell_voltage_balance;
+            warnings += Resources.str_Temperature_cells;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
           {
-            str += Resources.str_Current_sensor_offset;
+            warnings += Resources.str_Cell_voltage_balance;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
           {
-            str += Resources.str_ICS_current_deviation;
+            warnings += Resources.str_Current_sensor_offset;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
           {
-            str += Resources.str_ICS_voltage_deviation;
+            warnings += Resources.str_ICS_current_deviation;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
           {
-            str += Resources.str_Discharge_current;
+            warnings += Resources.str_ICS_voltage_deviation;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
           {
-            str += Resources.str_Charge_current;
+            warnings += Resources.str_Discharge_current;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
           {
-            str += Resources.str_Cell_voltage_empty;
+            warnings += Resources.str_Charge_current;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
           {
-            str += Resources.str_Cell_voltage_critical;
+            warnings += Resources.str_Cell_voltage_empty;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings += Resources.str_Cell_voltage_critical;
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 12.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 12.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
+          }
+
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
+          {
+            warnings = warnings + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
           break;
         // No bit in this layout has a resource text, so every set bit is listed by its weight. For
         // example, code 5 builds "1, 4, ".
         case (int)HardwareReleaseDataType.RegenControl:
-          if (num1 == 0U)
+          if (warningcode == 0U)
           {
-            str = "-";
+            warnings = "-";
           }
           else
           {
-            str = "";
+            warnings = "";
           }
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 0.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 0.0).ToString(CultureInfo.InvariantCulture) + ", ";
-          }
-
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
-          {
-            str = str + Math.Pow(2.0, 1.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 0.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 1.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 2.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 1.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 2.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 3.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 2.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 3.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 4.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 3.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 4.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 5.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 4.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 5.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 6.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 5.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 6.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 7.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 6.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 7.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 8.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 7.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 8.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 9.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 8.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 9.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 10.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 9.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 10.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 10.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 11.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 12.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 11.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 12.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 12.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 13.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 13.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 14.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 14.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 15.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 15.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 16.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 16.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 17.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 17.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 18.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 18.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 19.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 19.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 20.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 20.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 21.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 21.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 22.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 22.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 23.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 23.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 24.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 24.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 25.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 25.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 26.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 26.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 27.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 27.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 28.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 28.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 29.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 29.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
-          if ((num1 & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 30.0))) != 0U)
           {
-            str = str + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
+            warnings = warnings + Math.Pow(2.0, 30.0).ToString(CultureInfo.InvariantCulture) + ", ";
+          }
+
+          if ((warningcode & Convert.ToUInt32(Math.Pow(2.0, 31.0))) != 0U)
+          {
+            warnings = warnings + Math.Pow(2.0, 31.0).ToString(CultureInfo.InvariantCulture) + ", ";
           }
 
           break;
         default:
-          str = "-";
+          warnings = "-";
           break;
       }
 
       // Drops the last two characters, meant to be the trailing ", ". With "8192, 16384, " the
       // result is "8192, 16384". Text with no comma in it is returned unchanged.
-      if (str.Contains(","))
+      if (warnings.Contains(","))
       {
-        str = str.Remove(str.Length - 2);
+        warnings = warnings.Remove(warnings.Length - 2);
       }
 
-      return str;
+      return warnings;
     }
 
     /// <summary>
@@ -591,22 +591,22 @@ namespace Enable_Tool_NG
       }
       // Variables on the snapshot exclusion list are removed before any rows are built, so they
       // never appear in the comparison.
-      foreach (string str in Variables.ExcludeFromSnapshotList)
+      foreach (string excludedName in Variables.ExcludeFromSnapshotList)
       {
-        if (_listDatasetEditorVisibleVariables.Contains(str))
+        if (_listDatasetEditorVisibleVariables.Contains(excludedName))
         {
-          _listDatasetEditorVisibleVariables.Remove(str);
+          _listDatasetEditorVisibleVariables.Remove(excludedName);
         }
       }
-      foreach (string index in _listDatasetEditorVisibleVariables)
+      foreach (string variableName in _listDatasetEditorVisibleVariables)
       {
         // Only names containing "_C_" or "_XC_" get a row. Every other visible variable is
         // skipped.
-        if (index.Contains("_C_") || index.Contains("_XC_"))
+        if (variableName.Contains("_C_") || variableName.Contains("_XC_"))
         {
           dataGridViewDse.Rows.Add(new object[3]
           {
-            index,
+            variableName,
             "",
             ""
           });
@@ -658,48 +658,48 @@ namespace Enable_Tool_NG
             Program.UserWorkingDirectory = Path.GetDirectoryName(dlg.FileName);
             EncryptedFileLocationText.Text = dlg.FileName;
             // The decrypted file comes back as an array of lines, which both checks below read.
-            string[] data = DecryptFile.DecryptPFile(dlg.FileName);
+            string[] snapshotLines = DecryptFile.DecryptPFile(dlg.FileName);
             // Both checks always run, so a file that fails both shows two messages one after the
             // other.
-            bool flag1 = CheckIfValidSnapshot(data);
-            if (!flag1)
+            bool signatureValid = CheckIfValidSnapshot(snapshotLines);
+            if (!signatureValid)
             {
               Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Resources.str_This_snapshot_was_not_signed_properly, Resources.str_Nope, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
-            bool flag2 = DseCheckSnapshotOemClientProjectId(data);
-            if (!flag2)
+            bool projectMatches = DseCheckSnapshotOemClientProjectId(snapshotLines);
+            if (!projectMatches)
             {
               Enable_Tool_NG.xDialog.Messagebox.AskQuestion(Resources.str_This_snapshot_does_not_match_your, Resources.str_Nope, MessageBoxButtons.OK, MessageBoxIcon.Hand);
             }
             // Values are copied into the grid only when the signature check and the project match
             // check both pass. Otherwise, column 1 stays empty.
-            if (flag1 && flag2)
+            if (signatureValid && projectMatches)
             {
               dataGridViewDse.Columns[1].Name = Path.GetFileName(dlg.FileName);
-              if (data != null)
+              if (snapshotLines != null)
               {
-                foreach (string str1 in data)
+                foreach (string line in snapshotLines)
                 {
                   // Lines without ';' are skipped. For a line that has one, only the text before
                   // the first ';' is parsed.
-                  if (str1.Contains(";"))
+                  if (line.Contains(";"))
                   {
-                    string str2 = str1.Split(';')[0];
-                    if (str2 != null)
+                    string assignment = line.Split(';')[0];
+                    if (assignment != null)
                     {
                       // The split is made at the last '=', so a name may itself contain '='. For
                       // example, "A=B=3" gives name "A=B" and value "3". This text must contain an
                       // '=', because an index of -1 makes Substring throw.
-                      int startIndex = str2.LastIndexOf("=", StringComparison.Ordinal);
-                      string str3 = str2.Substring(0, startIndex);
-                      string str4 = str2.Substring(startIndex + 1, str2.Length - 1 - startIndex);
+                      int equalsIndex = assignment.LastIndexOf("=", StringComparison.Ordinal);
+                      string parameterName = assignment.Substring(0, equalsIndex);
+                      string parameterValue = assignment.Substring(equalsIndex + 1, assignment.Length - 1 - equalsIndex);
                       // Every row with the same name gets the value. If the same name appears on
                       // several lines, the last line wins.
                       foreach (DataGridViewRow dataGridViewRow in dataGridViewDse.Rows)
                       {
-                        if (dataGridViewRow.Cells[0].Value.Equals(str3))
+                        if (dataGridViewRow.Cells[0].Value.Equals(parameterName))
                         {
-                          dataGridViewRow.Cells[1].Value = str4;
+                          dataGridViewRow.Cells[1].Value = parameterValue;
                         }
                       }
                     }
