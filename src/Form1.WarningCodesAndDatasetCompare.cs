@@ -651,14 +651,13 @@ namespace Enable_Tool_NG
           openFileDialog.Filter = Resources.str_Snaphot_files;
           openFileDialog.FilterIndex = 1;
           openFileDialog.Multiselect = true;
-          OpenFileDialog dlg = openFileDialog;
           // When several files are selected, only FileName, the first selection, is read.
-          if (dlg.ShowDialog() == DialogResult.OK)
+          if (openFileDialog.ShowDialog() == DialogResult.OK)
           {
-            Program.UserWorkingDirectory = Path.GetDirectoryName(dlg.FileName);
-            EncryptedFileLocationText.Text = dlg.FileName;
+            Program.UserWorkingDirectory = Path.GetDirectoryName(openFileDialog.FileName);
+            EncryptedFileLocationText.Text = openFileDialog.FileName;
             // The decrypted file comes back as an array of lines, which both checks below read.
-            string[] snapshotLines = DecryptFile.DecryptPFile(dlg.FileName);
+            string[] snapshotLines = DecryptFile.DecryptPFile(openFileDialog.FileName);
             // Both checks always run, so a file that fails both shows two messages one after the
             // other.
             bool signatureValid = CheckIfValidSnapshot(snapshotLines);
@@ -675,7 +674,7 @@ namespace Enable_Tool_NG
             // check both pass. Otherwise, column 1 stays empty.
             if (signatureValid && projectMatches)
             {
-              dataGridViewDse.Columns[1].Name = Path.GetFileName(dlg.FileName);
+              dataGridViewDse.Columns[1].Name = Path.GetFileName(openFileDialog.FileName);
               if (snapshotLines != null)
               {
                 foreach (string line in snapshotLines)
