@@ -1046,7 +1046,7 @@ namespace Enable_Tool_NG
             this.ButtonServiceTicket.TabIndex = 5;
             this.ButtonServiceTicket.Text = "Service ticket";
             this.ButtonServiceTicket.UseSelectable = true;
-            this.ButtonServiceTicket.Click += new System.EventHandler(this.BrnCreateServiceTicket_Click);
+            this.ButtonServiceTicket.Click += new System.EventHandler(this.BtnCreateServiceTicket_Click);
             // 
             // pictureBox5
             // 

@@ -37,7 +37,7 @@ namespace Enable_Tool_NG
 
             // Surname and name are looked up by the stored unique user id, so that the log entry
             // names who performed the reset.
-            String _perfomedBy = MYSQL_DATA.SqlGeneralServices.GetColumnValue("ET_Licenses", "Session_Setup", "userSurname",
+            String _performedBy = MYSQL_DATA.SqlGeneralServices.GetColumnValue("ET_Licenses", "Session_Setup", "userSurname",
                                                    "uniqueUserId",
                                                    CryptoDb.GetString("uniqueUserId"));
             // The user name is looked up by the same unique user id as the surname above.
@@ -50,7 +50,7 @@ namespace Enable_Tool_NG
             // The timestamp is local time in the yy-MM-dd HH:mm:ss form, for example 24-03-05
             // 14:07:09. It is part of the text checked after the write, so the readback test
             // matches only this entry.
-            _reason += DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " by " + _perfomedBy + " " + _userName + ":\n";
+            _reason += DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " by " + _performedBy + " " + _userName + ":\n";
             _reason += "\nMessage:\n";
             // The serial number and the HW ID are read from the database values, not from the
             // battery directly. They are fixed at the moment the log text is built.
@@ -131,7 +131,7 @@ namespace Enable_Tool_NG
                         return GetCodeStringFromBinaryCodedStateList(_currentVariable, _variableValue);
                     // The value is formatted with Program.CultureInfo, so it has to match the way
                     // numbers are written inside the state list text.
-                    return ExctractStateListString(_currentVariable, _variableValue.ToString(Program.CultureInfo));
+                    return ExtractStateListString(_currentVariable, _variableValue.ToString(Program.CultureInfo));
                 }
 
                 // Without a state list, error and trace variables fall back to the fixed
@@ -223,7 +223,7 @@ namespace Enable_Tool_NG
 
                 if ((_converted & _currentValue) != 0)
                 {
-                    _realValueStr += ExctractStateListString(_binaryCodedVariable, _currentValue.ToString()) + ", "; 
+                    _realValueStr += ExtractStateListString(_binaryCodedVariable, _currentValue.ToString()) + ", "; 
                 }
             }
 
@@ -240,7 +240,7 @@ namespace Enable_Tool_NG
         /// <summary>
         /// As input, variable of StateList type and the value whose state description is returned
         /// </summary>
-        static string ExctractStateListString(Variable _targetedVariable, String _variableValue)
+        static string ExtractStateListString(Variable _targetedVariable, String _variableValue)
         {
             // LongIdentifier holds the states as ';'-separated entries of the form number = text.
             // The first entry whose number matches wins.

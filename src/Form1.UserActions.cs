@@ -445,7 +445,7 @@ namespace Enable_Tool_NG
             Program.StateOfApplication = Program.ApplicationStates.APPLICATION_CLOSE;
         }
 
-        private void BrnCreateServiceTicket_Click(Object _sender, EventArgs _e)
+        private void BtnCreateServiceTicket_Click(Object _sender, EventArgs _e)
         {
             // disable button initially          
             ButtonServiceTicket.Enabled = false;
