@@ -550,56 +550,56 @@ namespace Enable_Tool_NG
                 }
                 else
                 {
-                    string[] dummy = this.richTextBox1.Text.Split('\n');
-                    // Two newlines are added to a box with fewer than two lines so that dummy[1]
+                    string[] boxLines = this.richTextBox1.Text.Split('\n');
+                    // Two newlines are added to a box with fewer than two lines so that boxLines[1]
                     // always exists for the checks below.
-                    if (dummy.Length < 2)
+                    if (boxLines.Length < 2)
                     {                        
                         this.richTextBox1.Text += "\n";
                         this.richTextBox1.Text += "\n";
-                        dummy = this.richTextBox1.Text.Split('\n');
+                        boxLines = this.richTextBox1.Text.Split('\n');
                     }
                     // The newest entry goes on top with a timestamp. A message already in one of
                     // the two top lines is moved back to the top with a fresh timestamp instead of
                     // being added again.
-                    if ((!dummy[0].Contains(_text)) && (!dummy[1].Contains(_text)))
+                    if ((!boxLines[0].Contains(_text)) && (!boxLines[1].Contains(_text)))
                         this.richTextBox1.Text = DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + ": " + _text + "\n" + this.richTextBox1.Text;                    
                     else
                     {
-                        if(dummy[0].Contains(_text))
+                        if(boxLines[0].Contains(_text))
                         {
                             this.richTextBox1.Text = this.richTextBox1.Text.Remove(0, this.richTextBox1.Lines[0].Length + 1);
                             this.richTextBox1.Text = DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + ": " + _text + "\n" + this.richTextBox1.Text;                                                
                         }
-                        if (dummy[1].Contains(_text))
+                        if (boxLines[1].Contains(_text))
                         {
                             this.richTextBox1.Text = this.richTextBox1.Text.Remove(0, this.richTextBox1.Lines[0].Length + 1 + this.richTextBox1.Lines[1].Length + 1);                            
-                            this.richTextBox1.Text = dummy[0] + "\n" + DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + ": " + _text + "\n" + this.richTextBox1.Text;                            
+                            this.richTextBox1.Text = boxLines[0] + "\n" + DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + ": " + _text + "\n" + this.richTextBox1.Text;                            
                         }
                                                 
                     }
 
-                    dummy = this.richTextBox1.Text.Split('\n');
-                    if (!dummy[0].Contains(_text))
+                    boxLines = this.richTextBox1.Text.Split('\n');
+                    if (!boxLines[0].Contains(_text))
                         Program.DebugString = DateTime.Now.ToString("yy-MM-dd HH:mm:ss") + " in " + ConnectionManager.GetStateName().ToLower() + ": " + _text + "\n" + Program.DebugString;
 
-                    dummy = this.richTextBox1.Text.Split('\n');
+                    boxLines = this.richTextBox1.Text.Split('\n');
                     // Once the box holds more than 200 lines it is cut to its 11 newest lines. For
                     // example, 201 lines become 11, each ending in a newline.
-                    if (dummy.Length <= 200)
+                    if (boxLines.Length <= 200)
                         return;
 
-                    this.richTextBox1.Text = dummy[0] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[1] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[2] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[3] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[4] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[5] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[6] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[7] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[8] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[9] + "\n";
-                    this.richTextBox1.Text = this.richTextBox1.Text + dummy[10] + "\n";
+                    this.richTextBox1.Text = boxLines[0] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[1] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[2] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[3] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[4] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[5] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[6] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[7] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[8] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[9] + "\n";
+                    this.richTextBox1.Text = this.richTextBox1.Text + boxLines[10] + "\n";
                 }
             }
             catch
