@@ -151,11 +151,11 @@ namespace Enable_Tool_NG
             if (TargetedA2LXmlDocument == null)
             {
                WriteDebug.DeveloperMessage("server scan for: V" + _targetedEcuSwVersion);
-               string _return = Download.DownloadVariablesXml(_targetedEcuSwVersion + "_" + Program.ResourceFileLanguage);
-               if (_return.Equals(""))
+               string downloadedFileName = Download.DownloadVariablesXml(_targetedEcuSwVersion + "_" + Program.ResourceFileLanguage);
+               if (downloadedFileName.Equals(""))
                {
-                  _return = Download.DownloadVariablesXml(_targetedEcuSwVersion);
-                  if (!_return.Equals(""))
+                  downloadedFileName = Download.DownloadVariablesXml(_targetedEcuSwVersion);
+                  if (!downloadedFileName.Equals(""))
                   {
                      Variables.LoadTargetedA2LXmlFromTempFolder("V" + _targetedEcuSwVersion + ".");
                   }
@@ -335,9 +335,9 @@ namespace Enable_Tool_NG
             AvailableVariables.Clear();
 
             XmlNode baseNode = TargetedA2LXmlDocument.DocumentElement;
-            foreach (XmlNode csv in baseNode.ChildNodes)
+            foreach (XmlNode groupNode in baseNode.ChildNodes)
             {
-               foreach (XmlNode node in csv)
+               foreach (XmlNode node in groupNode)
                {
                   try
                   {
@@ -365,12 +365,12 @@ namespace Enable_Tool_NG
                         WriteDebug.DeveloperMessage("LoadAllVariablesFromTargetedA2LXmFile() problem with UPPERLIMIT in a2l xml at node " + nodeName);
                      }
 
-                     string nodeAdress = node["ADDRESS"].InnerText;
+                     string nodeAddress = node["ADDRESS"].InnerText;
                      string nodeUnit = node["UNIT"].InnerText;
 
                      // HashSet uses reference equality here, so duplicate names are all added. The
                      // lookup returns the first one it meets.
-                     Variables.AvailableVariables.Add(new Variable(nodeName, nodeLongIdentifier, nodeDatatype, nodeScaling, nodeLowerLimit, nodeUpperLimit, nodeAdress, nodeUnit));
+                     Variables.AvailableVariables.Add(new Variable(nodeName, nodeLongIdentifier, nodeDatatype, nodeScaling, nodeLowerLimit, nodeUpperLimit, nodeAddress, nodeUnit));
                   }
                   catch (Exception ex)
                   {
@@ -608,11 +608,11 @@ namespace Enable_Tool_NG
          {
             if (_validXmlFileLoaded)
             {
-               foreach (Variable var in AvailableVariables)
+               foreach (Variable variable in AvailableVariables)
                {
-                  if (var.Name.Equals(_variableName))
+                  if (variable.Name.Equals(_variableName))
                   {
-                     return var;
+                     return variable;
                   }
                }
             }
@@ -710,12 +710,12 @@ namespace Enable_Tool_NG
       {
          try
          {
-            foreach (Variable var in AvailableVariables)
+            foreach (Variable variable in AvailableVariables)
             {
-               var.LastUpdateTime = DateTime.MinValue;
-               var.RawValue = 0;
-               var.UpdateRequired = false;
-               var.IsBeingLogged = false;
+               variable.LastUpdateTime = DateTime.MinValue;
+               variable.RawValue = 0;
+               variable.UpdateRequired = false;
+               variable.IsBeingLogged = false;
             }
 
             return true;
@@ -732,10 +732,10 @@ namespace Enable_Tool_NG
       {
          try
          {
-            foreach (Variable var in AvailableVariables)
+            foreach (Variable variable in AvailableVariables)
             {
-               var.UpdateRequired = _newState;
-               var.IsBeingLogged = _newState;
+               variable.UpdateRequired = _newState;
+               variable.IsBeingLogged = _newState;
             }
 
             return true;
