@@ -887,10 +887,8 @@ namespace Enable_Tool_NG
 
          try
          {
-            bool writeError = false;
-
             // The result is true on error, so the condition is the reverse of a success flag.
-            writeError = EcuReadWrite.SafeWriteToEcu(variable, _valueToWrite.ToString(CultureInfo.InvariantCulture), "SafeWriteToEcu", 972);
+            bool writeError = EcuReadWrite.SafeWriteToEcu(variable, _valueToWrite.ToString(CultureInfo.InvariantCulture), "SafeWriteToEcu", 972);
             if (!writeError)
             {
                EcuReadWrite.SafeReadFromEcu(variable.Name, "SafeWriteToEcu", 976);
@@ -901,7 +899,7 @@ namespace Enable_Tool_NG
             }
 
             double currentValue = variable.PhysicalValue;
-            if (Math.Abs((double)(currentValue - _valueToWrite)) < 0.01)
+            if (Math.Abs(currentValue - _valueToWrite) < 0.01)
             {
                return true;
             }
