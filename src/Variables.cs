@@ -924,13 +924,13 @@ namespace Enable_Tool_NG
       {
          switch (VariableConfigXmlProvider.HWType)
          {
-            case 1:
+            case (int)HardwareReleaseDataType.MotorController:
                Variables.GetValidXmlFile(@"100021024");
                break;
-            case 2:
+            case (int)HardwareReleaseDataType.BMS:
                Variables.GetValidXmlFile(@"200004421");
                break;
-            case 3:
+            case (int)HardwareReleaseDataType.RegenControl:
                Variables.GetValidXmlFile(@"315");
                break;
             default:
