@@ -638,7 +638,7 @@ namespace Enable_Tool_NG
 
             // NaN, from an unknown variable, casts to an undefined int and so ends up in the
             // default case.
-            switch ((int)Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000))
+            switch ((int)Variables.GetDoubleFromDb("PROD_M_HW_Type", MemAddress.Eeprom))
             {
                case 1:
                   WriteDebug.UserMessage(Properties.Resources.str_HW_Type_Motor_Control_PE_detected);
@@ -668,7 +668,7 @@ namespace Enable_Tool_NG
                   break;
 
                default:
-                  WriteDebug.UserMessage(Properties.Resources.str_Update_failed_unknown_HW_Type + Variables.GetStringValueFromDb("PROD_M_HW_Type", 5000));
+                  WriteDebug.UserMessage(Properties.Resources.str_Update_failed_unknown_HW_Type + Variables.GetStringValueFromDb("PROD_M_HW_Type", MemAddress.Eeprom));
                   tryFlashing = false;
                   break;
             }
@@ -801,10 +801,10 @@ namespace Enable_Tool_NG
 
             // These reads use the program culture, so the text compared with "0" depends on its
             // format.
-            string hwId1 = Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
-            string hwId2 = Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000);
-            string hwId3 = Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000);
-            string hwId4 = Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000);
+            string hwId1 = Variables.GetStringValueFromDb("PROD_M_HW_ID1", MemAddress.Eeprom);
+            string hwId2 = Variables.GetStringValueFromDb("PROD_M_HW_ID2", MemAddress.Eeprom);
+            string hwId3 = Variables.GetStringValueFromDb("PROD_M_HW_ID3", MemAddress.Eeprom);
+            string hwId4 = Variables.GetStringValueFromDb("PROD_M_HW_ID4", MemAddress.Eeprom);
 
             if (hwId1.Equals("0"))
             {
