@@ -90,10 +90,10 @@ namespace Enable_Tool_NG.Tabs_Operations
 
                 //A2L Tabs
                 XmlNode _a2lFileRootNode = Variables.TargetedA2LXmlDocument.DocumentElement;
-                XmlNodeList _a2lFileRootNodeChildrenRemoveLLoOut = _a2lFileRootNode.ChildNodes;
+                XmlNodeList _a2lFileRootNodeChildren = _a2lFileRootNode.ChildNodes;
 
 
-                foreach (XmlNode _a2LFileRootNodeChild in _a2lFileRootNodeChildrenRemoveLLoOut)
+                foreach (XmlNode _a2LFileRootNodeChild in _a2lFileRootNodeChildren)
                 {
 
                     List<string> _childrenNamesCache = new List<string>();
