@@ -12,7 +12,7 @@ namespace Enable_Tool_NG.Tabs_Operations
         /// Adds a variable name under the Log node of the encrypted configuration and to the given
         /// tab; returns false if it is already present or on any failure.
         /// </summary>
-        internal static bool AddVariableToLog(string _addVariableXml, TabContent _log)
+        internal static bool AddVariableToLog(string _variableName, TabContent _log)
         {
             //Encryption/Decryption for _variablesConfigXmlDoc
             XmlDocument _variablesConfigXmlDoc;
@@ -34,8 +34,8 @@ namespace Enable_Tool_NG.Tabs_Operations
                 // the later add fails.
                 if (_logNode == null)
                 {
-                    XmlElement _createNodeNAME = _variablesConfigXmlDoc.CreateElement("Log");
-                    _variablesConfigXmlDoc.DocumentElement.AppendChild(_createNodeNAME);
+                    XmlElement _newLogNode = _variablesConfigXmlDoc.CreateElement("Log");
+                    _variablesConfigXmlDoc.DocumentElement.AppendChild(_newLogNode);
                     EncryptFile.EncryptPFileFromString(_variablesConfigXmlDoc.OuterXml, VariableConfigXmlProvider.XMLFilePath);
                 }
 
@@ -45,20 +45,20 @@ namespace Enable_Tool_NG.Tabs_Operations
                 {
                     // Matching is exact and case-sensitive; a duplicate name is neither written
                     // nor added to the tab.
-                    if (_foundNode.InnerText.Equals(_addVariableXml))
+                    if (_foundNode.InnerText.Equals(_variableName))
                     {
                         return false;
                     }
                 }
 
-                XmlElement _createNodeNew = _variablesConfigXmlDoc.CreateElement("NAME");
-                _createNodeNew.InnerText = _addVariableXml;
-                _variablesConfigXmlDoc.DocumentElement.SelectSingleNode("//Log").AppendChild(_createNodeNew);
+                XmlElement _newNameNode = _variablesConfigXmlDoc.CreateElement("NAME");
+                _newNameNode.InnerText = _variableName;
+                _variablesConfigXmlDoc.DocumentElement.SelectSingleNode("//Log").AppendChild(_newNameNode);
                 EncryptFile.EncryptPFileFromString(_variablesConfigXmlDoc.OuterXml, VariableConfigXmlProvider.XMLFilePath);
 
                 // The tab list is updated only after the file was written, so a failed save leaves
                 // both unchanged.
-                _log.ChildrenNames.Add(_addVariableXml);
+                _log.ChildrenNames.Add(_variableName);
                 return true;
 
             }
@@ -92,8 +92,8 @@ namespace Enable_Tool_NG.Tabs_Operations
 
                 if (_logNode == null)
                 {
-                    XmlElement _createNodeNAME = _variablesConfigXmlDoc.CreateElement("Log");
-                    _variablesConfigXmlDoc.DocumentElement.AppendChild(_createNodeNAME);
+                    XmlElement _newLogNode = _variablesConfigXmlDoc.CreateElement("Log");
+                    _variablesConfigXmlDoc.DocumentElement.AppendChild(_newLogNode);
                     EncryptFile.EncryptPFileFromString(_variablesConfigXmlDoc.OuterXml, VariableConfigXmlProvider.XMLFilePath);
                 }
             }
@@ -103,7 +103,7 @@ namespace Enable_Tool_NG.Tabs_Operations
             }
         }
 
-        internal static void DeleteVariableFromLog(string _deleteVariableXml, TabContent _log)
+        internal static void DeleteVariableFromLog(string _variableName, TabContent _log)
         {
             XmlDocument _variablesConfigXmlDoc = new XmlDocument { XmlResolver = null };
             try
@@ -116,7 +116,7 @@ namespace Enable_Tool_NG.Tabs_Operations
 
                 foreach (XmlNode _foundNode in _searchedNodeList)
                 {
-                    if (_foundNode.InnerText.Equals(_deleteVariableXml))
+                    if (_foundNode.InnerText.Equals(_variableName))
                     {
                         // Every matching entry is removed, so duplicates in the file disappear
                         // together.
@@ -126,7 +126,7 @@ namespace Enable_Tool_NG.Tabs_Operations
                 _variablesConfigXmlDoc.Save(VariableConfigXmlProvider.XMLFilePath);
 
                 // Like the file, the tab loses every entry of the name.
-                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_deleteVariableXml));
+                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_variableName));
 
             }
             catch (SystemException)
@@ -144,14 +144,14 @@ namespace Enable_Tool_NG.Tabs_Operations
 
                 foreach (XmlNode _foundNode in _searchedNodeList)
                 {
-                    if (_foundNode.InnerText.Equals(_deleteVariableXml))
+                    if (_foundNode.InnerText.Equals(_variableName))
                     {
                         _foundNode.ParentNode.RemoveChild(_foundNode);
                     }
                 }
                 EncryptFile.EncryptPFileFromString(_variablesConfigXmlDoc.OuterXml, VariableConfigXmlProvider.XMLFilePath);
 
-                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_deleteVariableXml));
+                _log.ChildrenNames.RemoveAll(_y => _y.Equals(_variableName));
             }
 
         }
