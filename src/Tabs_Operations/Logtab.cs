@@ -73,7 +73,7 @@ namespace Enable_Tool_NG.Tabs_Operations
         /// <summary>
         /// Makes sure the configuration has a Log node; failures are only reported, never thrown.
         /// </summary>
-        internal static void CreateLogNodeIfNotExsists()
+        internal static void CreateLogNodeIfNotExists()
         {
 
             //Encryption/Decryption for _variablesConfigXmlDoc
