@@ -13,7 +13,7 @@ namespace Enable_Tool_NG {
         #region --------- FIELDS -----------
         // variablen
         private static volatile List<VariableConfigXmlProvider.XMLFileData>
-            _allVariablConfigFiles = VariableConfigXmlProvider.loadAllVariableConfigFiles();
+            _allVariableConfigFiles = VariableConfigXmlProvider.loadAllVariableConfigFiles();
 
         private MetroFramework.Components.MetroStyleManager metroStyleManager1;
         private MetroFramework.Controls.MetroComboBox comboBox1;
@@ -52,9 +52,9 @@ namespace Enable_Tool_NG {
                     return;
                 }
 
-                if (_allVariablConfigFiles.Count > 0) {
+                if (_allVariableConfigFiles.Count > 0) {
                     comboBox1.Items.Clear();
-                    foreach (var item in _allVariablConfigFiles) {
+                    foreach (var item in _allVariableConfigFiles) {
                         // Files with an empty description or HWType are left out because HWType is
                         // later parsed as an int. A null value throws here, and the catch below
                         // then exits.
@@ -311,7 +311,7 @@ namespace Enable_Tool_NG {
 
         private void reloadComboBox() {
             try {
-                _allVariablConfigFiles = VariableConfigXmlProvider.loadAllVariableConfigFiles();
+                _allVariableConfigFiles = VariableConfigXmlProvider.loadAllVariableConfigFiles();
                 var result = SessionSetup.LoadSessionSetupFromFile();
                 if (result == false) {
                     WriteDebug.DeveloperMessage("LoadSessionSetupFromFile() in VariablesConfigSelection() failed");
@@ -323,9 +323,9 @@ namespace Enable_Tool_NG {
                     return;
                 }
 
-                if (_allVariablConfigFiles.Count > 0) {
+                if (_allVariableConfigFiles.Count > 0) {
                     comboBox1.Items.Clear();
-                    foreach (var item in _allVariablConfigFiles) {
+                    foreach (var item in _allVariableConfigFiles) {
                         if (!item.description.Equals("") && !item.HWType.Equals("")) {
                             comboBox1.Items.Add(item);
                         }
