@@ -69,12 +69,12 @@ namespace Enable_Tool_NG
         /// Fills updateObject from the decrypted root attributes. Returns true only when all six
         /// attributes are non-empty and the user has database permission for that role and project.
         /// </summary>
-        static bool checkIfApplicableVariableConfig(string XMLFilePath, XMLFileData updateObject)
+        static bool checkIfApplicableVariableConfig(string xmlFilePath, XMLFileData updateObject)
         {
             try
             {
                 //load the attributes from XML-Header
-                XmlDocument xDoc = DecryptFile.DecryptXmlFile(XMLFilePath);
+                XmlDocument xDoc = DecryptFile.DecryptXmlFile(xmlFilePath);
                 if (xDoc == null)
                 {
                     WriteDebug.UserMessage(Properties.Resources.str_Enable_Tool_does_not_Work + " #E1 (Corrupt XML in temp folder)");
@@ -109,7 +109,7 @@ namespace Enable_Tool_NG
                     updateObject.HWType.Equals("") ||
                     updateObject.description.Equals(""))
                 {
-                    WriteDebug.DeveloperMessage("Found old/incompatible VARIABLES_CONFIG with too little descibers in the xml header:" + XMLFilePath);
+                    WriteDebug.DeveloperMessage("Found old/incompatible VARIABLES_CONFIG with too little descibers in the xml header:" + xmlFilePath);
                     return false;
                 }
 
@@ -139,18 +139,18 @@ namespace Enable_Tool_NG
             List<XMLFileData> allFiles = new List<XMLFileData>();
             List<string> allXmlFiles = getAllVariableConfigXmlFilesFromDirectory(Directory.GetCurrentDirectory());
 
-            foreach (string XMLFilePath in allXmlFiles)
+            foreach (string xmlFilePath in allXmlFiles)
             {
                 Program.splashScreenProgressValue += Program.splashScreenProgressIncrement;
 
                 //load the attributes from XML-Header
-                if (XMLFilePath.Contains("VARIABLES_CONFIG"))
+                if (xmlFilePath.Contains("VARIABLES_CONFIG"))
                 {
                     XMLFileData updateObject = new XMLFileData();
-                    updateObject.filePath = XMLFilePath;
-                    updateObject.fileName = Path.GetFileName(XMLFilePath);
+                    updateObject.filePath = xmlFilePath;
+                    updateObject.fileName = Path.GetFileName(xmlFilePath);
 
-                    if (checkIfApplicableVariableConfig(XMLFilePath, updateObject))                  
+                    if (checkIfApplicableVariableConfig(xmlFilePath, updateObject))                  
                     {
                         // XMLFileData does not override Equals, so this compares references and
                         // never finds the new object.
