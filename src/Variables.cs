@@ -151,11 +151,11 @@ namespace Enable_Tool_NG
             if (TargetedA2LXmlDocument == null)
             {
                WriteDebug.DeveloperMessage("server scan for: V" + _targetedEcuSwVersion);
-               string _return = Download.DownloadVariablesXml(_targetedEcuSwVersion + "_" + Program.ResourceFileLanguage);
-               if (_return.Equals(""))
+               string downloadedFileName = Download.DownloadVariablesXml(_targetedEcuSwVersion + "_" + Program.ResourceFileLanguage);
+               if (downloadedFileName.Equals(""))
                {
-                  _return = Download.DownloadVariablesXml(_targetedEcuSwVersion);
-                  if (!_return.Equals(""))
+                  downloadedFileName = Download.DownloadVariablesXml(_targetedEcuSwVersion);
+                  if (!downloadedFileName.Equals(""))
                   {
                      Variables.LoadTargetedA2LXmlFromTempFolder("V" + _targetedEcuSwVersion + ".");
                   }
@@ -335,9 +335,9 @@ namespace Enable_Tool_NG
             AvailableVariables.Clear();
 
             XmlNode baseNode = TargetedA2LXmlDocument.DocumentElement;
-            foreach (XmlNode csv in baseNode.ChildNodes)
+            foreach (XmlNode groupNode in baseNode.ChildNodes)
             {
-               foreach (XmlNode node in csv)
+               foreach (XmlNode node in groupNode)
                {
                   try
                   {
@@ -365,12 +365,12 @@ namespace Enable_Tool_NG
                         WriteDebug.DeveloperMessage("LoadAllVariablesFromTargetedA2LXmFile() problem with UPPERLIMIT in a2l xml at node " + nodeName);
                      }
 
-                     string nodeAdress = node["ADDRESS"].InnerText;
+                     string nodeAddress = node["ADDRESS"].InnerText;
                      string nodeUnit = node["UNIT"].InnerText;
 
                      // HashSet uses reference equality here, so duplicate names are all added. The
                      // lookup returns the first one it meets.
-                     Variables.AvailableVariables.Add(new Variable(nodeName, nodeLongIdentifier, nodeDatatype, nodeScaling, nodeLowerLimit, nodeUpperLimit, nodeAdress, nodeUnit));
+                     Variables.AvailableVariables.Add(new Variable(nodeName, nodeLongIdentifier, nodeDatatype, nodeScaling, nodeLowerLimit, nodeUpperLimit, nodeAddress, nodeUnit));
                   }
                   catch (Exception ex)
                   {
@@ -608,11 +608,11 @@ namespace Enable_Tool_NG
          {
             if (_validXmlFileLoaded)
             {
-               foreach (Variable var in AvailableVariables)
+               foreach (Variable variable in AvailableVariables)
                {
-                  if (var.Name.Equals(_variableName))
+                  if (variable.Name.Equals(_variableName))
                   {
-                     return var;
+                     return variable;
                   }
                }
             }
@@ -638,7 +638,7 @@ namespace Enable_Tool_NG
 
             // NaN, from an unknown variable, casts to an undefined int and so ends up in the
             // default case.
-            switch ((int)Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000))
+            switch ((int)Variables.GetDoubleFromDb("PROD_M_HW_Type", MemAddress.Eeprom))
             {
                case 1:
                   WriteDebug.UserMessage(Properties.Resources.str_HW_Type_Motor_Control_PE_detected);
@@ -668,7 +668,7 @@ namespace Enable_Tool_NG
                   break;
 
                default:
-                  WriteDebug.UserMessage(Properties.Resources.str_Update_failed_unknown_HW_Type + Variables.GetStringValueFromDb("PROD_M_HW_Type", 5000));
+                  WriteDebug.UserMessage(Properties.Resources.str_Update_failed_unknown_HW_Type + Variables.GetStringValueFromDb("PROD_M_HW_Type", MemAddress.Eeprom));
                   tryFlashing = false;
                   break;
             }
@@ -710,12 +710,12 @@ namespace Enable_Tool_NG
       {
          try
          {
-            foreach (Variable var in AvailableVariables)
+            foreach (Variable variable in AvailableVariables)
             {
-               var.LastUpdateTime = DateTime.MinValue;
-               var.RawValue = 0;
-               var.UpdateRequired = false;
-               var.IsBeingLogged = false;
+               variable.LastUpdateTime = DateTime.MinValue;
+               variable.RawValue = 0;
+               variable.UpdateRequired = false;
+               variable.IsBeingLogged = false;
             }
 
             return true;
@@ -732,10 +732,10 @@ namespace Enable_Tool_NG
       {
          try
          {
-            foreach (Variable var in AvailableVariables)
+            foreach (Variable variable in AvailableVariables)
             {
-               var.UpdateRequired = _newState;
-               var.IsBeingLogged = _newState;
+               variable.UpdateRequired = _newState;
+               variable.IsBeingLogged = _newState;
             }
 
             return true;
@@ -801,10 +801,10 @@ namespace Enable_Tool_NG
 
             // These reads use the program culture, so the text compared with "0" depends on its
             // format.
-            string hwId1 = Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
-            string hwId2 = Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000);
-            string hwId3 = Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000);
-            string hwId4 = Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000);
+            string hwId1 = Variables.GetStringValueFromDb("PROD_M_HW_ID1", MemAddress.Eeprom);
+            string hwId2 = Variables.GetStringValueFromDb("PROD_M_HW_ID2", MemAddress.Eeprom);
+            string hwId3 = Variables.GetStringValueFromDb("PROD_M_HW_ID3", MemAddress.Eeprom);
+            string hwId4 = Variables.GetStringValueFromDb("PROD_M_HW_ID4", MemAddress.Eeprom);
 
             if (hwId1.Equals("0"))
             {
@@ -887,10 +887,8 @@ namespace Enable_Tool_NG
 
          try
          {
-            bool writeError = false;
-
             // The result is true on error, so the condition is the reverse of a success flag.
-            writeError = EcuReadWrite.SafeWriteToEcu(variable, _valueToWrite.ToString(CultureInfo.InvariantCulture), "SafeWriteToEcu", 972);
+            bool writeError = EcuReadWrite.SafeWriteToEcu(variable, _valueToWrite.ToString(CultureInfo.InvariantCulture), "SafeWriteToEcu", 972);
             if (!writeError)
             {
                EcuReadWrite.SafeReadFromEcu(variable.Name, "SafeWriteToEcu", 976);
@@ -901,7 +899,7 @@ namespace Enable_Tool_NG
             }
 
             double currentValue = variable.PhysicalValue;
-            if (Math.Abs((double)(currentValue - _valueToWrite)) < 0.01)
+            if (Math.Abs(currentValue - _valueToWrite) < 0.01)
             {
                return true;
             }
@@ -926,13 +924,13 @@ namespace Enable_Tool_NG
       {
          switch (VariableConfigXmlProvider.HWType)
          {
-            case 1:
+            case (int)HardwareReleaseDataType.MotorController:
                Variables.GetValidXmlFile(@"100021024");
                break;
-            case 2:
+            case (int)HardwareReleaseDataType.BMS:
                Variables.GetValidXmlFile(@"200004421");
                break;
-            case 3:
+            case (int)HardwareReleaseDataType.RegenControl:
                Variables.GetValidXmlFile(@"315");
                break;
             default:
