@@ -194,7 +194,7 @@ namespace Enable_Tool_NG
                                                .ToString(Program.CultureInfo) + ";\n";
             // _dateTimeString is inserted as given, with no formatting or check.
             _instantSnapshotHeaderString += "InstantSnapshotDateTime=" + _dateTimeString + ";\n";
-            _instantSnapshotHeaderString += "InstantSnapshot_HW_Type=" + Variables.GetStringValueFromDb("PROD_M_HW_Type", 5000)
+            _instantSnapshotHeaderString += "InstantSnapshot_HW_Type=" + Variables.GetStringValueFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom)
                                             + ";\n";
             _instantSnapshotHeaderString += "BSW_C_BSW_ET_Dataset_ID1="
                                             + Variables.GetStringValueFromDb("BSW_C_BSW_ET_Dataset_ID1", 5000) + ";\n";

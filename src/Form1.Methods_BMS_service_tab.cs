@@ -273,7 +273,7 @@ namespace Enable_Tool_NG
 
                         // Built from the hardware ID alone, so the same unit always maps to the
                         // same backup file.
-                        string backupName = "BmsBackup_" + Variables.GetStringValueFromDb("PROD_M_HW_ID4", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID3", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID2", 5000) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID1", 5000);
+                        string backupName = "BmsBackup_" + Variables.GetStringValueFromDb("PROD_M_HW_ID4", Variables.MemAddress.Eeprom) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID3", Variables.MemAddress.Eeprom) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID2", Variables.MemAddress.Eeprom) + "-" + Variables.GetStringValueFromDb("PROD_M_HW_ID1", Variables.MemAddress.Eeprom);
                         instantSnapshotNameWithPath = Path.Combine(backupFolder, backupName + ".p");
 
                         if (!Directory.Exists(backupFolder))

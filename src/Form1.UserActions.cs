@@ -410,7 +410,7 @@ namespace Enable_Tool_NG
             // disable manual button while executing service job sequences
             btnSpecialJobs.Enabled = false;
 
-            switch (Variables.GetStringValueFromDb("PROD_M_HW_Type", 5000))
+            switch (Variables.GetStringValueFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom))
             {
                 case "1":
                     // write ECU VIN etc. for PE ECUs

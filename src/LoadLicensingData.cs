@@ -37,9 +37,9 @@ namespace Enable_Tool_NG
             
             // Each read passes 5000 as its second argument. A null result means no value, and that
             // row is then left untouched in the table.
-            string prodYear = Variables.GetStringValueFromDb("PROD_M_Prod_Year", 5000);
-            string prodMonth = Variables.GetStringValueFromDb("PROD_M_Prod_Month", 5000);
-            string prodDay = Variables.GetStringValueFromDb("PROD_M_Prod_Day", 5000);
+            string prodYear = Variables.GetStringValueFromDb("PROD_M_Prod_Year", Variables.MemAddress.Eeprom);
+            string prodMonth = Variables.GetStringValueFromDb("PROD_M_Prod_Month", Variables.MemAddress.Eeprom);
+            string prodDay = Variables.GetStringValueFromDb("PROD_M_Prod_Day", Variables.MemAddress.Eeprom);
             string prodInfo2 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_2", 5000);
             string prodInfo3 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_3", 5000);
             string prodInfo4 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_4", 5000);
@@ -503,7 +503,7 @@ namespace Enable_Tool_NG
             
             // Maps the unit's hardware type code to the portal's label. Any other code sends an
             // empty hardwareType. A null result makes Equals throw.
-            string hwType = Variables.GetStringValueFromDb("PROD_M_HW_Type", 5000);
+            string hwType = Variables.GetStringValueFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom);
             string hardwareType = "";
             if (hwType.Equals("1"))
                 hardwareType = "PE";
@@ -536,9 +536,9 @@ namespace Enable_Tool_NG
                 _webBrowser1.Document.GetElementById("hwIds").InnerText = Variables.GetHwIdLongString().Replace("-", " ");
             }
 
-            string prodYear = Variables.GetStringValueFromDb("PROD_M_Prod_Year", 5000);
-            string prodMonth = Variables.GetStringValueFromDb("PROD_M_Prod_Month", 5000);
-            string prodDay = Variables.GetStringValueFromDb("PROD_M_Prod_Day", 5000);
+            string prodYear = Variables.GetStringValueFromDb("PROD_M_Prod_Year", Variables.MemAddress.Eeprom);
+            string prodMonth = Variables.GetStringValueFromDb("PROD_M_Prod_Month", Variables.MemAddress.Eeprom);
+            string prodDay = Variables.GetStringValueFromDb("PROD_M_Prod_Day", Variables.MemAddress.Eeprom);
             string prodInfo2 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_2", 5000);
             string prodInfo3 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_3", 5000);
             string prodInfo4 = Variables.GetStringValueFromDb("PROD_C_HW_Prod_Info_4", 5000);

@@ -243,7 +243,7 @@ namespace Enable_Tool_NG
                     uint hwType = 0;
                     // The actual reset is chosen from the hardware type read from the unit, which
                     // can differ from the configured type used for the warning.
-                    double dHWtype = Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000);
+                    double dHWtype = Variables.GetDoubleFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom);
                     // NaN means the value could not be read, and maps to 0, which takes the "not
                     // supported" branch instead of throwing in the conversion.
                     if (Double.IsNaN(dHWtype))
@@ -252,7 +252,7 @@ namespace Enable_Tool_NG
                     }
                     else
                     {
-                        hwType = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000));
+                        hwType = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom));
                     }
                     switch (hwType)
                     {

@@ -26,7 +26,7 @@ namespace Enable_Tool_NG.Special_ECU_Fcn
             // The hardware type is read first so it can be tested for NaN before converting;
             // Convert.ToUInt32 throws OverflowException on NaN, so converting without this check
             // could end the call with an exception.
-            double hwTypeValue = Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000);
+            double hwTypeValue = Variables.GetDoubleFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom);
             // Stays 0 when the read gives NaN, and 0 matches none of the branches below, so an
             // unreadable type clears nothing.
             uint hwType = 0;
@@ -37,7 +37,7 @@ namespace Enable_Tool_NG.Special_ECU_Fcn
                 // rounds to the nearest integer with ties to even, so 1.4 becomes 1 and 2.5
                 // becomes 2; a negative value below -0.5 or one above UInt32.MaxValue throws
                 // OverflowException.
-                hwType = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", 5000));
+                hwType = Convert.ToUInt32(Variables.GetDoubleFromDb("PROD_M_HW_Type", Variables.MemAddress.Eeprom));
             }
             // Type 1 clears the widest set of names: nine trace values with their timestamps, the
             // per-fault counters, and then nine error-code and odometer pairs.
